@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Essentials;
+using SolriDex.Controls.Entry;
+
+namespace SolriDex.Controls.Interface
+{
+    /// <summary>
+    /// Adds nothing to Label; it behaves exactly like a plain Label.
+    /// </summary>
+    public class NoScrollbarLabel: Label
+    {
+        public NoScrollbarLabel()
+        {
+        }
+    }
+}

@@ -1,0 +1,92 @@
+namespace SolriDex.Helpers
+{
+    #region Enum
+
+    /// <summary>
+    /// Values run in declaration order from 0 (TopNav) to 76 (MessageInfoText). New members belong
+    /// at the end so existing numbers stay put. Renaming matters too wherever a name serves as a
+    /// lookup key, as BackgroundStyles names do.
+    /// </summary>
+    public enum Styles
+    {
+        TopNav, // values location: 0
+        SettingsTitle,
+        SettingsStack,
+        SettingsGrid,
+        CategoryLabel,
+        CategoryBox,
+        SignInButton,
+        FiltersTab,
+        SkuGrid,
+        SkuDescLabel,
+        SkuItemCode,
+        SkuPricing,
+        SkuUom,
+        SkuQtyStepper,
+        SkuQtyEntry,
+        QtyBoxGray,
+        SkuAddToCart,
+        AddToFavoritesButton,
+        SkuDetailAddToCart,
+        SkuDetailBlock,
+        SkuDetailTitle,
+        ItemSpec,
+        CartHeader,
+        CartCheckoutButton,
+        CartItemDesc,
+        CartItemGrid,
+        CartEstimate,
+        CartShippingTaxCalc,
+        CartShippingTaxCalcLabel,
+        CartNoteButton,
+        CheckoutHeaderLabel,
+        CheckoutAddress,
+        CheckoutEstimate,
+        CheckoutReviewBlock,
+        CheckoutReviewBlockHeading,
+        FavoritesCatLabel,
+        FavoritesCatList,
+        FavoritesCatItemSelected,
+        FavoritesCatItem,
+        FavoriteCategoryList,
+        CreditCardForm,
+        CreditCardHeading,
+        CardTitlePrimary,
+        CardTitleSecondary,
+        CardTitleLabelPrimary,
+        PaypalForm,
+        Card,
+        CardTitle,
+        CardBody,
+        AnonymousSigninImage,
+        MyAccountTitle,
+        MyAccountStack,
+        MyAccountGrid,
+        MyAccountTable,
+        MyAccountTableHeader,
+        ProfileTitle,
+        InvoiceDetailIcon,
+        DialogContainer,
+        DialogTitle,
+        DialogTitlePrimary,
+        DialogTitlePrimaryDark,
+        DialogTitlePrimaryLabel,
+        DialogBody,
+        DialogFooter,
+        DialogButtonStack,
+        DialogButton,
+        ListTitleLabel,
+        CardBorderPrimary,
+        CardBorderDanger,
+        CardBorderInfo,
+        CardBackgroundIOS,
+        ContactUsIcon,
+        CustCodeSelector,
+        WhiteBackgroundIOSFix,
+        MessageInfo,
+        MessageInfoLabel,
+        MessageInfoText
+    }
+
+    #endregion
+}
