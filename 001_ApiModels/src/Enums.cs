@@ -5,29 +5,41 @@ namespace ApiModels
     /// </summary>
     public enum AddedFromLocations
     {
-        App_Search_Results,
-        App_Order_Template,
-        App_Frequent_Purchase,
-        App_Item_Detail,
+        SearchResults,
+        OrderTemplate,
+        FrequentItems,
+        ProductDetail,
         App_Recently_Viewed,
         App_Add_To_Cart_Dialog,
-        App_Order_History,
-        App_Favorites,
-        App_Wish_List,
+        Orders,
+        Favourite,
+        WishList,
         App_Order_Template_QuickCheckout,
         App_Offline_Order_Templates,
         App_Offline_Wish_List,
-        App_Offline_Favorites
+        App_Offline_Favorites,
+        Accessories_Page,
+        Application,
+        Cart,
+        FavoriteModal,
+        FavoritesUpdate,
+        InvoiceDetail,
+        SearchUri,
+        SkuDetailBestFitPopup,
+        SuggestedItems,
+        Unknown,
+        WishListDetail,
+        WishLists
     }
 
     public enum AppAction
     {
         None,
-        Website,
+        External,
         Category,
         Search,
-        KeywordSearch,
-        Item
+        PhraseSearch,
+        PartNumberSearch
     }
     public enum CartPartTypes
     {
@@ -39,9 +51,9 @@ namespace ApiModels
 
     public enum CreateAccountResponseType
     {
-        Success,
-        ExistingEmail,
-        Failure
+        Successful,
+        EmailAddressTaken,
+        ErrorEmailingPassword
     }
 
     /// <summary>
@@ -75,7 +87,7 @@ namespace ApiModels
         CreditCard = 1,
         CreditCardOnFile = 2,
         OnAccount = 3,
-        COD = 4,
+        CashOnDelivery = 4,
         Manual = 5,
         Custom = 6,
         CreditCardRetailOnly = 7,

@@ -29,7 +29,7 @@ namespace ApiModels
         /// </summary>
         public enum FieldControlType
         {
-            CheckBox, TextBox, DropDown, RadioList, ListBox, None
+            CheckBox, TextBox, SelectList, Radios, MultiSelectList, None
         }
     }
 }

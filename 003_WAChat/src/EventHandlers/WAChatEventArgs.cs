@@ -17,4 +17,22 @@ namespace WAChat.EventHandlers
             this.RoomId = roomId;
         }
     }
+
+    /// <summary>
+    /// Event data carried with the room it belongs to.
+    /// </summary>
+    public class WAChatEventArgs<T> : WAChatEventArgs
+    {
+        public T Data { get; set; }
+
+        public WAChatEventArgs(T data)
+        {
+            this.Data = data;
+        }
+
+        public WAChatEventArgs(string roomId, T data) : base(roomId)
+        {
+            this.Data = data;
+        }
+    }
 }

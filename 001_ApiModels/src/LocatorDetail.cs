@@ -1,0 +1,9 @@
+namespace ApiModels
+{
+    /// <summary>
+    /// One entry listed on the locator page.
+    /// </summary>
+    public class LocatorDetail
+    {
+    }
+}
