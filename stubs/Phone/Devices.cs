@@ -1,0 +1,160 @@
+// Stand-in for the Android phone: the device services the Android head registers with
+// DependencyService (PLATFORM.md §1), answered by the phone's own hardware stand-ins.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using SkiaSharp;
+using SolriDex.Controls.Interface;
+using SolriDex.Helpers;
+using SolriDex.Models;
+using SolriDex.Services;
+using Xamarin.Forms;
+
+namespace Phone
+{
+    sealed class Versions : IVersions
+    {
+        readonly Phone phone;
+        public Versions(Phone phone) => this.phone = phone;
+        public string GetAppVersion() => phone.AppVersion;
+        public string GetOSVersion() => "10";
+        public string GetPackageName() => phone.PackageName;
+    }
+
+    /// <summary>The fingerprint sensor: Authenticate waits for the `finger ok|fail` command.</summary>
+    sealed class LocalAuth : ILocalAuth
+    {
+        readonly Phone phone;
+        public LocalAuth(Phone phone) => this.phone = phone;
+        public (Action Success, Action Failure, Action Always)? Waiting { get; private set; }
+
+        public void Authenticate(Action onSuccess, Action onFailure, Action always) => Waiting = (onSuccess, onFailure, always);
+
+        public LocalAuthHelper.LocalAuthType GetLocalAuthType() => phone.LocalAuthType;
+
+        public void Cancel() => Waiting = null;
+
+        public bool Touch(bool ok)
+        {
+            if (Waiting == null)
+                return false;
+            var callbacks = Waiting.Value;
+            Waiting = null;
+            (ok ? callbacks.Success : callbacks.Failure)?.Invoke();
+            callbacks.Always?.Invoke();
+            return true;
+        }
+    }
+
+    sealed class Clipboard : IClipboard
+    {
+        readonly Phone phone;
+        public Clipboard(Phone phone) => this.phone = phone;
+        public void CopyToClipboard(string text)
+        {
+            phone.ClipboardText = text;
+            phone.Print("clipboard: " + text);
+        }
+    }
+
+    sealed class Analytics : IFirebaseAnalytics
+    {
+        readonly Phone phone;
+        public Analytics(Phone phone) => this.phone = phone;
+        public void LogEvent(string name, Dictionary<string, string> @params) =>
+            phone.Print("analytics: " + name + (@params?.Count > 0 ? " {" + string.Join(", ", @params.Select(p => p.Key + "=" + p.Value)) + "}" : ""));
+        public void SetCurrentScreen(string screenName, string screenClassOverride) => phone.Print("analytics: screen " + screenName);
+        public void SetUserId(string username) => phone.Print("analytics: user " + username);
+    }
+
+    sealed class SettingsService : ISettingsService
+    {
+        readonly Phone phone;
+        public SettingsService(Phone phone) => this.phone = phone;
+        public void OpenSettings() => phone.Print("opened: app settings");
+    }
+
+    sealed class Toasts : IMessage
+    {
+        readonly Phone phone;
+        public Toasts(Phone phone) => this.phone = phone;
+        public void LongAlert(string message) => phone.Print("toast: " + message);
+        public void ShortAlert(string message) => phone.Print("toast: " + message);
+    }
+
+    sealed class HttpHandlers : IHttpMessageHandlerService
+    {
+        public HttpMessageHandler GetHandler(CookieContainer cookieContainer) => new HttpClientHandler { CookieContainer = cookieContainer };
+    }
+
+    /// <summary>Resizes with SkiaSharp as the head does with Android's Bitmap (JPEG 80, PNG kept).</summary>
+    sealed class MediaService : MediaServiceBase, IMediaService
+    {
+        public byte[] ResizeImage(byte[] imageData, float width, float height)
+        {
+            using (var bitmap = SKBitmap.Decode(imageData))
+            {
+                var ratio = bitmap.Height > bitmap.Width ? bitmap.Height / height : bitmap.Width / width;
+                return Resize(bitmap, bitmap.Width / ratio, bitmap.Height / ratio, GetImageType(imageData));
+            }
+        }
+
+        public byte[] ResizeImage(byte[] imageData, float percent)
+        {
+            using (var bitmap = SKBitmap.Decode(imageData))
+                return Resize(bitmap, bitmap.Width * percent, bitmap.Height * percent, GetImageType(imageData));
+        }
+
+        static byte[] Resize(SKBitmap bitmap, float width, float height, ImageType type)
+        {
+            using (var resized = bitmap.Resize(new SKImageInfo(Math.Max(1, (int)width), Math.Max(1, (int)height)), SKFilterQuality.Medium))
+            using (var image = SKImage.FromBitmap(resized))
+            using (var data = image.Encode(type == ImageType.PNG ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg, 80))
+                return data.ToArray();
+        }
+    }
+
+    /// <summary>MainActivity's role in speech: it sends the recognizer's results (PLATFORM.md §3.3).</summary>
+    sealed class SpeechToText : ISpeechToText, IMessageSender
+    {
+        public bool Listening { get; private set; }
+
+        public void ListenUntilPause() => Listening = true;
+
+        public void Cancel()
+        {
+            if (!Listening)
+                return;
+            Listening = false;
+            MessagingCenter.Send<IMessageSender>(this, SpeechToTextConstants.CANCELED);
+        }
+
+        public bool Hear(string text)
+        {
+            if (!Listening)
+                return false;
+            Listening = false;
+            MessagingCenter.Send<IMessageSender, string>(this, SpeechToTextConstants.STT, text ?? "");
+            MessagingCenter.Send<IMessageSender>(this, SpeechToTextConstants.FINAL);
+            return true;
+        }
+    }
+
+    sealed class ToolbarBadges : IToolbarItemBadgeService
+    {
+        readonly ConditionalWeakTable<ToolbarItem, string> badges = new ConditionalWeakTable<ToolbarItem, string>();
+
+        public void SetBadge(Page page, ToolbarItem item, string value, Color backgroundColor, Color textColor)
+        {
+            badges.Remove(item);
+            if (!string.IsNullOrEmpty(value) && value != "0")
+                badges.Add(item, value);
+        }
+
+        public string Get(ToolbarItem item) => badges.TryGetValue(item, out var value) ? value : null;
+    }
+}
