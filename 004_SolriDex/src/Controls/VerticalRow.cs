@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using SolriDex.Helpers;
 using Xamarin.Forms;
 
-namespace SolriDex.Controls
+namespace SolriDex.Controls.Interface
 {
     /// <summary>
     /// Grid that shadows Style, WidthRequest and VerticalOptions with its own bindable properties
