@@ -81,11 +81,18 @@ namespace SolriDex.Controls.Interface
         private Label TickLabel { get; set; }
 
         /// <summary>
+        /// A tap on the box toggles it.
+        /// </summary>
+        public Checkbox() : this(false)
+        {
+        }
+
+        /// <summary>
         /// With parentHandlesTap the box ignores touches and lets them through to its row, which
         /// then toggles it, so a tap anywhere on the row toggles it once. Otherwise a tap on the
         /// box itself toggles it.
         /// </summary>
-        public Checkbox(bool parentHandlesTap = false)
+        public Checkbox(bool parentHandlesTap)
         {
             TickLabel = new Label
             {
