@@ -5,6 +5,32 @@ namespace SolriDex.Droid {
 	
 	public partial class Resource {
 		
+		public partial class Id {
+			
+			// aapt resource value: 0x7f0801d6
+			public const int toolbar = 2131231190;
+			
+			static Id() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Id() {
+			}
+		}
+		
+		public partial class Layout {
+			
+			// aapt resource value: 0x7f0b0003
+			public const int Toolbar = 2131427331;
+			
+			static Layout() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout() {
+			}
+		}
+		
 		public partial class Styleable {
 			
 			static Styleable() {

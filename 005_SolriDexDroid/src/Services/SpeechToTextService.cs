@@ -11,9 +11,9 @@ namespace SolriDex.Droid.Services
         Activity _activity;
         /// <summary>
         /// The recognition result comes back through this activity's OnActivityResult under this
-        /// request code.
+        /// request code; MainActivity.OnActivityResult matches on it.
         /// </summary>
-        readonly int VOICE = 10;
+        internal const int VOICE = 10;
 
         public SpeechToTextService()
         {
