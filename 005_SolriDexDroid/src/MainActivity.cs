@@ -91,7 +91,8 @@ namespace SolriDex.Droid
 
         /// <summary>
         /// Every platform service the shared code resolves with DependencyService.Get. Each is
-        /// created at its first Get and then kept for the process.
+        /// created at its first Get and kept until a later OnCreate registers it again, so a new
+        /// activity also gets a new SpeechToTextService holding it.
         /// </summary>
         static void RegisterServices()
         {
