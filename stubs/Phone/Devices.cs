@@ -25,28 +25,46 @@ namespace Phone
         public string GetPackageName() => phone.PackageName;
     }
 
-    /// <summary>The fingerprint sensor: Authenticate waits for the `finger ok|fail` command.</summary>
+    /// <summary>The fingerprint sensor, with the head's contract: every request ends once and then
+    /// calls always (after onSuccess, after onFailure, or alone when cancelled).</summary>
     sealed class LocalAuth : ILocalAuth
     {
         readonly Phone phone;
-        public LocalAuth(Phone phone) => this.phone = phone;
-        public (Action Success, Action Failure, Action Always)? Waiting { get; private set; }
+        (Action Success, Action Failure, Action Always)? request;
 
-        public void Authenticate(Action onSuccess, Action onFailure, Action always) => Waiting = (onSuccess, onFailure, always);
+        public LocalAuth(Phone phone) => this.phone = phone;
+
+        public bool Waiting => request != null;
 
         public LocalAuthHelper.LocalAuthType GetLocalAuthType() => phone.LocalAuthType;
 
-        public void Cancel() => Waiting = null;
+        public void Authenticate(Action onSuccess, Action onFailure, Action always)
+        {
+            Cancel();
+            request = (onSuccess, onFailure, always);
+            if (GetLocalAuthType() != LocalAuthHelper.LocalAuthType.TouchId)
+                Finish(false);
+        }
 
+        public void Cancel() => Finish(null);
+
+        /// <summary>`finger ok` (a recognised finger) or `finger fail` (the sensor gives up).</summary>
         public bool Touch(bool ok)
         {
-            if (Waiting == null)
+            if (request == null)
                 return false;
-            var callbacks = Waiting.Value;
-            Waiting = null;
-            (ok ? callbacks.Success : callbacks.Failure)?.Invoke();
-            callbacks.Always?.Invoke();
+            Finish(ok);
             return true;
+        }
+
+        void Finish(bool? ok)
+        {
+            var ending = request;
+            request = null;
+            if (ending == null)
+                return;
+            (ok == true ? ending.Value.Success : ok == false ? ending.Value.Failure : null)?.Invoke();
+            ending.Value.Always?.Invoke();
         }
     }
 

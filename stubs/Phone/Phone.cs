@@ -13,6 +13,9 @@ using System.Threading.Tasks;
 using Plugin.Geolocator;
 using PanCardView;
 using Plugin.Geolocator.Abstractions;
+using Plugin.Media;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using SolriDex;
@@ -75,6 +78,9 @@ namespace Phone
         public List<(Page Page, object Args)> Alerts { get; } = new List<(Page, object)>();
         /// <summary>The numbered targets of the last screen; Targets[0] is number 1.</summary>
         public IReadOnlyList<Target> Targets => screen.Targets;
+        /// <summary>A system screen over the app, waiting for the user: a permission prompt
+        /// ("permission", answer allow|deny), the camera or the gallery ("camera"/"gallery", photo FILE).</summary>
+        public (string Kind, string Text, TaskCompletionSource<string> Answer)? SystemPrompt { get; private set; }
         internal SpeechToText Speech { get; } = new SpeechToText();
         internal LocalAuth Fingerprint { get; }
         internal ToolbarBadges Badges { get; } = new ToolbarBadges();
@@ -98,6 +104,7 @@ namespace Phone
             if (typeof(Connectivity).GetMethod(nameof(Connectivity.SetNetworkAccess)) == null)
                 throw new InvalidOperationException("Xamarin.Essentials is the package's reference assembly: exclude its assets (ExcludeAssets=\"all\") so the stand-in is used.");
             Directory.CreateDirectory(Path.Combine(DataDir, "Documents"));
+            Environment.SetEnvironmentVariable("PHONE_DATA", DataDir);
             Environment.SetEnvironmentVariable("HOME", DataDir);
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(DataDir, "Documents"));
             _ = HttpWatch.Instance;
@@ -106,11 +113,16 @@ namespace Phone
                 if (current == null)
                 {
                     AppDomain.CurrentDomain.UnhandledException += (s, e) => current?.Crash(e.ExceptionObject as Exception, "crash");
-                    TaskScheduler.UnobservedTaskException += (s, e) => current?.Crash(e.Exception, "unobserved");
+                    TaskScheduler.UnobservedTaskException += (s, e) =>
+                    {
+                        current?.Crash(e.Exception, "unobserved");
+                        e.SetObserved();
+                    };
                 }
                 current = this;
             }
             Loop = new MainLoop { Crashed = e => Crash(e, "crash"), AfterEach = Sync };
+            PopupNavigation.SetInstance(null);
             Loop.Invoke(() =>
             {
                 Device.PlatformServices = new PlatformServices(Loop, uri => { Opened.Add(uri); Print("opened: " + uri); });
@@ -132,6 +144,12 @@ namespace Phone
                 MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Alerts.Add((page, args)));
                 MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => Alerts.Add((page, args)));
                 Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+                foreach (var permission in new[] { Permission.Camera, Permission.Microphone, Permission.Speech })
+                    CrossPermissions.SetStatus(permission, PermissionStatus.Unknown);
+                CrossPermissions.PromptHandler = async permission =>
+                    await Ask("permission", $"allow SolriDex to use the {permission.ToString().ToLowerInvariant()}? answer allow | deny") == "allow"
+                        ? PermissionStatus.Granted : PermissionStatus.Denied;
+                CrossMedia.PhotoPathProvider = camera => Ask(camera ? "camera" : "gallery", (camera ? "camera open" : "photo gallery") + ": photo FILE, or back");
                 SolriDex.App.ScreenWidth = PhoneDeviceInfo.Width;
                 SolriDex.App.ScreenHeight = PhoneDeviceInfo.Height;
                 App = new App(deepLink);
@@ -139,6 +157,23 @@ namespace Phone
                 App.SendStart();
             });
             return Show();
+        }
+
+        Task<string> Ask(string kind, string text)
+        {
+            var answer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            SystemPrompt = (kind, text, answer);
+            return answer.Task;
+        }
+
+        bool Reply(string kind, string answer)
+        {
+            if (SystemPrompt == null || kind != null && SystemPrompt.Value.Kind != kind)
+                return false;
+            var prompt = SystemPrompt.Value;
+            SystemPrompt = null;
+            prompt.Answer.SetResult(answer);
+            return true;
         }
 
         void Crash(Exception e, string kind)
@@ -498,6 +533,13 @@ namespace Phone
 
         string Answer(string text)
         {
+            if (SystemPrompt?.Kind == "permission")
+            {
+                if (text != "allow" && text != "deny")
+                    return "answer allow or deny";
+                Reply("permission", text);
+                return null;
+            }
             if (Alerts.Count == 0)
                 return "no alert is open";
             var (_, args) = Alerts[Alerts.Count - 1];
@@ -527,6 +569,8 @@ namespace Phone
 
         string Back()
         {
+            if (Reply(null, SystemPrompt?.Kind == "permission" ? "deny" : null))
+                return null;
             if (Alerts.Count > 0)
             {
                 var (_, args) = Alerts[Alerts.Count - 1];
@@ -566,9 +610,12 @@ namespace Phone
 
         string Photo(string file)
         {
+            if (SystemPrompt?.Kind != "camera" && SystemPrompt?.Kind != "gallery")
+                return "neither the camera nor the gallery is open";
             if (!File.Exists(file))
                 return "no such file: " + file;
-            return "the camera is not open";
+            Reply(null, Path.GetFullPath(file));
+            return null;
         }
         #endregion
 

@@ -72,11 +72,13 @@ namespace Phone
             if (app == null)
                 return "(the app is not running)\n";
 
+            if (phone.SystemPrompt != null)
+                Layer("## " + phone.SystemPrompt.Value.Text, null);
             if (phone.Alerts.Count > 0)
                 DrawAlert(phone.Alerts[phone.Alerts.Count - 1].Args);
             if (phone.Speech.Listening)
                 Layer("## microphone: listening (say TEXT, or back)", null);
-            if (phone.Fingerprint.Waiting != null)
+            if (phone.Fingerprint.Waiting)
                 Line("(fingerprint sensor waiting: finger ok|fail)");
             foreach (var popup in PopupNavigation.Instance.PopupStack.Reverse())
                 Layer("## popup: " + Name(popup), popup);
