@@ -2,7 +2,6 @@
 // DependencyService (PLATFORM.md §1), answered by the phone's own hardware stand-ins.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -16,13 +15,34 @@ using Xamarin.Forms;
 
 namespace Phone
 {
-    sealed class Versions : IVersions
+    /// <summary>Versions, clipboard, analytics, settings, toasts and the HTTP handler: what they do
+    /// shows as lines of their own ("clipboard: ...", "analytics: ...", "toast: ...").</summary>
+    sealed class DeviceServices : IVersions, IClipboard, IFirebaseAnalytics, ISettingsService, IMessage, IHttpMessageHandlerService
     {
         readonly Phone phone;
-        public Versions(Phone phone) => this.phone = phone;
+        public DeviceServices(Phone phone) => this.phone = phone;
+
         public string GetAppVersion() => phone.AppVersion;
-        public string GetOSVersion() => "10";
+        public string GetOSVersion() => "13";
         public string GetPackageName() => phone.PackageName;
+
+        public void CopyToClipboard(string text)
+        {
+            phone.ClipboardText = text;
+            phone.Print("clipboard: " + text);
+        }
+
+        public void LogEvent(string name, Dictionary<string, string> @params) =>
+            phone.Print("analytics: " + name + (@params?.Count > 0 ? " {" + string.Join(", ", @params.Select(p => p.Key + "=" + p.Value)) + "}" : ""));
+        public void SetCurrentScreen(string screenName, string screenClassOverride) => phone.Print("analytics: screen " + screenName);
+        public void SetUserId(string username) => phone.Print("analytics: user " + username);
+
+        public void OpenSettings() => phone.Print("opened: app settings");
+
+        public void LongAlert(string message) => phone.Print("toast: " + message);
+        public void ShortAlert(string message) => phone.Print("toast: " + message);
+
+        public HttpMessageHandler GetHandler(CookieContainer cookieContainer) => new HttpClientHandler { CookieContainer = cookieContainer };
     }
 
     /// <summary>The fingerprint sensor, with the head's contract: every request ends once and then
@@ -68,47 +88,6 @@ namespace Phone
         }
     }
 
-    sealed class Clipboard : IClipboard
-    {
-        readonly Phone phone;
-        public Clipboard(Phone phone) => this.phone = phone;
-        public void CopyToClipboard(string text)
-        {
-            phone.ClipboardText = text;
-            phone.Print("clipboard: " + text);
-        }
-    }
-
-    sealed class Analytics : IFirebaseAnalytics
-    {
-        readonly Phone phone;
-        public Analytics(Phone phone) => this.phone = phone;
-        public void LogEvent(string name, Dictionary<string, string> @params) =>
-            phone.Print("analytics: " + name + (@params?.Count > 0 ? " {" + string.Join(", ", @params.Select(p => p.Key + "=" + p.Value)) + "}" : ""));
-        public void SetCurrentScreen(string screenName, string screenClassOverride) => phone.Print("analytics: screen " + screenName);
-        public void SetUserId(string username) => phone.Print("analytics: user " + username);
-    }
-
-    sealed class SettingsService : ISettingsService
-    {
-        readonly Phone phone;
-        public SettingsService(Phone phone) => this.phone = phone;
-        public void OpenSettings() => phone.Print("opened: app settings");
-    }
-
-    sealed class Toasts : IMessage
-    {
-        readonly Phone phone;
-        public Toasts(Phone phone) => this.phone = phone;
-        public void LongAlert(string message) => phone.Print("toast: " + message);
-        public void ShortAlert(string message) => phone.Print("toast: " + message);
-    }
-
-    sealed class HttpHandlers : IHttpMessageHandlerService
-    {
-        public HttpMessageHandler GetHandler(CookieContainer cookieContainer) => new HttpClientHandler { CookieContainer = cookieContainer };
-    }
-
     /// <summary>Resizes with SkiaSharp as the head does with Android's Bitmap (JPEG 80, PNG kept).</summary>
     sealed class MediaService : MediaServiceBase, IMediaService
     {
@@ -136,7 +115,8 @@ namespace Phone
         }
     }
 
-    /// <summary>MainActivity's role in speech: it sends the recognizer's results (PLATFORM.md §3.3).</summary>
+    /// <summary>The recognizer and MainActivity's part in speech: the results go out as STT then
+    /// FINAL, or CANCELED, with IMessageSender as the sender type (PLATFORM.md §3.3).</summary>
     sealed class SpeechToText : ISpeechToText, IMessageSender
     {
         public bool Listening { get; private set; }

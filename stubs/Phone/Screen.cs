@@ -56,6 +56,9 @@ namespace Phone
 
         public int ListRows { get; set; } = 20;
 
+        /// <summary>Whether the last drawing brought rows into view or out of it (the app may react).</summary>
+        public bool Stirred { get; private set; }
+
         sealed class ListState
         {
             public int Start;
@@ -66,6 +69,7 @@ namespace Phone
         {
             text.Clear();
             Targets.Clear();
+            Stirred = false;
             Lists.Clear();
             numbering = true;
             var app = phone.App;
@@ -86,7 +90,7 @@ namespace Phone
             var root = app.MainPage;
             if (root is FlyoutPage flyout && flyout.IsPresented)
                 Layer("## menu", flyout.Flyout);
-            var page = phone.LeafPage();
+            var page = phone.CurrentPage;
             if (page != null)
             {
                 Line(Header(page));
@@ -328,6 +332,7 @@ namespace Phone
             var gone = state.Shown.Except(shown).ToList();
             var come = shown.Except(state.Shown).ToList();
             state.Shown = shown;
+            Stirred |= gone.Count + come.Count > 0;
             afterDraw.Add(() =>
             {
                 gone.ForEach(list.SendCellDisappearing);
@@ -366,14 +371,14 @@ namespace Phone
                 ListStates.GetOrCreateValue(list).Start += pages * ListRows;
         }
 
-        public static void ScrollTo(ListView list, object item, ScrollToPosition position, int rows)
+        public void ScrollTo(ListView list, object item, ScrollToPosition position)
         {
             var index = 0;
             foreach (var row in list.IsGroupingEnabled ? list.ItemsSource.Cast<IEnumerable>().SelectMany(g => new object[] { g }.Concat(g.Cast<object>())) : list.ItemsSource.Cast<object>())
             {
                 if (Equals(row, item))
                 {
-                    ListStates.GetOrCreateValue(list).Start = position == ScrollToPosition.End || position == ScrollToPosition.MakeVisible ? index - rows + 1 : index;
+                    ListStates.GetOrCreateValue(list).Start = position == ScrollToPosition.End || position == ScrollToPosition.MakeVisible ? index - ListRows + 1 : index;
                     return;
                 }
                 index++;
