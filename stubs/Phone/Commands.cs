@@ -119,12 +119,10 @@ namespace Phone
             switch (item)
             {
                 case Button b: b.SendPressed(); b.SendReleased(); b.SendClicked(); break;
-                case ImageButton b: b.SendPressed(); b.SendReleased(); b.SendClicked(); break;
                 case MenuItem m: ((IMenuItemController)m).Activate(); break;
                 case Span s: s.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(g => g.SendTapped((View)target.Owner)); break;
-                case Cell c when target.Owner is ListView list: list.NotifyRowTapped(target.Group, target.Index, c); break;
-                case Cell c when target.Owner is TableView table: ((ITableViewController)table).Model.RowSelected(target.Group, target.Index); break;
-                case Switch _: case CheckBox _: case SwitchCell _: return Toggle(item);
+                case Cell c: ((ListView)target.Owner).NotifyRowTapped(target.Index, c); break;
+                case Switch _: case CheckBox _: return Toggle(item);
                 case InputView v: Focus(v, true); break;
                 case CardsView c: _ = (int)target.Extra > 0 ? c.MoveNext() : c.MovePrevious(); break;
                 case WebView w: OpenLink(w, (string)target.Extra); break;
@@ -132,14 +130,6 @@ namespace Phone
                     v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(g => g.SendTapped(v));
                     break;
                 case View v: return "nothing happens when " + v.GetType().Name + " is tapped";
-                default:
-                    if (!(target.Owner is SelectableItemsView items))
-                        break;
-                    if (items.SelectionMode == SelectionMode.Single)
-                        items.SelectedItem = item;
-                    else if (!items.SelectedItems.Remove(item))
-                        items.SelectedItems.Add(item);
-                    break;
             }
             return null;
         }
@@ -167,26 +157,16 @@ namespace Phone
         /// <summary>`type` focuses the field, types and leaves it; `enter` also presses the keyboard's action key.</summary>
         static string Type(object item, string text, bool enter)
         {
-            if (!(item is InputView || item is EntryCell))
+            if (!(item is InputView field))
                 throw new PhoneException("that is not a text field");
-            if (item is VisualElement field)
-                Focus(field, true);
-            if (text != null && item is InputView input)
-                input.Text = text;
-            else if (text != null && item is EntryCell cell)
-                cell.Text = text;
-            if (enter)
-            {
-                switch (item)
-                {
-                    case Entry e: e.SendCompleted(); break;
-                    case Editor e: e.SendCompleted(); break;
-                    case SearchBar s: s.OnSearchButtonPressed(); break;
-                    case EntryCell c: c.SendCompleted(); break;
-                }
-            }
-            if (item is VisualElement left)
-                Focus(left, false);
+            Focus(field, true);
+            if (text != null)
+                field.Text = text;
+            if (enter && field is Entry entry)
+                entry.SendCompleted();
+            else if (enter && field is Editor editor)
+                editor.SendCompleted();
+            Focus(field, false);
             return null;
         }
 
@@ -202,10 +182,9 @@ namespace Phone
                     picker.SelectedIndex = picker.Items.IndexOf(option);
                     Focus(picker, false);
                     return null;
-                case DatePicker date: date.Date = DateTime.Parse(text, CultureInfo.InvariantCulture).Date; return null;
-                case TimePicker time: time.Time = TimeSpan.Parse(text, CultureInfo.InvariantCulture); return null;
-                case Stepper stepper: stepper.Value = Number(text); return null;
-                case Slider slider: slider.Value = Number(text); return null;
+                case DatePicker date when DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out var day):
+                    date.Date = day.Date;
+                    return null;
                 default: throw new PhoneException("that is not a picker");
             }
         }
@@ -216,7 +195,6 @@ namespace Phone
             {
                 case Switch s: s.IsToggled = !s.IsToggled; return null;
                 case CheckBox c: c.IsChecked = !c.IsChecked; return null;
-                case SwitchCell c: c.On = !c.On; return null;
                 default: throw new PhoneException("that is not a switch or a check box");
             }
         }
