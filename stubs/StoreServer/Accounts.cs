@@ -154,6 +154,7 @@ public static class Accounts
 			var m = x.B<MyAccountProfileUpdateModel>();
 			var u = x.User;
 			var p = m?.UserProfile;
+			if (!string.IsNullOrEmpty(m?.DefaultShipTo) && x.Cust?.ShipTos.Any(s => s.ID == m.DefaultShipTo) != true) return X.Fail("That ship-to address is not one of your account's.");
 			if (p != null)
 			{
 				if (!string.IsNullOrWhiteSpace(p.Email) && !p.Email.Contains('@')) return X.Fail("The email address is not valid.");
@@ -165,11 +166,7 @@ public static class Accounts
 			}
 			if (int.TryParse(m?.DefaultPaymentMethod, out var pay)) u.DefaultPayment = (PaymentTypes)pay;
 			if (long.TryParse(m?.DefaultShipType, out var ship) && st.ShipMethods.Any(s => s.Uid == ship)) u.DefaultShipMethod = ship;
-			if (!string.IsNullOrEmpty(m?.DefaultShipTo))
-			{
-				if (x.Cust?.ShipTos.Any(s => s.ID == m.DefaultShipTo) != true) return X.Fail("That ship-to address is not one of your account's.");
-				u.DefaultShipTo = m.DefaultShipTo;
-			}
+			if (!string.IsNullOrEmpty(m?.DefaultShipTo)) u.DefaultShipTo = m.DefaultShipTo;
 			return X.Ok("Your profile was saved.");
 		});
 		api.On("PUT", "MyAccount/CustomerCode/{code}", x =>

@@ -290,7 +290,7 @@ public static class Carts
 				};
 			}).ToList();
 		});
-		api.On("GET", "Carts/{cartNumber:long}", x => Mine(st, x, x.RL("cartNumber")) is Cart c ? Model(st, x, c) : Results.NotFound());
+		api.On("GET", "Carts/{cartNumber:long}", x => Mine(st, x, x.RL("cartNumber")) is Cart c ? Model(st, x, c) : X.None);
 		api.On("PUT", "Carts/Reset", x =>
 		{
 			var c = Current(st, x, false);
@@ -302,12 +302,12 @@ public static class Carts
 		{
 			var c = Current(st, x, false);
 			var l = c?.Lines.FirstOrDefault(l => l.Id == x.RL("id"));
-			return l == null ? Results.NotFound() : (double)st.UnitPrice(st.FindItem(l.Item), x.QL("quantity", l.Qty), st.FindCustomer(c.Cust));
+			return l == null ? X.None : (double)st.UnitPrice(st.FindItem(l.Item), x.QL("quantity", l.Qty), st.FindCustomer(c.Cust));
 		});
 		api.On("GET", "Carts/Items/{id:long}/inventory", x =>
 		{
 			var l = Current(st, x, false)?.Lines.FirstOrDefault(l => l.Id == x.RL("id"));
-			if (l == null) return Results.NotFound();
+			if (l == null) return X.None;
 			var it = st.FindItem(l.Item);
 			return new InventoryDisplayCheckoutModel
 			{
@@ -376,7 +376,7 @@ public static class Carts
 		api.On("GET", "Checkouts/{cartId:long}", x =>
 		{
 			var c = Mine(st, x, x.RL("cartId"));
-			if (c == null) return Results.NotFound();
+			if (c == null) return X.None;
 			var cu = st.FindCustomer(c.Cust);
 			var dflt = x.User?.DefaultShipTo ?? cu?.ShipTos.FirstOrDefault()?.ID;
 			var ship = x.Anonymous || cu == null ? new List<CheckoutAddressInfo>() : cu.ShipTos.Select(a => Addr(a, a.ID == dflt)).ToList();
@@ -482,7 +482,7 @@ public static class Carts
 		api.On("POST", "OrderTemplates/QuickCheckout", x =>
 		{
 			var t = Lists.Template(st, x, x.QL("id"));
-			if (t == null) return Results.NotFound();
+			if (t == null) return X.None;
 			var c = new Cart { No = st.NextId(), Owner = x.User.UserName, Cust = x.User.Code, Status = "QuickCheckout", TemplateId = t.UID };
 			var errors = (x.B<List<OrderTemplateItemDetail>>() ?? new()).Where(i => i.DefaultOrderQty > 0).Select(i => Add(st, c, i.PartNo, i.DefaultOrderQty, "App_Order_Template_QuickCheckout", null)).Where(e => e != null).ToList();
 			st.Carts.Add(c);

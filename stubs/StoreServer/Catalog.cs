@@ -33,7 +33,7 @@ public static class Catalog
 		api.On("GET", "Search/Item", x =>
 		{
 			var it = st.FindItem(x.Q("itemNumber"));
-			if (it == null) return Results.NotFound();
+			if (it == null) return X.None;
 			var fav = x.User == null ? null : st.Favorites.FirstOrDefault(f => f.Owner == x.User.UserName && f.Items.Contains(it.Code));
 			return st.Sku(it, x.Cust, x.Anonymous, fav == null ? null : new Favorite { CatID = fav.CatId, CatName = fav.CatName, PartNo = it.Code, UserId = x.User.UserName });
 		});
@@ -45,14 +45,14 @@ public static class Catalog
 		api.On("GET", "Suggest/Preview", x => Suggest(st, x, x.Q("query"), true));
 		api.On("GET", "Suggest/AutoComplete", x => Suggest(st, x, x.Q("query"), false));
 
-		api.On("GET", "Pricing/Item", x => st.FindItem(x.Q("itemNumber")) is Item it ? st.PriceDisplay(it, x.Cust, x.Anonymous) : Results.NotFound());
+		api.On("GET", "Pricing/Item", x => st.FindItem(x.Q("itemNumber")) is Item it ? st.PriceDisplay(it, x.Cust, x.Anonymous) : X.None);
 		api.On("POST", "Pricing/Items", x => (x.B<List<string>>() ?? new()).Select(code => st.FindItem(code) is Item it ? st.PriceDisplay(it, x.Cust, x.Anonymous)
 			: new PriceDisplay { PartNumber = code, ShowPrice = false, PriceBreaks = new(), PriceBreakDisplays = new List<PriceBreakDisplay>(), SinglePriceDisplay = new PriceDisplayReturn { HidePriceText = "Not found" } }).ToList());
 
 		api.On("GET", "Inventory/Detail", x =>
 		{
 			var it = st.FindItem(x.Q("partNumber")) ?? st.Items.FirstOrDefault(i => i.Id == x.Q("inventoryId"));
-			if (it == null) return Results.NotFound();
+			if (it == null) return X.None;
 			var due = DateTime.Today.AddDays(7);
 			return new InventoryDetailModel
 			{

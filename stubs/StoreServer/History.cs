@@ -111,13 +111,13 @@ public static class History
 		api.On("GET", "MyAccount/Detail/Order/{no}/V2", x =>
 		{
 			var o = st.Orders.FirstOrDefault(o => o.No.Equals(x.R("no"), StringComparison.OrdinalIgnoreCase) && o.Cust == x.Cust?.Code);
-			if (o == null) return Results.NotFound();
+			if (o == null) return X.None;
 			return Can(x, Orders, Invoices, Backorders) || o.User == x.User?.UserName ? OrderModel(st, x, o) : Denied;
 		});
 		api.On("GET", "MyAccount/Detail/Quote/{no}/V2", x =>
 		{
 			var q = st.Quotes.FirstOrDefault(q => q.No.Equals(x.R("no"), StringComparison.OrdinalIgnoreCase) && q.Cust == x.Cust?.Code);
-			if (q == null) return Results.NotFound();
+			if (q == null) return X.None;
 			return Can(x, Orders) || q.User == x.User?.UserName ? OrderModel(st, x, AsOrder(q), q) : Denied;
 		});
 		api.On("POST", "MyAccount/Detail/Quote", x =>
@@ -144,7 +144,7 @@ public static class History
 		{
 			var i = st.Invoices.FirstOrDefault(i => i.No.Equals(x.R("no"), StringComparison.OrdinalIgnoreCase));
 			var o = i == null ? null : st.Orders.FirstOrDefault(o => o.No == i.Order && o.Cust == x.Cust?.Code);
-			if (o == null) return Results.NotFound();
+			if (o == null) return X.None;
 			if (!Can(x, Invoices, Statement)) return Denied;
 			var cu = st.FindCustomer(o.Cust);
 			var (sub, tax, total) = Totals(st, i);
@@ -222,7 +222,7 @@ public static class History
 		api.On("GET", "MyAccount/Detail/Cart/{no:long}", x =>
 		{
 			var c = st.FindCart(x.RL("no"));
-			if (c == null || x.Anonymous || !(c.Owner == x.User.UserName || c.Cust == x.User.Code && Can(x, Orders))) return Results.NotFound();
+			if (c == null || x.Anonymous || !(c.Owner == x.User.UserName || c.Cust == x.User.Code && Can(x, Orders))) return X.None;
 			var lines = c.Lines.Select(l => Carts.Line(st, c, l)).ToList();
 			var o = st.Orders.FirstOrDefault(o => o.No == c.OrderNo);
 			var sub = lines.Sum(l => l.LineTotal);

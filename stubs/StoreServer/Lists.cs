@@ -106,7 +106,7 @@ public static class Lists
 		// ---- WishLists ----
 		api.On("GET", "WishLists", x => st.WishLists.Where(w => w.Owner == x.User?.UserName).Select(Header).ToList());
 		api.On("GET", "WishLists/ItemSearch", x => Catalog.Match(st, x.Q("keyword")).Take(25).Select((i, n) => st.Simple(i, x.Cust, n)).ToList());
-		api.On("GET", "WishLists/{id:long}", x => Wish(st, x, x.RL("id")) is WishList w && w.Items.All(i => Fill(st, x, i) == null || true) ? new WishListModel { Header = Header(w), Items = w.Items } : Results.NotFound());
+		api.On("GET", "WishLists/{id:long}", x => Wish(st, x, x.RL("id")) is WishList w && w.Items.All(i => Fill(st, x, i) == null || true) ? new WishListModel { Header = Header(w), Items = w.Items } : X.None);
 		api.On("POST", "WishLists", x =>
 		{
 			var m = x.B<WishListModel>();
@@ -208,7 +208,7 @@ public static class Lists
 		api.On("GET", "OrderTemplates/Detail/{id:long}/{days:int}", x =>
 		{
 			var t = Template(st, x, x.RL("id"));
-			if (t == null) return Results.NotFound();
+			if (t == null) return X.None;
 			var since = DateTime.Today.AddDays(-Math.Max(1, x.RL("days")));
 			var orders = st.Orders.Where(o => o.Cust == t.Cust).ToList();
 			var cu = st.FindCustomer(t.Cust);

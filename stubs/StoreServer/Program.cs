@@ -172,6 +172,8 @@ public sealed class X
 	public string R(string key) => C.Request.RouteValues[key]?.ToString();
 	public long RL(string key) => long.TryParse(R(key), out var v) ? v : 0;
 	public T B<T>() => string.IsNullOrWhiteSpace(Body) ? default : JsonConvert.DeserializeObject<T>(Body, Json.Settings);
+	/// <summary>A JSON null: what the app reads as "not found" without retrying or reporting an error.</summary>
+	public static readonly IResult None = Results.Text("null", "application/json; charset=utf-8");
 	public static ResponseInfo Ok(string info = null, string id = null) => new() { IsSuccess = true, ErrorInfo = info, IDVal = id };
 	public static ResponseInfo Fail(string info) => new() { IsSuccess = false, ErrorInfo = info };
 }
