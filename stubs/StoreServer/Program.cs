@@ -1,6 +1,6 @@
 // Stand-in for the store's server (for the app's tests and the phone program): the host, its JSON (Newtonsoft,
 // PascalCase, enums as integers), the /token endpoint, bearer authentication, and the tester's own pages
-// (GET /errors, /outbox; POST /tokens/expire).
+// (GET /errors, /outbox; POST /tokens/expire[?refresh=true]).
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using ApiModels;
@@ -90,7 +90,7 @@ public static class StoreServerHost
 			var f = await c.Request.ReadFormAsync();
 			lock (st) return Token(st, f["grant_type"], f["username"], f["password"], f["refresh_token"]);
 		});
-		app.MapPost("/tokens/expire", () => { lock (st) st.ExpireAllTokens(); return Json.J(true); });
+		app.MapPost("/tokens/expire", (bool? refresh) => { lock (st) st.ExpireAllTokens(refresh == true); return Json.J(true); });
 		app.MapGet("/errors", () => { lock (st) return Json.J(st.Errors); });
 		app.MapGet("/outbox", () => { lock (st) return Json.J(st.Outbox); });
 

@@ -49,8 +49,10 @@ public class Store
 	[JsonIgnore] public List<ApprovalRecord> Approvals { get; } = new();
 	/// <summary>Lifetime of access tokens; refresh tokens live 30 days. Tests may shorten it while running.</summary>
 	[JsonIgnore] public TimeSpan TokenLifetime { get; set; } = TimeSpan.FromHours(1);
-	/// <summary>Tokens issued before this moment are refused (see <see cref="ExpireAllTokens"/>).</summary>
+	/// <summary>Access tokens issued before this moment are refused (see <see cref="ExpireAllTokens"/>).</summary>
 	[JsonIgnore] public DateTime TokensValidFrom { get; set; } = DateTime.MinValue;
+	/// <summary>Refresh tokens issued before this moment are refused.</summary>
+	[JsonIgnore] public DateTime RefreshValidFrom { get; set; } = DateTime.MinValue;
 	[JsonIgnore] public string TokenKey { get; set; } = "solridex-store-stand-in";
 	[JsonIgnore] public Chat Chat { get; } = new();
 	long next = 100500;
@@ -257,7 +259,7 @@ public class Store
 		var f = Encoding.UTF8.GetString(Convert.FromBase64String(s + new string('=', (4 - s.Length % 4) % 4))).Split('|');
 		if (f.Length != 5 || f[0] != kind) return null;
 		var issued = new DateTime(long.Parse(f[3]), DateTimeKind.Utc);
-		if (DateTime.UtcNow > new DateTime(long.Parse(f[4]), DateTimeKind.Utc) || issued < TokensValidFrom) return null;
+		if (DateTime.UtcNow > new DateTime(long.Parse(f[4]), DateTimeKind.Utc) || issued < (kind == "r" ? RefreshValidFrom : TokensValidFrom)) return null;
 		var user = f[2] == "" ? null : FindUser(f[2]);
 		if (f[2] != "" && user == null) return null;
 		return new Session { Sid = f[1], User = user };
@@ -265,8 +267,13 @@ public class Store
 
 	string Sign(string s) => Convert.ToBase64String(HMACSHA256.HashData(Encoding.UTF8.GetBytes(TokenKey), Encoding.UTF8.GetBytes(s))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
-	/// <summary>Refuses every token issued so far: the app's next call gets 401 and goes through its refresh path.</summary>
-	public void ExpireAllTokens() => TokensValidFrom = DateTime.UtcNow.AddSeconds(1);
+	/// <summary>Refuses every access token issued so far: the app's next call gets 401 and goes through its refresh
+	/// path. With <paramref name="refresh"/>, refresh tokens too, so the app must sign in again.</summary>
+	public void ExpireAllTokens(bool refresh = false)
+	{
+		TokensValidFrom = DateTime.UtcNow.AddTicks(1);
+		if (refresh) RefreshValidFrom = TokensValidFrom;
+	}
 }
 
 public class Session
