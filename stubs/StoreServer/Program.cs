@@ -1,6 +1,6 @@
 // Stand-in for the store's server (for the app's tests and the phone program): the host, its JSON (Newtonsoft,
 // PascalCase, enums as integers), the /token endpoint, bearer authentication, and the tester's own pages
-// (GET /errors, /outbox; POST /tokens/expire[?refresh=true]).
+// (GET /errors, /outbox[?to=address]; POST /tokens/expire[?refresh=true]).
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using ApiModels;
@@ -50,8 +50,10 @@ public static class StoreServerHost
 				k.Listen(ip, u.Port, lo =>
 				{
 					lo.Protocols = u.Scheme == "https" ? HttpProtocols.Http1AndHttp2 : HttpProtocols.Http1;
-					if (u.Scheme == "https")
-						lo.UseHttps(X509Certificate2.CreateFromPemFile(System.IO.Path.Combine(certDir, "server.crt"), System.IO.Path.Combine(certDir, "server.key")));
+					if (u.Scheme != "https") return;
+					var crt = System.IO.Path.Combine(certDir, "server.crt");
+					if (!File.Exists(crt)) throw new InvalidOperationException($"No certificate at {crt}: run stubs/setup (as root) first, or serve a plain http URL.");
+					lo.UseHttps(X509Certificate2.CreateFromPemFile(crt, System.IO.Path.Combine(certDir, "server.key")));
 				});
 			}
 		});
@@ -92,7 +94,7 @@ public static class StoreServerHost
 		});
 		app.MapPost("/tokens/expire", (bool? refresh) => { lock (st) st.ExpireAllTokens(refresh == true); return Json.J(true); });
 		app.MapGet("/errors", () => { lock (st) return Json.J(st.Errors); });
-		app.MapGet("/outbox", () => { lock (st) return Json.J(st.Outbox); });
+		app.MapGet("/outbox", (string to) => { lock (st) return Json.J(st.Outbox.Where(m => to == null || to.Equals(m.To, StringComparison.OrdinalIgnoreCase)).ToList()); });
 
 		// Placeholder images: a blank PNG under every path the data names.
 		app.MapGet("/images/{**path}", (string path) => st.ImageKnown("/images/" + path) ? Results.Bytes(BlankPng, "image/png") : Results.NotFound());

@@ -234,6 +234,7 @@ public class Store
 			PurchaseQty = Math.Max(1, it.Multiple), UOMDisplay = it.Uom, DefaultSalesUnit = it.Uom, SkuLinks = it.Links.Select(l => new ItemLink { LinkName = l.Key, LinkLocation = l.Value }).ToList(),
 			Favorites = fav, IsAuthenticated = !anonymous, IsAnonymous = anonymous, IsRetail = cu?.Retail ?? true, TotalFreeStock = total, LocationFreeStock = it.Stock.GetValueOrDefault(home.Id),
 			MaxInventoryToShow = Settings.MaxInventoryQtyToShow, EnableAccessoryItemDisplay = it.Acc.Count > 0, AccessoryItemsLink = it.Acc.Count > 0 ? "/accessories/" + it.Code : null,
+			AccItemsLinkHtml = it.Acc.Count > 0 ? $"<a href=\"/accessories/{it.Code}\">View {it.Acc.Count} accessories</a>" : null,
 			NumericSingleCategoryId = it.Cat, NumericFirstCatID = it.Cat, PartNumberNoSpace = it.Code.Replace(" ", ""), SupplierItemXRef = new(),
 			ImageDetails = Images(it), ItemWeight = (double)it.Weight, NetWeight = (double)it.Weight, UsePurchaseMultiplesValue = it.Multiple > 1,
 			PurchaseMultiplesQty = Math.Max(1, it.Multiple), IsPreviousPurchase = Purchased(it, cu), PageTitle = it.Desc, PageHeadline = it.Desc,
