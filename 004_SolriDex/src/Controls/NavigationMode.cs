@@ -1,12 +1,13 @@
 namespace SolriDex.Controls
 {
     /// <summary>
-    /// Kind of navigation: back, a new page, or a tab switch.
+    /// Kind of navigation: back, a new page, a tab switch, or forward.
     /// </summary>
     public enum NavigationMode
     {
         Back,
         New,
-        Tabbed
+        Tabbed,
+        Forward
     }
 }

@@ -15,7 +15,7 @@ namespace SolriDex.Helpers.Storage
 		public void InsertAll(SQLiteConnection connection, object objs, string parentId)
 		{
 			// Passes the mapped permissions to the base insert under parentId.
-			base.InsertAll(connection, objs.MapTo<IEnumerable<OrderTemplatePermissionDetailsModel>>(), parentId);
+			base.InsertAll(connection, objs.MapTo<IEnumerable<StoredOrderTemplatePermissionDetail>>(), parentId);
 		}
 	}
 }

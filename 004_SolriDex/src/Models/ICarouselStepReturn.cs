@@ -1,0 +1,9 @@
+namespace SolriDex.Models
+{
+    /// <summary>
+    /// Marks the value a carousel step hands on when it continues.
+    /// </summary>
+    public interface ICarouselStepReturn
+    {
+    }
+}
