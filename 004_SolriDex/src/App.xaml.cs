@@ -1,5 +1,4 @@
 using ApiModels;
-using ApiModels.Response;
 using AutoMapper;
 using Newtonsoft.Json;
 using System;
@@ -12,7 +11,6 @@ using Xamarin.Forms.Xaml;
 using SolriDex.Helpers;
 using SolriDex.Models;
 using SolriDex.Models.Storage;
-using SolriDex.Pages.Popups;
 using SolriDex.Views.Chat;
 
 namespace SolriDex

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SolriDex.Helpers;
-using SolriDex.Helpers.StyleHelper;
+using static SolriDex.Helpers.StyleHelper;
 using SolriDex.Models;
 using Xamarin.Forms;
 

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SolriDex.Helpers;
 using SolriDex.Controls;
-using ApiModels2.Classes;
 
 namespace SolriDex
 {

@@ -1,6 +1,5 @@
 using ApiModels;
 using CustomAlertDialogs;
-using CustomIcons;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
@@ -9,10 +8,8 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using WAChat.Models.Chat;
 using SolriDex.Helpers;
 using SolriDex.Models.Popup;
-using SolriDex.Views.PopupViews;
 using Xamarin.Forms;
 
 namespace SolriDex

@@ -1,5 +1,4 @@
 using ApiModels;
-using ApiModels.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -350,7 +349,7 @@ namespace SolriDex
         /// When returning to this page after a login state change, the search is rerun from page 1,
         /// since results can differ for anonymous users. LoadSkuDetailAlways is not passed on here.
         /// </summary>
-        public async override void OnNavigatedTo(NavigationEventArgs args)
+        public async override void OnNavigatedTo(Controls.NavigationEventArgs args)
         {
             base.OnNavigatedTo(args);
 

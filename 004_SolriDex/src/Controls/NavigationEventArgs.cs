@@ -1,7 +1,6 @@
 using ApiModels;
 using Rg.Plugins.Popup.Services;
 using SolriDex.Helpers;
-using SolriDex.Views.Payments;
 using Xamarin.Forms;
 
 namespace SolriDex.Controls

@@ -16,7 +16,6 @@ using SolriDex.Models.Products;
 using SolriDex.Models.WishLists;
 using SolriDex.Pages.MyAccount;
 using SolriDex.Pages.Products;
-using SolriDex.Views.Cart;
 using SolriDex.Views.Popup;
 using SolriDex.Views.Products;
 using SolriDex.Views.WishLists;
@@ -27,7 +26,7 @@ namespace SolriDex.Helpers
 {
     public class DataTemplateHelper
     {
-        public static DataTemplate GetSkuViewTemplate (bool isLoggedIn, Style skuDescStyle, Style skuCodeStyle, bool isConnected)
+        public static DataTemplate GetSkuViewTemplate (bool isLoggedIn, Xamarin.Forms.Style skuDescStyle, Xamarin.Forms.Style skuCodeStyle, bool isConnected)
         {
             // The flags and styles are captured when the template is built, so a change in login
             // or connectivity only takes effect when a new template is created.
@@ -239,10 +238,10 @@ namespace SolriDex.Helpers
         /// </summary>
         public static DataTemplate GetChatTemplate (string userName)
         {
-            Color darkGrayColor = StyleHelper.GetDefaultColor(ColorStyles.DarkerGray);
-            Color fromBodyColor = StyleHelper.GetDefaultColor(ColorStyles.Primary);
-            Color fromTextColor = StyleHelper.GetDefaultColor(ColorStyles.White);
-            Color toBodyColor = StyleHelper.GetDefaultColor(ColorStyles.White);
+            Color darkGrayColor = StyleHelper.GetDefaultColor(Colors.DarkerGray);
+            Color fromBodyColor = StyleHelper.GetDefaultColor(Colors.Primary);
+            Color fromTextColor = StyleHelper.GetDefaultColor(Colors.White);
+            Color toBodyColor = StyleHelper.GetDefaultColor(Colors.White);
 
             return new DataTemplate(()=> {
 
@@ -781,7 +780,7 @@ namespace SolriDex.Helpers
                 Label nameLabel = new Label
                 {
                     FontSize = 15,
-                    TextColor = StyleHelper.GetDefaultColor(ColorStyles.Black),
+                    TextColor = StyleHelper.GetDefaultColor(Colors.Black),
                 };
 
                 nameLabel.SetBinding(Label.TextProperty, "Name");
@@ -790,7 +789,7 @@ namespace SolriDex.Helpers
 				{
 					LineBreakMode = LineBreakMode.TailTruncation,
 					FontSize = 11,
-                    TextColor = StyleHelper.GetDefaultColor(ColorStyles.DarkerGray)
+                    TextColor = StyleHelper.GetDefaultColor(Colors.DarkerGray)
 				};
 
 				descLabel.SetBinding(Label.TextProperty, "Description");
@@ -1074,7 +1073,7 @@ namespace SolriDex.Helpers
                 Label descLabel = new Label
                 {
                     FontSize = 12,
-                    TextColor = StyleHelper.GetDefaultColor(ColorStyles.TextGray),
+                    TextColor = StyleHelper.GetDefaultColor(Colors.TextGray),
                     LineBreakMode = LineBreakMode.TailTruncation
                 };
 

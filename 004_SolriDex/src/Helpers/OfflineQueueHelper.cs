@@ -4,14 +4,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SolriDex.Helpers.CartHelper;
 using SolriDex.Helpers.Storage;
 using SolriDex.Models;
 using SolriDex.Models.Popup;
 using SolriDex.Views.MyAccount;
 using SolriDex.Views.Popup;
 using SolriDex.Views.Products;
-using static SolriDex.Models.Constants;
 
 namespace SolriDex.Helpers
 {

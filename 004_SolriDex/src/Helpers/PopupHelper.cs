@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using ApiModels;
-using ApiModels.Interfaces;
 using ApiModels2.Helpers;
 using CustomAlertDialogs;
 using Rg.Plugins.Popup.Pages;
@@ -9,7 +8,6 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using SolriDex.Controls.FloatingDialogs;
 using SolriDex.Controls.Interface;
 using SolriDex.Models;
 using SolriDex.Models.Popup;

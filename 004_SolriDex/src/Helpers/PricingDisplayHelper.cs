@@ -1,5 +1,4 @@
 using ApiModels;
-using ApiModels.Helpers;
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -1,5 +1,4 @@
 using System;
-using SolriDex.ViewModels;
 using SolriDex.Controls;
 using SolriDex.Helpers;
 using ApiModels;

@@ -1,7 +1,6 @@
 using ApiModels;
 using System;
 using SolriDex.Controls;
-using SolriDex.Core;
 using SolriDex.Helpers;
 using SolriDex.Helpers.Storage;
 using Xamarin.Forms;

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using SolriDex.Controls.Validation;
-using SolriDex.Controls.Validation.Support;
 using SolriDex.Converters.ItemTemplates;
 using SolriDex.Helpers;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using SolriDex.Controls.Entry;
 
 namespace SolriDex.Controls.Interface
 {

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using SolriDex.Models;
-using SolriDex.Helpers.Validation;
 namespace SolriDex.Controls.Interface
 {
     /// <summary>

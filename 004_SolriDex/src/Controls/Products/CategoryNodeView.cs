@@ -14,7 +14,7 @@ namespace SolriDex.Controls.Products
     {
         public EventHandler<CategorySelectedEventArgs> CategorySelected { get; set; }
 
-        public CategoryNodeView(CategoryNode category, Style catBoxStyle = null, Style catLabelStyle = null)
+        public CategoryNodeView(CategoryNode category, Xamarin.Forms.Style catBoxStyle = null, Xamarin.Forms.Style catLabelStyle = null)
         {
             Margin = new Thickness(4);
 

@@ -92,7 +92,7 @@ namespace SolriDex.Controls.Products
         /// isLoggedIn is fixed at construction and decides whether the purchased badge exists at
         /// all.
         /// </summary>
-        public SkuView(bool isLoggedIn, Style skuDescStyle = null, Style skuCodeStyle = null)
+        public SkuView(bool isLoggedIn, Xamarin.Forms.Style skuDescStyle = null, Xamarin.Forms.Style skuCodeStyle = null)
         {
             IsLoggedIn = isLoggedIn;
             Style = StyleHelper.GetStyle("SkuGrid");

@@ -1,5 +1,4 @@
 using SQLite;
-using SolriDex.Features.Shared.Services;
 
 namespace SolriDex.Helpers.Storage
 {

@@ -370,7 +370,7 @@ namespace SolriDex.Pages.MyAccount
             catch { }
         }
 
-        public async override void OnNavigatedTo(NavigationEventArgs args)
+        public async override void OnNavigatedTo(Controls.NavigationEventArgs args)
         {
             base.OnNavigatedTo(args);
 

@@ -1,5 +1,4 @@
 using ApiModels;
-using SolriDex.ApiUtils;
 using SolriDex.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -174,7 +174,7 @@ namespace SolriDex.Pages.MyAccount
         #endregion
 
         #region Interface
-        public override void OnNavigatedTo(NavigationEventArgs args)
+        public override void OnNavigatedTo(Controls.NavigationEventArgs args)
         {
             base.OnNavigatedTo(args);
 
@@ -191,7 +191,7 @@ namespace SolriDex.Pages.MyAccount
             }
         }
 
-        public override void OnNavigatedFrom(NavigationEventArgs args)
+        public override void OnNavigatedFrom(Controls.NavigationEventArgs args)
         {
             switch (args.NavigationMode)
             {

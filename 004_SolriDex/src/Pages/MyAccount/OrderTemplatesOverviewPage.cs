@@ -252,13 +252,13 @@ namespace SolriDex.Pages.MyAccount
         /// <summary>
         /// Handles page navigated to
         /// </summary>
-        public override void OnNavigatedTo(NavigationEventArgs args)
+        public override void OnNavigatedTo(Controls.NavigationEventArgs args)
         {
             base.OnNavigatedTo(args);
 
             // On back navigation the list is reloaded only when returning from LoginPage. Other
             // back navigations keep the current rows.
-            if (args.NavigationMode == NavigationMode.Back)
+            if (args.NavigationMode == Controls.NavigationMode.Back)
             {
                 if (args.Page.GetType() == typeof(LoginPage))
                     GetHeaders();

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using ApiModels;
 using SolriDex.Controls.Products;
 using SolriDex.Helpers;
-using SolriDex.Pages.Home;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using SolriDex.Controls;
 using SolriDex.Helpers;
-using SolriDex.Pages.Chats;
 using SolriDex.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

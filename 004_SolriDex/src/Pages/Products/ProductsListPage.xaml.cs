@@ -1,15 +1,9 @@
 using ApiModels;
-using DataService;
 using Rg.Plugins.Popup.Extensions;
-using SolriDex.Common;
 using SolriDex.Models;
-using SolriDex.Pages.Popup;
 using SolriDex.Services;
-using SolriDex.Services.Base;
-using SolriDex.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static SolriDex.Pages.OpportunitiesList;
 
 namespace SolriDex.Pages.Products
 {

@@ -6,7 +6,6 @@ using SolriDex.Controls;
 using SolriDex.Controls.Interface;
 using SolriDex.Helpers;
 using SolriDex.Models;
-using SolriDex.Services.Api;
 using SolriDex.Views.Search;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -36,7 +36,7 @@ namespace SolriDex.Pages.Products
             MainStackLayout.Children.Add (new LoadingLayout () { Text = "Fetching Details", HorizontalOptions = LayoutOptions.Center, Margin = new Thickness (10d) });
         }
 
-        public override void OnNavigatedTo (NavigationEventArgs args)
+        public override void OnNavigatedTo (Controls.NavigationEventArgs args)
         {
             base.OnNavigatedTo (args);
             // A new navigation always loads; a back navigation reloads only when returning from

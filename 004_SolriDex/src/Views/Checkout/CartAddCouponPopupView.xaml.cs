@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 using SolriDex.Helpers;
 using SolriDex.Models;
 
-using SolriDex.Helpers.Data;
 
 using SolriDex.Controls.Interface;
 

@@ -6,7 +6,6 @@ using SolriDex.Controls.Interface;
 using SolriDex.Helpers;
 using SolriDex.Models;
 using SolriDex.Pages.Products;
-using SolriDex.Pages.Shared;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

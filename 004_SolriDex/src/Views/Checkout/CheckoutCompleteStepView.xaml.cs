@@ -1,4 +1,3 @@
-using ApiModels.Resolvers;
 using CustomAlertDialogs;
 using Rg.Plugins.Popup.Pages;
 using System;

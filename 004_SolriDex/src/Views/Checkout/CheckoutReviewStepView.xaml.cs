@@ -6,7 +6,6 @@ using SolriDex.Controls.Products;
 using SolriDex.Helpers;
 using SolriDex.Models;
 using SolriDex.Models.Checkout;
-using SolriDex.Views.Modals;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SolriDex.Controls.Interface;

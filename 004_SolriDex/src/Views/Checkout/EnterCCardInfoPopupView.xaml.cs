@@ -9,7 +9,6 @@ using SolriDex.Controls.Interface;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static ApiModels.ApiConstants.Constants;
 using Rg.Plugins.Popup.Services;
 
 namespace SolriDex.Views.Checkout

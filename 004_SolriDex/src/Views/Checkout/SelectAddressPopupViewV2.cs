@@ -10,7 +10,6 @@ using SolriDex.Pages;
 using SolriDex.Controls;
 using SolriDex.Controls.Interface;
 using SolriDex.Models;
-using SolriDex.Models.Layout;
 using PanCardView.Controls;
 using Xamarin.Essentials;
 using Plugin.Geolocator;

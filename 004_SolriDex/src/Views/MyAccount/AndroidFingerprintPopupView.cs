@@ -1,7 +1,6 @@
 using CustomAlertDialogs;
 using System;
 using Xamarin.Forms;
-using SolriDex.Common;
 using SolriDex.Helpers;
 using SolriDex.Controls.Interface;
 using Rg.Plugins.Popup.Extensions;

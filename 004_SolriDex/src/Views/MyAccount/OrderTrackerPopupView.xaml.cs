@@ -2,7 +2,6 @@ using ApiModels;
 using CustomAlertDialogs;
 using System;
 using System.Collections.Generic;
-using SolriDex.Common;
 using SolriDex.Helpers;
 using SolriDex.Services;
 using Xamarin.Forms;

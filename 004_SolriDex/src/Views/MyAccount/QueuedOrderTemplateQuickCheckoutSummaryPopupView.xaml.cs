@@ -1,5 +1,4 @@
 using ApiModels;
-using ApiModels.Enums;
 using CustomAlertDialogs;
 using System;
 using System.Collections.Generic;

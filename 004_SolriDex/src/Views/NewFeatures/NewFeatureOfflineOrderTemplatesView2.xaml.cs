@@ -1,5 +1,4 @@
 using SolriDex.Helpers;
-using SolriDex.Resx;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,14 +1,8 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SolriDex.Managers;
-using ApiModelsStandard.Models;
 using SolriDex.Helpers;
-using SolriDex.Resources;
 using Rg.Plugins.Popup.Extensions;
-using SolriDex.CustomEventArgs;
-using SolriDex.Views.Controls;
-using SolriDex.ViewModels;
 
 namespace SolriDex.Views.NewFeatures
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Rg.Plugins.Popup.Animations;
 using SolriDex.Controls;
 using SolriDex.Helpers;
-using SolriDex.Helpers.Streams;
 using SolriDex.Views.Popup;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

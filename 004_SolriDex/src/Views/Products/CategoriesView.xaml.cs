@@ -54,8 +54,8 @@ namespace SolriDex.Views.Products {
             Categories = catsFromApi ?? this.Categories;
 
             int x = 0; int y = 0;
-            Style boxStyle = StyleHelper.GetStyle("CategoryBox");
-            Style labelStyle = StyleHelper.GetStyle("CategoryLabel");
+            Xamarin.Forms.Style boxStyle = StyleHelper.GetStyle("CategoryBox");
+            Xamarin.Forms.Style labelStyle = StyleHelper.GetStyle("CategoryLabel");
 
             foreach (CategoryNode cat in Categories) {
                 // Wraps to the next row after GridWidth tiles: with 3 columns, the 7th category

@@ -2,7 +2,6 @@ using System;
 using SolriDex.Helpers;
 using SolriDex.Models;
 using SolriDex.Models.Registration;
-using SolriDex.ViewModels.Registration;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SolriDex.Controls.Interface;
 using SolriDex.Helpers;
-using SolriDex.Messages;
 using SolriDex.Models.WishLists;
 using SolriDex.Views.Popup;
 using Xamarin.Forms;
