@@ -103,7 +103,7 @@ namespace SolriDex.Controls
                     await NavigationHelper.PushAsync(new SearchResultsPage(new SearchItemsParams { Keyword = suggest.Text1, ResultsPerPage = App.AppConfig.SearchResultsPerPage }));
                     break;
                 case SuggestType.Items:
-                    await NavigationHelper.PushAsync(new SearchResultsPage(new SearchItemsParams { Keyword = suggest.Text1, ResultsPerPage = App.AppConfig.SearchResultsPerPage }, searchAsItems: true));
+                    await NavigationHelper.PushAsync(new SearchResultsPage(new SearchItemsParams { Keyword = suggest.Text1, ResultsPerPage = App.AppConfig.SearchResultsPerPage }, loadSkuDetailIfOneResult: true));
                     break;
                 case SuggestType.Categories:
                 case SuggestType.Vendors:

@@ -31,7 +31,7 @@ namespace SolriDex.Controls
 
         public TransitionNavigationPage(Page root) : base(root)
         {
-            Pushed += (sender, e) => Navigated(NavigationStack[NavigationStack.Count - 2], e.Page, NavigationMode.New);
+            Pushed += (sender, e) => Navigated(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2], e.Page, NavigationMode.New);
 
             Popped += (sender, e) =>
             {

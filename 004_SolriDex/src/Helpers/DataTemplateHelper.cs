@@ -261,7 +261,7 @@ namespace SolriDex.Helpers
         /// The connected flag only controls the sync-status label; the context actions instead
         /// check live connectivity when each cell is created, so the two can disagree.
         /// </summary>
-        public static DataTemplate GetWishListHeaderTemplate (Action<WishListHeader> removeItemFunc, Action<long, string> renamedItemFunc, bool connected)
+        public static DataTemplate GetWishListHeaderTemplate (Action<WishListHeader> removeItemFunc = null, Action<long, string> renamedItemFunc = null, bool connected = false)
         {
             return new DataTemplate(()=> {
                 Label listName = new Label
@@ -514,7 +514,7 @@ namespace SolriDex.Helpers
                                 placeholder = "Item Note";
                             }
 
-                            TextInputPopupView view = new TextInputPopupView(title, placeholder, container.Item.Note, "Set", "Cancel");
+                            TextInputPopupView view = new TextInputPopupView(title, placeholder, container.Item.Note, "Set", "Cancel", false);
                             CustomAlertDialogs.AlertDialogBase popup = PopupHelper.InitializePopup(view);
 
                             view.Completed += (object completedSender, TextReturnEventArgs args) =>

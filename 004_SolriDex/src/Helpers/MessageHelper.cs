@@ -8,16 +8,16 @@ namespace SolriDex.Helpers
 {
     public static class MessageHelper
     {
-        public static void ShortToast(string text, ToastPosition iosTostPosition, Color? iosColor = null)
+        public static void ShortToast(string text, ToastPosition position = ToastPosition.Bottom, Color? iosColor = null)
         {
             iosColor = GetIosColor(iosColor);
-            Toast(text, ToastLengths.Short, iosTostPosition, iosColor.Value);
+            Toast(text, ToastLengths.Short, position, iosColor.Value);
         }
 
-        public static void LongToast(string text, ToastPosition iosTostPosition, Color? iosColor = null)
+        public static void LongToast(string text, ToastPosition position = ToastPosition.Bottom, Color? iosColor = null)
         {
             iosColor = GetIosColor(iosColor);
-            Toast(text, ToastLengths.Long, iosTostPosition, iosColor.Value);
+            Toast(text, ToastLengths.Long, position, iosColor.Value);
         }
 
         private static void Toast(string text, ToastLengths duration, ToastPosition iosTostPosition, Color iosColor)

@@ -255,7 +255,7 @@ namespace SolriDex.Helpers
             {
                 // The prefilled name is the short type plus the input, for example "QC: " followed
                 // by the prefill text.
-                string name = await PopupHelper.GetTextInput("Name or label for action", "Adding To Your Offline Queue", GetShortType(type) + ": " + inputPrefil, "Add", "Cancel", true, required: "Please name action");
+                string name = await PopupHelper.GetTextInput("Name or label for action", "Adding To Your Offline Queue", GetShortType(type) + ": " + inputPrefil, "Add", "Cancel", true);
                 if (!name.IsNullOrEmpty())
                 {
                     if (Enqueue(new QueueableAction(SecureStorageHelper.GetUsername(),

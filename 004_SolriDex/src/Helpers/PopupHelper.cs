@@ -42,11 +42,11 @@ namespace SolriDex.Helpers
         /// Shows a native alert on the current page. Any exception, including a missing current
         /// page, is swallowed, so callers never see a failure.
         /// </summary>
-        public static async Task Alert(string text, string title = "", string closeText = "Close")
+        public static async Task Alert(string text, string title = "", string closeBtnText = "Close")
         {
             try
             {
-                var alertTask = NavigationHelper.GetCurrentPage().DisplayAlert(title, text, closeText);
+                var alertTask = NavigationHelper.GetCurrentPage().DisplayAlert(title, text, closeBtnText);
                 await alertTask;
             }
             catch { }
@@ -486,11 +486,12 @@ namespace SolriDex.Helpers
             }
             return (default(P), null);
         }
-        public static (P, AlertDialogBase) InitializeAndOpenPopup<P>(P view, bool animate = true) where P : IPopupView
+        public static (P popup, AlertDialogBase dialog) InitializeAndOpenPopup<P>(P view, bool animate = true, bool closeOnBackgroundClick = true) where P : IPopupView
         {
             try
             {
                 var popup = InitializePopup(view);
+                popup.CloseWhenBackgroundIsClicked = closeOnBackgroundClick;
                 AddPopup(popup, animate);
                 return (view, popup);
             }

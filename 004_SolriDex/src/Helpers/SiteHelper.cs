@@ -95,9 +95,9 @@ namespace SolriDex.Helpers
             return GetImageUrl(imageList?.FirstOrDefault(), ImageSizePreferences.Medium, false);
         }
 
-        public static string GetLargeImageUrl(ImageDetailStructure image, bool nullIfNotFound)
+        public static string GetLargeImageUrl(ImageDetailStructure image, bool useNoImage = true)
         {
-             return GetImageUrl(image, ImageSizePreferences.Large, nullIfNotFound);
+             return GetImageUrl(image, ImageSizePreferences.Large, !useNoImage);
         }
 
         public static string GetLargeImageUrl(IEnumerable<ImageDetailStructure> imageList)

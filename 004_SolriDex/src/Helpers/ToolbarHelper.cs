@@ -29,7 +29,7 @@ namespace SolriDex.Helpers
 		/// Adds items in this order: chat, cart, search, extras, menu. Because of the text check,
 		/// an earlier item with the same text keeps its place.
 		/// </summary>
-		public static void Initialize(Page page, bool showCart = true, bool showSearch = true, Action<object, EventArgs> menuAction = null, params ToolbarItem[] additionalToolbarITems)
+		public static void Initialize(Page page, bool showCart = true, bool showSearch = true, Action<object, EventArgs> menuAction = null, params ToolbarItem[] toolbarItems)
 		{
 			var isiOS = Device.RuntimePlatform == "iOS";
 
@@ -68,9 +68,9 @@ namespace SolriDex.Helpers
 
 			// Extra items go through the same text check, so an extra named "Cart" or "Search" is
 			// skipped when that item is already shown.
-			if (additionalToolbarITems != null && additionalToolbarITems.Count() > 0)
+			if (toolbarItems != null && toolbarItems.Count() > 0)
 			{
-				foreach (var i in additionalToolbarITems)
+				foreach (var i in toolbarItems)
 				{
 					AddToolbarItem(
 						page,

@@ -95,6 +95,11 @@ namespace SolriDex.Helpers
 			return (isValid, firstInvalid);
 		}
 
+		public static (bool Valid, IValidationInput Input) CheckRequiredInputs(params IValidationInput[] inputs)
+		{
+			return CheckRequiredInputs((IEnumerable<IValidationInput>)inputs);
+		}
+
 		public static void SetLabelColor(Label label, bool isSuccess)
 		{
 			// Inputs without a label are validated but leave nothing to colour.

@@ -35,7 +35,7 @@ namespace SolriDex.Pages
 
             Title = "Request Received";
 
-            SolriDex.Helpers.ToolbarHelper.Initialize(this, showHome: false, showAccount: false);
+            SolriDex.Helpers.ToolbarHelper.Initialize(this);
 
             if(response != null)
             {

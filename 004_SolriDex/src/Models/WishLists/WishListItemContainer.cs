@@ -10,9 +10,11 @@ namespace SolriDex.Models.WishLists
     /// </summary>
     public class WishListItemContainer : BindableObject
     {
-        public WishListItemContainer(WishListItem item, bool isPriced = false) 
+        public WishListItemContainer(WishListItem item, bool isPriced = false, bool isCustom = false) 
         {
             Item = item;
+            // isCustom can only mark the item custom, never clear a custom item read from storage.
+            Item.IsCustom |= isCustom;
             // Reading from Item here relies on Item being set just above. Setting these properties
             // also runs their change callbacks, which write the same values back into Item.
             BindableNote = Item.Note;

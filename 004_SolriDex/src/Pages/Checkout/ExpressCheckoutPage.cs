@@ -66,7 +66,7 @@ namespace SolriDex.Pages.Checkout
 				{
 					if (eventArgs != null)
 					{
-						((ICheckoutStep)ViewList[eventArgs.NewIndex]).UpdateStep();
+						((ICheckoutStepBase)ViewList[eventArgs.NewIndex]).UpdateStep();
 					}
 
 					return;

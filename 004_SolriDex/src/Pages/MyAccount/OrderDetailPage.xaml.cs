@@ -69,7 +69,7 @@ namespace SolriDex.Pages.MyAccount
 		                            PartNo = item.ItemCode,
 		                            AppDesc = item.Description
 		                        },
-		                        isRegular: true, AddedFromLocation: AddedFromLocations.Orders));
+		                        true, AddedFromLocations.Orders));
 		                }));
 		        }
 

@@ -39,7 +39,7 @@ namespace SolriDex.Pages.Products
             bool isOnline = Xamarin.Essentials.Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet;
             if (isOnline)
             {
-                Helpers.ToolbarHelper.Initialize(this, includeSync: false, includeCart: false, toolbarItems: new ToolbarItem[] { new ToolbarItem("Sync", Device.RuntimePlatform != Device.iOS ? "ic_sync_white_24dp" : "", SyncItems, ToolbarItemOrder.Primary) });
+                Helpers.ToolbarHelper.Initialize(this, showCart: false, toolbarItems: new ToolbarItem[] { new ToolbarItem("Sync", Device.RuntimePlatform != Device.iOS ? "ic_sync_white_24dp" : "", SyncItems, ToolbarItemOrder.Primary) });
             }
 
             InitializeComponent();

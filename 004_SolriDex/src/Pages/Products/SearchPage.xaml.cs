@@ -26,7 +26,7 @@ namespace SolriDex.Pages.Products
 
             InitializeComponent();
 
-            _SearchBar = new SearchBarView(excludeFiltersBtn: false);
+            _SearchBar = new SearchBarView(false);
             _SearchBar.TextChanged += SearchBar_TextChanged;
             SearchHolder.Children.Add(_SearchBar);
         }

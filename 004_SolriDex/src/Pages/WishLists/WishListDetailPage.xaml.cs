@@ -363,7 +363,7 @@ namespace SolriDex.Pages.WishLists
             }
             catch (Exception ex)
             {
-                ex.Log(nameof(CartPage), nameof(Menu_Clicked), "");
+                ex.Log(nameof(WishListDetailPage), nameof(Menu_Clicked), "");
             }
         }
 
@@ -555,7 +555,7 @@ namespace SolriDex.Pages.WishLists
 
             if (items.Count() > 0)
             {
-                var view = new TextInputPopupView("Quote Note", "Request a Quote", string.Empty, buttonText: "Proceed");
+                var view = new TextInputPopupView("Quote Note", "Request a Quote", string.Empty, "Proceed", "Cancel", false);
 
                 var popup = PopupHelper.InitializePopup(view);
 
@@ -716,7 +716,9 @@ namespace SolriDex.Pages.WishLists
                         PartNo = i.Item.PartNo,
                         PriceDisplay = i.GetPrice().ToString(),
                         Quantity = i.Item.Qty
-                    })
+                    }),
+                    "Successfully queued Add To Cart",
+                    "There was an error adding the items to the queue."
                 );
             }
         }

@@ -578,7 +578,7 @@ namespace SolriDex.Views.Checkout
             return new SelectedShipMethodInput
             {
                 ShipType = (int)currentShip?.ShipType,
-                Uid = currentShip?.Uid
+                Uid = currentShip?.Uid ?? 0
             };
         }
 

@@ -117,15 +117,15 @@ namespace SolriDex.Views.MyAccount
         protected async override void OnConfirm()
         {
             PopupHelper.ShowLoader("Adding to cart");
-            // postEvents is false, so the add runs without its usual events. A null result means
-            // the request was never made.
+            // No suggested additional items are asked for, since none are shown here. A null
+            // result means the request was never made.
             var addResults = await ApiHelper.CurrentAccess.AddToCart(Items.Select(i => new CartItem()
             {
                 AddedFrom = AddedFrom.ToString(),
                 ItemCode = i.PartNo,
                 Quantity = i.Quantity,
                 UoM = i.UOM
-            }), postEvents: false);
+            }), getAdditionalItems: false);
             await PopupHelper.HideLoader();
 
             // If the add request was made, tell the user how it went

@@ -469,7 +469,7 @@ namespace SolriDex.Views.Products
                                 OPTIONS_RATE,
                                 OPTIONS_LENGTH,
                                 null,
-                                callback: (d, b) =>
+                                finished: (d, b) =>
                                 {
                                     if (moreButton != null)
                                     {
@@ -634,7 +634,7 @@ namespace SolriDex.Views.Products
                                 OPTIONS_RATE,
                                 OPTIONS_LENGTH,
                                 null,
-                                callback: (d, b) =>
+                                finished: (d, b) =>
                                 {
                                     if (btn != null)
                                     {

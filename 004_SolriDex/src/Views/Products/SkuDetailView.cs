@@ -424,7 +424,7 @@ namespace SolriDex.Views.Products
 								NumberOfTapsRequired = 1,
 								Command = new Command(async () =>
 								{
-									await Helpers.NavigationHelper.PushAsync(new Pages.Products.InventoryDetailPage(Sku.ItemCode, null));
+									await Helpers.NavigationHelper.PushAsync(new Pages.Products.InventoryDetailPage(Sku.ItemCode, (string)null));
 								})
 							});
 
