@@ -95,6 +95,9 @@ namespace SolriDex.Helpers
 			return (isValid, firstInvalid);
 		}
 
+		/// <summary>
+		/// The same check for inputs listed one by one.
+		/// </summary>
 		public static (bool Valid, IValidationInput Input) CheckRequiredInputs(params IValidationInput[] inputs)
 		{
 			return CheckRequiredInputs((IEnumerable<IValidationInput>)inputs);

@@ -72,7 +72,7 @@ namespace SolriDex.Pages.Checkout
 
 		/// <summary>
 		/// Moving to the complete step is queued on the main thread, while the finished flag and
-		/// cart count are set at once, so SetStep may run after FinishedCheckout is already true.
+		/// cart count are set at once; NextStep skips SetStep, so FinishedCheckout does not block it.
 		/// </summary>
 		protected async void View_ContinueToCompleteStep(object source, CheckoutReviewStepReturn returnObj)
 		{
