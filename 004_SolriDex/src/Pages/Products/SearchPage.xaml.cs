@@ -6,7 +6,6 @@ using SolriDex.Controls;
 using SolriDex.Controls.Interface;
 using SolriDex.Helpers;
 using SolriDex.Models;
-using SolriDex.Services.Api;
 using SolriDex.Views.Search;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -27,7 +26,7 @@ namespace SolriDex.Pages.Products
 
             InitializeComponent();
 
-            _SearchBar = new SearchBarView(excludeFiltersBtn: false);
+            _SearchBar = new SearchBarView(false);
             _SearchBar.TextChanged += SearchBar_TextChanged;
             SearchHolder.Children.Add(_SearchBar);
         }
