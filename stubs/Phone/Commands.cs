@@ -124,7 +124,10 @@ namespace Phone
                 case Cell c: ((ListView)target.Owner).NotifyRowTapped(target.Index, c); break;
                 case Switch _: case CheckBox _: return Toggle(item);
                 case InputView v: Focus(v, true); break;
-                case CardsView c: _ = (int)target.Extra > 0 ? c.MoveNext() : c.MovePrevious(); break;
+                case CardsView c: _ = (SwipeDirection)target.Extra == SwipeDirection.Left ? c.MoveNext() : c.MovePrevious(); break;
+                case View v when target.Extra is SwipeDirection d:
+                    v.GestureRecognizers.OfType<SwipeGestureRecognizer>().Where(g => g.Direction == d).ToList().ForEach(g => g.SendSwiped(v, d));
+                    break;
                 case WebView w: OpenLink(w, (string)target.Extra); break;
                 case View v when v.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                     v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(g => g.SendTapped(v));

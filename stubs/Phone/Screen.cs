@@ -151,6 +151,10 @@ namespace Phone
                 Inline(N(view.IsEnabled ? Num(view) : 0), () => Draw(view));
             else
                 Draw(element);
+            var swipes = element is CardsView cards ? (cards.ItemsCount > 1 ? new[] { SwipeDirection.Left, SwipeDirection.Right } : new SwipeDirection[0])
+                : (element as View)?.GestureRecognizers.OfType<SwipeGestureRecognizer>().Select(g => g.Direction).Distinct().ToArray();
+            if (swipes?.Length > 0)
+                Line("(swipe: " + string.Join(" ", swipes.Select(d => N(Num(element, extra: d)) + d.ToString().ToLowerInvariant())) + ")");
         }
 
         void Draw(Element element)
@@ -180,8 +184,7 @@ namespace Phone
                 case ZXingScannerView z: Line("[camera scanner" + (z.IsScanning ? ": scanning, scan TEXT" : "") + "]"); break;
                 case CardsView c:
                     Walk(c.CurrentView);
-                    if (c.ItemsCount > 1)
-                        Line($"(card {c.SelectedIndex + 1} of {c.ItemsCount}) {N(Num(c, extra: -1))}previous {N(Num(c, extra: 1))}next");
+                    Line(c.ItemsCount > 1 ? $"(card {c.SelectedIndex + 1} of {c.ItemsCount})" : null);
                     break;
                 case ContentPage p: Walk(p.Content); break;
                 case ScrollView s: Walk(s.Content); break;
