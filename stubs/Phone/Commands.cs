@@ -205,36 +205,28 @@ namespace Phone
         string Answer(string text)
         {
             if (SystemPrompt?.Kind == "permission")
-            {
-                if (text != "allow" && text != "deny")
-                    return "answer allow or deny";
-                Reply("permission", text);
-                return null;
-            }
+                return text == "allow" || text == "deny" ? Done(Reply("permission", text)) : "answer allow or deny";
             if (Alerts.Count == 0)
                 return "no alert is open";
-            var args = Alerts[Alerts.Count - 1].Args;
             bool Is(string button) => button != null && string.Equals(button.Trim(), text.Trim(), StringComparison.OrdinalIgnoreCase);
-            switch (args)
+            switch (Alerts[Alerts.Count - 1].Args)
             {
-                case AlertArguments a:
-                    if (!Is(a.Accept) && !Is(a.Cancel))
-                        return "answer " + string.Join(" or ", new[] { a.Accept, a.Cancel }.Where(b => b != null));
-                    Alerts.RemoveAt(Alerts.Count - 1);
-                    a.SetResult(Is(a.Accept));
-                    break;
+                case AlertArguments a when Is(a.Accept) || Is(a.Cancel): return Close(() => a.SetResult(Is(a.Accept)));
+                case AlertArguments a: return "answer " + string.Join(" or ", new[] { a.Accept, a.Cancel }.Where(b => b != null));
                 case ActionSheetArguments s:
                     var choice = (s.Buttons ?? new string[0]).Concat(new[] { s.Destruction, s.Cancel }).FirstOrDefault(Is);
-                    if (choice == null)
-                        return "answer one of the choices";
-                    Alerts.RemoveAt(Alerts.Count - 1);
-                    s.SetResult(choice);
-                    break;
-                case PromptArguments p:
-                    Alerts.RemoveAt(Alerts.Count - 1);
-                    p.SetResult(Is(p.Cancel) ? null : text);
-                    break;
+                    return choice == null ? "answer one of the choices" : Close(() => s.SetResult(choice));
+                case PromptArguments p: return Close(() => p.SetResult(Is(p.Cancel) ? null : text));
+                default: return null;
             }
+        }
+
+        static string Done(bool _) => null;
+
+        string Close(Action answer)
+        {
+            Alerts.RemoveAt(Alerts.Count - 1);
+            answer();
             return null;
         }
 
@@ -247,11 +239,7 @@ namespace Phone
             if (Alerts.Count > 0)
             {
                 var args = Alerts[Alerts.Count - 1].Args;
-                Alerts.RemoveAt(Alerts.Count - 1);
-                (args as AlertArguments)?.SetResult(false);
-                (args as ActionSheetArguments)?.SetResult((args as ActionSheetArguments).Cancel);
-                (args as PromptArguments)?.SetResult(null);
-                return null;
+                return Close(() => { (args as AlertArguments)?.SetResult(false); (args as ActionSheetArguments)?.SetResult(null); (args as PromptArguments)?.SetResult(null); });
             }
             if (Speech.Listening)
             {

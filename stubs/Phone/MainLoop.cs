@@ -5,6 +5,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 
@@ -53,6 +54,8 @@ namespace Phone
         {
             if (IsCurrent)
                 return func();
+            if (queue.IsAddingCompleted)
+                throw new ObjectDisposedException("the phone is off");
             T result = default;
             ExceptionDispatchInfo error = null;
             using (var done = new ManualResetEventSlim())
@@ -91,37 +94,20 @@ namespace Phone
     /// <summary>Counts HttpClient requests in flight in the process (HttpWebRequest included).</summary>
     public sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
     {
-        static HttpWatch instance;
+        static readonly Lazy<HttpWatch> Lazy = new Lazy<HttpWatch>(() =>
+        {
+            var watch = new HttpWatch();
+            DiagnosticListener.AllListeners.Subscribe(watch);
+            return watch;
+        });
         readonly ConcurrentDictionary<object, long> inFlight = new ConcurrentDictionary<object, long>();
 
-        public static HttpWatch Instance
-        {
-            get
-            {
-                lock (typeof(HttpWatch))
-                {
-                    if (instance == null)
-                    {
-                        instance = new HttpWatch();
-                        DiagnosticListener.AllListeners.Subscribe(instance);
-                    }
-                    return instance;
-                }
-            }
-        }
+        public static HttpWatch Instance => Lazy.Value;
 
         public long LastActivity { get; private set; } = Environment.TickCount64;
 
         /// <summary>Requests started less than the given time ago and not yet answered.</summary>
-        public int Pending(TimeSpan younger)
-        {
-            var now = Environment.TickCount64;
-            var count = 0;
-            foreach (var start in inFlight.Values)
-                if (now - start < younger.TotalMilliseconds)
-                    count++;
-            return count;
-        }
+        public int Pending(TimeSpan younger) => inFlight.Values.Count(start => Environment.TickCount64 - start < younger.TotalMilliseconds);
 
         void IObserver<DiagnosticListener>.OnNext(DiagnosticListener listener)
         {
@@ -132,11 +118,9 @@ namespace Phone
         void IObserver<KeyValuePair<string, object>>.OnNext(KeyValuePair<string, object> e)
         {
             var request = e.Value?.GetType().GetProperty("Request")?.GetValue(e.Value);
-            if (request == null)
-                return;
-            if (e.Key.EndsWith(".Start"))
+            if (request != null && e.Key.EndsWith(".Start"))
                 inFlight[request] = Environment.TickCount64;
-            else if (e.Key.EndsWith(".Stop"))
+            else if (request != null && e.Key.EndsWith(".Stop"))
                 inFlight.TryRemove(request, out _);
             LastActivity = Environment.TickCount64;
         }

@@ -49,22 +49,8 @@ namespace Phone
         }
 
         // Android's sizes in scaled pixels.
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
-        {
-            switch (size)
-            {
-                case NamedSize.Micro: return 10;
-                case NamedSize.Small: return 14;
-                case NamedSize.Medium: return 17;
-                case NamedSize.Large: return 22;
-                case NamedSize.Body: return 16;
-                case NamedSize.Caption: return 12;
-                case NamedSize.Header: return 96;
-                case NamedSize.Title: return 24;
-                case NamedSize.Subtitle: return 16;
-                default: return 14;
-            }
-        }
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) =>
+            new double[] { 14, 10, 14, 17, 22, 16, 96, 24, 16, 12 }[(int)size];
 
         public Color GetNamedColor(string name) => Color.Default;
 
