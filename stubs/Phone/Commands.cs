@@ -121,7 +121,7 @@ namespace Phone
                 case Button b: b.SendPressed(); b.SendReleased(); b.SendClicked(); break;
                 case MenuItem m: ((IMenuItemController)m).Activate(); break;
                 case Span s: s.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(g => g.SendTapped((View)target.Owner)); break;
-                case Cell c: ((ListView)target.Owner).NotifyRowTapped(target.Index, c); break;
+                case Cell c: ((ListView)target.Owner).NotifyRowTapped((int)target.Extra, target.Index, c); break;
                 case Switch _: case CheckBox _: return Toggle(item);
                 case InputView v: Focus(v, true); break;
                 case CardsView c: _ = (SwipeDirection)target.Extra == SwipeDirection.Left ? c.MoveNext() : c.MovePrevious(); break;

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
@@ -116,7 +117,7 @@ namespace Phone
             PopupNavigation.SetInstance(null);
             Loop.Invoke(() =>
             {
-                Device.PlatformServices = new PlatformServices(Loop, uri => { Opened.Add(uri); Print("opened: " + uri); });
+                Device.PlatformServices = new PlatformServices(Loop, uri => { Opened.Add(uri); Print("opened: " + uri); }, DataDir);
                 Device.Info = new PhoneDeviceInfo();
                 Device.SetIdiom(TargetIdiom.Phone);
                 DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
@@ -175,7 +176,11 @@ namespace Phone
             if (e == null)
                 return;
             Crashes.Add(e);
-            Print($"{kind}: {e.GetType().Name}: {e.Message}");
+            var inner = e;
+            while ((inner is TargetInvocationException || inner is TypeInitializationException || inner is AggregateException) && inner.InnerException != null)
+                inner = inner.InnerException;
+            Print($"{kind}: {inner.GetType().Name}: {inner.Message}");
+            File.AppendAllText(Path.Combine(DataDir, "crashes.log"), $"{DateTime.Now:O} {kind}: {e}\n\n");
             var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new QuietContext());
             try { ApiExceptionHandler.SendException(e); }

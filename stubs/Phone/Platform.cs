@@ -21,11 +21,13 @@ namespace Phone
         static readonly HttpClient Http = new HttpClient();
         readonly MainLoop loop;
         readonly Action<Uri> opened;
+        readonly string dataDir;
 
-        public PlatformServices(MainLoop loop, Action<Uri> opened)
+        public PlatformServices(MainLoop loop, Action<Uri> opened, string dataDir)
         {
             this.loop = loop;
             this.opened = opened;
+            this.dataDir = dataDir;
         }
 
         public bool IsInvokeRequired => !loop.IsCurrent;
@@ -56,7 +58,7 @@ namespace Phone
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Http.GetStreamAsync(uri);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on the phone stand-in.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore(Path.Combine(dataDir, "store"));
 
         public void OpenUriAction(Uri uri) => opened(uri);
 
@@ -76,6 +78,21 @@ namespace Phone
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
             new SizeRequest(new Size(Math.Min(widthConstraint, 100), Math.Min(heightConstraint, 40)));
+    }
+
+    /// <summary>The app's private files (UriImageSource keeps its cache there).</summary>
+    sealed class AppStore : IIsolatedStorageFile
+    {
+        readonly string root;
+        public AppStore(string root) => Directory.CreateDirectory(this.root = root);
+        string Full(string path) => Path.Combine(root, path);
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     /// <summary>Animations end at once (Xamarin.Forms skips them when the system ticker is off).</summary>

@@ -2,6 +2,7 @@
 // renderers would show it (top layer first: system screen, alert, popups, menu, then the page),
 // numbering what the user can act on in the top layer and keeping what each number points at.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -17,7 +18,7 @@ using ZXing.Net.Mobile.Forms;
 namespace Phone
 {
     /// <summary>What a number on the screen stands for: a view, toolbar item, span, list cell
-    /// (Owner the list, Index its row), web view link (Extra the URL) or card swipe (Extra ±1).</summary>
+    /// (Owner the list, Extra its group, Index its row), web view link (Extra the URL) or card swipe (Extra ±1).</summary>
     public sealed class Target
     {
         public Target(object item, object owner, object extra, int index)
@@ -80,7 +81,7 @@ namespace Phone
             if (phone.FingerprintWaiting)
                 Line("(fingerprint sensor waiting: finger ok|fail)");
             foreach (var popup in PopupNavigation.Instance.PopupStack.Reverse())
-                Layer("## popup: " + popup.GetType().Name, popup);
+                Layer("## popup: " + Name(popup), popup);
             var flyout = phone.App.MainPage as FlyoutPage;
             if (flyout?.IsPresented == true)
                 Layer("## menu", flyout.Flyout);
@@ -194,6 +195,16 @@ namespace Phone
             }
         }
 
+        /// <summary>A popup is named after the app's view inside its dialog page.</summary>
+        static string Name(Page popup)
+        {
+            Element e = popup;
+            while ((e = (e as ContentPage)?.Content ?? (e as ContentView)?.Content) != null)
+                if (!e.GetType().Namespace.StartsWith("Xamarin"))
+                    return e.GetType().Name;
+            return popup.GetType().Name;
+        }
+
         static string Image(ImageSource source) =>
             source is FileImageSource f ? $"[image {f.File}]" : source is UriImageSource u ? $"[image {u.Uri}]" : source == null ? null : "[image]";
 
@@ -230,17 +241,21 @@ namespace Phone
                 Walk(header);
             if (list.IsRefreshing)
                 Line("(refreshing...)");
-            var cells = list.TemplatedItems;
+            var items = (ITemplatedItemsList<Cell>)list.TemplatedItems;
+            var rows = new List<(int Group, int Index)>();
+            for (var g = 0; g < (list.IsGroupingEnabled ? items.Count : 1); g++)
+                rows.AddRange(Enumerable.Range(-1, (list.IsGroupingEnabled ? items.GetGroup(g) : items).Count + 1).Select(i => (g, i)).Skip(list.IsGroupingEnabled ? 0 : 1));
             var state = ListStates.GetOrCreateValue(list);
-            state.Start = Math.Max(0, Math.Min(state.Start, cells.Count - ListRows));
+            state.Start = Math.Max(0, Math.Min(state.Start, rows.Count - ListRows));
             if (state.Start > 0)
                 Line($"({state.Start} rows above: scroll up)");
             var shown = new HashSet<Cell>();
-            for (var i = state.Start; i < Math.Min(cells.Count, state.Start + ListRows); i++)
+            foreach (var (group, index) in rows.Skip(state.Start).Take(ListRows))
             {
-                var cell = cells[i];
-                shown.Add(cell);
-                Inline(N(list.IsEnabled && cell.IsEnabled ? Num(cell, list, index: i) : 0), () =>
+                var cell = index < 0 ? items[group] : (list.IsGroupingEnabled ? items.GetGroup(group) : items)[index];
+                if (index >= 0)
+                    shown.Add(cell);
+                Inline(index < 0 ? "-- " : N(list.IsEnabled && cell.IsEnabled ? Num(cell, list, group, index) : 0), () =>
                 {
                     if (cell is ViewCell v)
                         Walk(v.View);
@@ -253,8 +268,8 @@ namespace Phone
                 foreach (var action in cell.ContextActions)
                     Line("   " + N(action.IsEnabled ? Num(action) : 0) + "hold: " + action.Text);
             }
-            if (cells.Count > state.Start + ListRows)
-                Line($"({cells.Count - state.Start - ListRows} more rows: scroll)");
+            if (rows.Count > state.Start + ListRows)
+                Line($"({rows.Count - state.Start - ListRows} more rows: scroll)");
             if (list.Footer is View footer)
                 Walk(footer);
             var gone = state.Shown.Except(shown).ToList();
@@ -273,7 +288,8 @@ namespace Phone
         /// <summary>ListView.ScrollTo: the row comes to the top (Start, Center) or the bottom (End, MakeVisible).</summary>
         public void ScrollTo(ListView list, object item, ScrollToPosition position)
         {
-            var index = list.ItemsSource?.Cast<object>().ToList().IndexOf(item) ?? -1;
+            var rows = list.ItemsSource?.Cast<object>().SelectMany(g => list.IsGroupingEnabled ? new[] { g }.Concat(((IEnumerable)g).Cast<object>()) : new[] { g }).ToList();
+            var index = rows?.IndexOf(item) ?? -1;
             if (index >= 0)
                 ListStates.GetOrCreateValue(list).Start = position == ScrollToPosition.End || position == ScrollToPosition.MakeVisible ? index - ListRows + 1 : index;
         }
@@ -327,7 +343,7 @@ namespace Phone
                 var line = string.Join(" | ", parts);
                 parts = null;
                 prefix = null;
-                Line(head.Length > 0 && line.Length == 0 ? head + "(empty)" : head + line);
+                Line(line.Length > 0 ? head + line : head.StartsWith("[") ? head + "(empty)" : null);
             }
         }
     }
