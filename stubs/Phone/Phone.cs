@@ -4,6 +4,7 @@
 // new Phone(dataDir), Start(deepLink), Do(command), the device hooks; Dispose at the end.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -113,6 +114,8 @@ namespace Phone
                 }
                 current = this;
             }
+            // The phone's language: US English (prices in dollars, dates month first).
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
             Loop = new MainLoop { Crashed = e => Crash(e, "crash"), AfterEach = Sync };
             PopupNavigation.SetInstance(null);
             Loop.Invoke(() =>

@@ -331,7 +331,7 @@ namespace Phone
                 draw();
                 if (head.Length > 0 && prefix != null && prefix.EndsWith(head))
                 {
-                    parts.Add(prefix + "(empty)");
+                    parts.Add(prefix + "(tap area)");
                     prefix = null;
                 }
                 return;
@@ -343,7 +343,7 @@ namespace Phone
                 var line = string.Join(" | ", parts);
                 parts = null;
                 prefix = null;
-                Line(line.Length > 0 ? head + line : head.StartsWith("[") ? head + "(empty)" : null);
+                Line(line.Length > 0 ? head + line : head.StartsWith("[") ? head + "(tap area)" : null);
             }
         }
     }
