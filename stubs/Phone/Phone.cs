@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -92,8 +93,9 @@ namespace Phone
             Output?.Invoke(line);
         }
 
-        /// <summary>Starts the app as MainActivity does, with the deep link (or null), and returns the first screen.</summary>
-        public string Start(string deepLink = null)
+        /// <summary>Starts the app as MainActivity does, with the deep link (or null), online or not,
+        /// and returns the first screen.</summary>
+        public string Start(string deepLink = null, bool online = true)
         {
             if (typeof(Connectivity).GetMethod(nameof(Connectivity.SetNetworkAccess)) == null)
                 throw new InvalidOperationException("Xamarin.Essentials is the package's reference assembly: exclude its assets (ExcludeAssets=\"all\") so the stand-in is used.");
@@ -105,7 +107,9 @@ namespace Phone
             {
                 if (current == null)
                 {
-                    AppDomain.CurrentDomain.UnhandledException += (s, e) => current?.Crash(e.ExceptionObject as Exception, "crash");
+                    // An exception no thread handles would close the app; the phone reports it and goes on.
+                    try { ExceptionHandling.SetUnhandledExceptionHandler(e => { current?.Crash(e, "crash"); return current != null; }); }
+                    catch (InvalidOperationException) { AppDomain.CurrentDomain.UnhandledException += (s, e) => current?.Crash(e.ExceptionObject as Exception, "crash"); }
                     TaskScheduler.UnobservedTaskException += (s, e) =>
                     {
                         current?.Crash(e.Exception, "unobserved");
@@ -139,7 +143,7 @@ namespace Phone
                 MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => Alerts.Add((page, args)));
                 MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Alerts.Add((page, args)));
                 MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => Alerts.Add((page, args)));
-                Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+                Connectivity.SetNetworkAccess(online ? NetworkAccess.Internet : NetworkAccess.None);
                 foreach (var permission in new[] { Permission.Camera, Permission.Microphone, Permission.Speech })
                     CrossPermissions.SetStatus(permission, PermissionStatus.Unknown);
                 CrossPermissions.PromptHandler = async permission =>
