@@ -29,10 +29,18 @@ namespace SolriDex.Views.Products
         }
         private FavoriteCategories _Favorite;
 
+        /// <summary>
+        /// The shading is updated here as well, so a toggle set from code shows even if the check
+        /// box raises Toggled only for taps.
+        /// </summary>
         public bool IsToggled
         {
             get => Toggle.IsToggled;
-            set => Toggle.IsToggled = value;
+            set
+            {
+                Toggle.IsToggled = value;
+                UpdateStyle();
+            }
         }
 
         private SimpleUser User { get; set; }
