@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ApiModels;
 using SolriDex.Controls;
 using SolriDex.Helpers;
-using SolriDex.Models;
 using SolriDex.Pages.Products;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
