@@ -21,10 +21,10 @@ namespace SolriDex.Pages.WishLists
     public class WishListsPage : FirebaseContentPage
     {
         /// <summary>
-        /// True when the page may sit under pages it did not open itself (the wish-list popups push
-        /// it, or insert it under a detail page), so it reloads whenever navigation comes back to it.
-        /// Otherwise it reloads on return only after a login, and keeps its rows current through the
-        /// detail page's rename and delete callbacks.
+        /// True when opened from the wish-list popups, after a list was created or changed outside
+        /// this page: it then reloads whenever navigation comes back to it, so changes made on pages
+        /// it did not open show. Otherwise it reloads on return only after a login, and keeps its
+        /// rows current through the detail page's rename and delete callbacks.
         /// </summary>
         private bool ReloadOnReturn { get; }
 

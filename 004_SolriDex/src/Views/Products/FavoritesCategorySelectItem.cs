@@ -30,17 +30,13 @@ namespace SolriDex.Views.Products
         private FavoriteCategories _Favorite;
 
         /// <summary>
-        /// The shading is updated here as well, so a toggle set from code shows even if the check
-        /// box raises Toggled only for taps.
+        /// The check box raises Toggled for changes from code too, so the shading follows either
+        /// way.
         /// </summary>
         public bool IsToggled
         {
             get => Toggle.IsToggled;
-            set
-            {
-                Toggle.IsToggled = value;
-                UpdateStyle();
-            }
+            set => Toggle.IsToggled = value;
         }
 
         private SimpleUser User { get; set; }
@@ -73,6 +69,7 @@ namespace SolriDex.Views.Products
                 IsVisible = false
             };
 
+            // The row's tap toggles the box, so the box itself lets taps through.
             Toggle = new Checkbox(true)
             {
                 HorizontalOptions = LayoutOptions.End,
