@@ -83,20 +83,20 @@ namespace SolriDex.Pages.MyAccount
         }
 
         /// <summary>
-        /// Each picker starts on the option its default names: the payment method and ship type by
-        /// their type (name or number), the ship-to by its ID. A default that matches no option
-        /// leaves the picker empty.
+        /// Each picker starts on the option its default names: the payment method by its payment
+        /// type's number, the ship type by the shipping option's Uid and the ship-to by its ID. A
+        /// default that matches no option leaves the picker empty.
         /// </summary>
         private void FillDefaults(MyAccountAcctInfoModel info)
         {
             var payments = info.PaymentOptions?.OrderBy(p => p.SortOrder).ToList() ?? new List<PaymentOptions>();
             PaymentPicker = new CustomPicker<PaymentOptions>() { Items = payments, DisplayPropertyName = nameof(PaymentOptions.DisplayText) };
-            PaymentPicker.SelectedIndex = payments.FindIndex(p => IsDefault(info.DefaultPaymentMethod, p.PmtType));
+            PaymentPicker.SelectedIndex = payments.FindIndex(p => PaymentKey(p) == info.DefaultPaymentMethod);
             PaymentPickerContainer.Content = PaymentPicker;
 
             var shipTypes = info.ShippingOptions?.ToList() ?? new List<ShipCharges>();
             ShipTypePicker = new CustomPicker<ShipCharges>() { Items = shipTypes, DisplayPropertyName = nameof(ShipCharges.DisplayText) };
-            ShipTypePicker.SelectedIndex = shipTypes.FindIndex(s => IsDefault(info.DefaultShipType, s.ShipType));
+            ShipTypePicker.SelectedIndex = shipTypes.FindIndex(s => ShipTypeKey(s) == info.DefaultShipType);
             ShipTypePickerContainer.Content = ShipTypePicker;
 
             var shipTos = info.ShipToOptions?.ToList() ?? new List<AddressInfo>();
@@ -106,10 +106,9 @@ namespace SolriDex.Pages.MyAccount
             ShipToPickerContainer.Content = ShipToPicker;
         }
 
-        private static bool IsDefault<T>(string defaultValue, T value) where T : struct
-        {
-            return Enum.TryParse(defaultValue, true, out T parsed) && parsed.Equals(value);
-        }
+        private static string PaymentKey(PaymentOptions option) => ((int)option.PmtType).ToString();
+
+        private static string ShipTypeKey(ShipCharges option) => option.Uid.ToString();
 
         #endregion
 
@@ -137,8 +136,8 @@ namespace SolriDex.Pages.MyAccount
             var update = new MyAccountProfileUpdateModel
             {
                 UserProfile = profile,
-                DefaultPaymentMethod = PaymentPicker.SelectedItem?.PmtType.ToString() ?? AccountInfo.DefaultPaymentMethod,
-                DefaultShipType = ShipTypePicker.SelectedItem?.ShipType.ToString() ?? AccountInfo.DefaultShipType,
+                DefaultPaymentMethod = PaymentPicker.SelectedItem != null ? PaymentKey(PaymentPicker.SelectedItem) : AccountInfo.DefaultPaymentMethod,
+                DefaultShipType = ShipTypePicker.SelectedItem != null ? ShipTypeKey(ShipTypePicker.SelectedItem) : AccountInfo.DefaultShipType,
                 DefaultShipTo = ShipToPicker.SelectedItem?.ID ?? AccountInfo.DefaultShipTo
             };
 
