@@ -129,17 +129,12 @@ namespace Phone
         {
             lock (this)
             {
-                if (!File.Exists(path))
-                    return Task.FromResult<IDictionary<string, object>>(null);
                 try
                 {
                     using (var stream = File.OpenRead(path))
                         return Task.FromResult<IDictionary<string, object>>((Dictionary<string, object>)serializer.ReadObject(stream));
                 }
-                catch (Exception)
-                {
-                    return Task.FromResult<IDictionary<string, object>>(null);
-                }
+                catch (Exception) { return Task.FromResult<IDictionary<string, object>>(null); }
             }
         }
 

@@ -19,21 +19,7 @@ namespace Phone
 {
     /// <summary>What a number on the screen stands for: a view, toolbar item, span, list cell
     /// (Owner the list, Extra its group, Index its row), web view link (Extra the URL) or card swipe (Extra ±1).</summary>
-    public sealed class Target
-    {
-        public Target(object item, object owner, object extra, int index)
-        {
-            Item = item;
-            Owner = owner;
-            Extra = extra;
-            Index = index;
-        }
-
-        public object Item { get; }
-        public object Owner { get; }
-        public object Extra { get; }
-        public int Index { get; }
-    }
+    public sealed record Target(object Item, object Owner, object Extra, int Index);
 
     sealed class Screen
     {
