@@ -4,6 +4,8 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using PanCardView;
@@ -56,6 +58,14 @@ namespace Phone
             return Show(message);
         }
 
+        /// <summary>Offline, new connections fail as they would with no network (through a proxy
+        /// that refuses them); then the app hears of the change.</summary>
+        public static void SetNetwork(NetworkAccess access)
+        {
+            HttpClient.DefaultProxy = access == NetworkAccess.Internet ? new WebProxy() : new WebProxy("http://127.0.0.1:9");
+            Connectivity.SetNetworkAccess(access);
+        }
+
         static double Number(string word) =>
             double.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : throw new PhoneException($"\"{word}\" is not a number");
 
@@ -98,8 +108,8 @@ namespace Phone
                         return "no such file: " + rest;
                     Reply(null, Path.GetFullPath(rest));
                     return null;
-                case "offline": Connectivity.SetNetworkAccess(NetworkAccess.None); return null;
-                case "online": Connectivity.SetNetworkAccess(NetworkAccess.Internet); return null;
+                case "offline": SetNetwork(NetworkAccess.None); return null;
+                case "online": SetNetwork(NetworkAccess.Internet); return null;
                 case "sleep": App.SendSleep(); return null;
                 case "resume": App.SendResume(); return null;
                 default: return "commands: " + Commands;

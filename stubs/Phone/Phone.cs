@@ -143,7 +143,7 @@ namespace Phone
                 MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => Alerts.Add((page, args)));
                 MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Alerts.Add((page, args)));
                 MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => Alerts.Add((page, args)));
-                Connectivity.SetNetworkAccess(online ? NetworkAccess.Internet : NetworkAccess.None);
+                SetNetwork(online ? NetworkAccess.Internet : NetworkAccess.None);
                 foreach (var permission in new[] { Permission.Camera, Permission.Microphone, Permission.Speech })
                     CrossPermissions.SetStatus(permission, PermissionStatus.Unknown);
                 CrossPermissions.PromptHandler = async permission =>

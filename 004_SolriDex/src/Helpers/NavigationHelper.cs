@@ -34,6 +34,12 @@ namespace SolriDex.Helpers
 		private static bool Connected = Connectivity.NetworkAccess == NetworkAccess.Internet;
 
 		/// <summary>
+		/// Declared so that the snapshot above is taken at the first use of the class, not at the
+		/// first read of the field, which may come only once the connection has changed.
+		/// </summary>
+		static NavigationHelper() { }
+
+		/// <summary>
 		/// Acts only on a real transition: regaining Internet while marked offline, or dropping to
 		/// None while marked online. Other access levels, such as Local or ConstrainedInternet,
 		/// change nothing except the stored flag. Being async void, any exception it throws is not
