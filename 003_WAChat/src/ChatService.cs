@@ -195,6 +195,8 @@ namespace WAChat
                 {
                     userHandshake(userId);
                     UserId = userId;
+                    // Kept as the stored id for the next connect, so a reconnect resumes the room.
+                    existingUserId = userId;
                 }
 
                 // The chat model is requested only after UserId is set, because InitiateClient
@@ -234,6 +236,9 @@ namespace WAChat
             {
                 await _hubConnection.StartAsync();
                 IsConnected = true;
+                // A start that succeeds after a failed one (the network is back) is expected to
+                // stay connected again.
+                WillConnect = true;
 
                 // First heartbeat after 4 s, then one every 5 s; the timer callback is async void,
                 // so send failures are not observed.
@@ -243,8 +248,7 @@ namespace WAChat
             }
             catch (Exception ex)
             {
-                // Any start failure sets WillConnect to false, and nothing in this class sets it
-                // back to true.
+                // Any start failure sets WillConnect to false until a later start succeeds.
                 IsConnected = false;
                 WillConnect = false;
             }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
+using Plugin.Geolocator.Abstractions;
 using SkiaSharp;
 using SolriDex.Controls.Interface;
 using SolriDex.Helpers;
@@ -154,5 +155,30 @@ namespace Phone
         }
 
         public string Get(ToolbarItem item) => badges.TryGetValue(item, out var value) ? value : null;
+    }
+
+    /// <summary>The phone's reverse geocoder (Android's Geocoder asks a map service): the postal
+    /// code whose centre lies nearest the position, within 25 km, from a small gazetteer.</summary>
+    static class Geocoder
+    {
+        static readonly (string Zip, string Town, double Lat, double Lon)[] Places =
+        {
+            ("97201", "Portland", 45.507, -122.690), ("97209", "Portland", 45.531, -122.684), ("97214", "Portland", 45.514, -122.645),
+            ("97030", "Gresham", 45.509, -122.431), ("98660", "Vancouver", 45.640, -122.680), ("98101", "Seattle", 47.610, -122.334),
+            ("98121", "Seattle", 47.615, -122.347), ("98134", "Seattle", 47.574, -122.335), ("83702", "Boise", 43.632, -116.205),
+            ("95814", "Sacramento", 38.580, -121.494), ("10001", "New York", 40.750, -73.997)
+        };
+
+        public static IEnumerable<Address> Lookup(Position p)
+        {
+            double Km((string, string, double Lat, double Lon) z)
+            {
+                double R(double d) => d * Math.PI / 180;
+                var h = Math.Pow(Math.Sin(R(z.Lat - p.Latitude) / 2), 2) + Math.Cos(R(p.Latitude)) * Math.Cos(R(z.Lat)) * Math.Pow(Math.Sin(R(z.Lon - p.Longitude) / 2), 2);
+                return 6371 * 2 * Math.Asin(Math.Sqrt(h));
+            }
+            return Places.Where(z => Km(z) <= 25).OrderBy(Km).Take(1)
+                .Select(z => new Address { Latitude = p.Latitude, Longitude = p.Longitude, PostalCode = z.Zip, Locality = z.Town });
+        }
     }
 }

@@ -13,6 +13,7 @@ using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Plugin.Geolocator;
 using Plugin.Media;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
@@ -122,6 +123,10 @@ namespace Phone
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
             Loop = new MainLoop { Crashed = e => Crash(e, "crash"), AfterEach = Sync };
             PopupNavigation.SetInstance(null);
+            // A new app process: no chat service, chat popup or missed messages from an earlier phone.
+            SolriDex.App.ChatService = null;
+            SolriDex.App.PurgeChatPopup();
+            SolriDex.App.MissedChatMessages = 0;
             Loop.Invoke(() =>
             {
                 Device.PlatformServices = new PlatformServices(Loop, uri => { Opened.Add(uri); Print("opened: " + uri); }, DataDir);
@@ -149,6 +154,9 @@ namespace Phone
                 CrossPermissions.PromptHandler = async permission =>
                     await Ask("permission", $"allow SolriDex to use the {permission.ToString().ToLowerInvariant()}? answer allow | deny") == "allow"
                         ? PermissionStatus.Granted : PermissionStatus.Denied;
+                // A new phone has no location fix yet; its geocoder answers from the gazetteer.
+                CrossGeolocator.DevicePosition = CrossGeolocator.LastKnownPosition = null;
+                CrossGeolocator.AddressLookup = Geocoder.Lookup;
                 CrossMedia.PhotoPathProvider = camera => Ask(camera ? "camera" : "gallery", (camera ? "camera open" : "photo gallery") + ": photo FILE, or back");
                 SolriDex.App.ScreenWidth = PhoneDeviceInfo.Width;
                 SolriDex.App.ScreenHeight = PhoneDeviceInfo.Height;

@@ -184,7 +184,9 @@ namespace SolriDex.Pages.Chat
                 {
                     await NavigationHelper.PopAsync();
                 }
-               
+
+                // The page under the chat gets the Chat item that opens it again once hidden.
+                NavigationHelper.EnsureChatToolbarItemShows();
             });
 
             if (_chatService != null)
