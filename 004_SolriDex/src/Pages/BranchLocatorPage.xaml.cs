@@ -107,13 +107,12 @@ namespace SolriDex.Pages
                 try
                 {
                     // Shows the inline loader and empties the list before the up to 10 second
-                    // location wait, so stale branches are not shown meanwhile.
-                    Device.BeginInvokeOnMainThread(() =>
-                    {
-                        Loader2.IsVisible = true;
-                        BranchesContainer.Children.Clear();
-                    });
-                    
+                    // location wait, so stale branches are not shown meanwhile. The tap runs on the
+                    // main thread, so this happens at once rather than after a search that
+                    // answers quickly.
+                    Loader2.IsVisible = true;
+                    BranchesContainer.Children.Clear();
+
                     var position = await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
 
                     if (position != null)
