@@ -47,11 +47,12 @@ namespace SolriDex.Tests
         JObject Room(string visitor) =>
             JObject.Parse(store.Get("/operator/chats"))["Rooms"].Cast<JObject>().LastOrDefault(r => (string)r["RequestedBy"] == visitor);
 
-        string WaitingRoom(string visitor)
+        /// <summary>Waits for what the hub hears from the app (sent without an answer).</summary>
+        static void Eventually(Func<bool> condition)
         {
-            for (var i = 0; i < 50 && (string)Room(visitor)?["Status"] != "Waiting"; i++)
-                Thread.Sleep(200);
-            return (string)Room(visitor)["RoomId"];
+            for (var i = 0; i < 50 && !condition(); i++)
+                Thread.Sleep(100);
+            Assert.True(condition());
         }
 
         /// <summary>Online Chat from the menu, a request with the name and first message, accepted by operator Sam.</summary>
@@ -62,8 +63,9 @@ namespace SolriDex.Tests
             Open(phone, "Online Chat");
             var screen = Until(phone, "Start Chat");
             phone.Do($"type {Store.N(screen, "John Doe")} {visitor}");
-            Assert.Contains("Connecting you to an operator...", phone.Do($"enter {Store.N(screen, "initial message")} {message}"));
-            var room = WaitingRoom(visitor);
+            phone.Do($"enter {Store.N(screen, "initial message")} {message}");
+            Until(phone, "Connecting you to an operator...");
+            var room = (string)Room(visitor)["RoomId"];
             store.Post($"/operator/chats/{room}/accept?name=Sam");
             return (room, Until(phone, "Chatting with Sam"));
         }
@@ -76,7 +78,7 @@ namespace SolriDex.Tests
                 var (room, screen) = StartChat(phone, "Dana", "Where is order 1001?");
                 Assert.Contains("Where is order 1001? | Dana", screen);
                 phone.Do($"type {Store.N(screen, "borderededitor")} It was due Monday");
-                Assert.True((bool)Room("Dana")["VisitorTyping"]);
+                Eventually(() => (bool)Room("Dana")["VisitorTyping"]);
                 phone.Do("tap " + Store.N(screen, "baseline_send_white"));
                 store.Post($"/operator/chats/{room}/typing?on=true");
                 Assert.Contains("It was due Monday | Dana", Until(phone, "Sam is typing..."));
@@ -98,7 +100,7 @@ namespace SolriDex.Tests
                 screen = phone.Do("tap " + Store.N(screen, "closeIcon2.png"));
                 Assert.Contains("Are you sure you want to end this chat session?", screen);
                 phone.Do("answer Yes");
-                Assert.Equal("Ended", (string)Room("Dana")["Status"]);
+                Eventually(() => (string)Room("Dana")["Status"] == "Ended");
                 Assert.Equal("Dana ended the chat.", (string)Room("Dana")["Messages"].Last["Message"]);
             }
         }
@@ -118,13 +120,13 @@ namespace SolriDex.Tests
                     screen = Until(phone, "Start Chat");
 
                     phone.Do($"type {Store.N(screen, "John Doe")} Lee");
-                    screen = phone.Do($"enter {Store.N(screen, "initial message")} Need a quote");
-                    WaitingRoom("Lee");
+                    phone.Do($"enter {Store.N(screen, "initial message")} Need a quote");
+                    Until(phone, "Connecting you to an operator...");
                     // The minute allowed runs out.
                     phone.Run(() => ((Timer)phone.CurrentPage.GetType().GetField("_PendingChatTimer", BindingFlags.NonPublic | BindingFlags.Instance)
                         .GetValue(phone.CurrentPage)).Change(0, Timeout.Infinite));
                     screen = Until(phone, "All of our staff are currently unavailable.");
-                    Assert.Equal("Ended", (string)Room("Lee")["Status"]);
+                    Eventually(() => (string)Room("Lee")["Status"] == "Ended");
                     Assert.Equal("The request timed out.", (string)Room("Lee")["Messages"].Last["Message"]);
 
                     screen = phone.Do("tap " + Store.N(screen, "Contact Us"));
@@ -307,8 +309,8 @@ namespace SolriDex.Tests
                 phone.Run(() => Device.BeginInvokeOnMainThread(() => throw new InvalidOperationException(message)));
                 Assert.Contains("crash: InvalidOperationException: " + message, phone.Do("show"));
                 JToken[] Reports() => JArray.Parse(store.Get("/errors")).Where(e => ((string)e["Exception"]?["Message"])?.Contains(message) == true).ToArray();
-                for (var i = 0; i < 50 && Reports().Length == 0; i++)
-                    Thread.Sleep(100);
+                Eventually(() => Reports().Length > 0);
+                // Had the report failed and come back as a crash of its own, more would follow.
                 Thread.Sleep(1000);
                 var report = Assert.Single(Reports());
                 Assert.Equal("UNHANDLED EXCEPTION", (string)report["MethodName"]);
