@@ -79,6 +79,9 @@ namespace Rg.Plugins.Popup.Services
             if (!_stack.Contains(page))
                 throw new InvalidOperationException("The popup page has not been pushed or was already removed.");
 
+            // As in the library, the platform removes the page later on the UI thread, so the
+            // caller never resumes before the code that asked for the removal has run on.
+            await Task.Yield();
             page.RaiseDisappearingAnimationBegin();
             if (animate && page.Animation != null)
                 await page.Animation.Disappearing(page.Content, page);

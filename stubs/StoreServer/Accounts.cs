@@ -8,7 +8,8 @@ namespace StoreServer;
 public static class Accounts
 {
 	static readonly Random Rnd = new();
-	static string Pin() => Rnd.Next(100000, 1000000).ToString();
+	// Five digits, as the PIN screens say.
+	static string Pin() => Rnd.Next(10000, 100000).ToString();
 
 	public static SimpleUser Simple(Store st, X x) => Simple(st, x.User, Carts.Current(st, x, false)?.No ?? 0);
 
@@ -187,7 +188,8 @@ public static class Accounts
 			var u = x.User;
 			var id = x.Q("customerId");
 			if (u?.SalesRepId == null || !u.SalesRepId.Equals(x.Q("salesRepId"), StringComparison.OrdinalIgnoreCase)) return X.Fail("You are not that sales rep.");
-			var code = u.RepCustomers.Concat(u.Codes).FirstOrDefault(c => c.Equals(id, StringComparison.OrdinalIgnoreCase));
+			// "-1" asks for the rep's own default customer again.
+			var code = id == "-1" ? u.Codes[0] : u.RepCustomers.Concat(u.Codes).FirstOrDefault(c => c.Equals(id, StringComparison.OrdinalIgnoreCase));
 			if (code == null) return X.Fail($"Customer {id} is not one of your customers.");
 			SwitchCode(st, x, code);
 			return X.Ok($"You are now acting for {code} - {st.FindCustomer(code)?.Name}.");

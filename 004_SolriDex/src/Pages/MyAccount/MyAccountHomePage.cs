@@ -398,8 +398,11 @@ namespace SolriDex.Pages.MyAccount
                                 await NavigationHelper.PopAsync();
                             }
                         }
+                        break;
                     }
-                    break;
+                    // Opened from any other page, it is checked and filled as on a forward
+                    // navigation.
+                    goto case NavigationMode.Forward;
 
                 case NavigationMode.Forward:
                 case NavigationMode.Back:
