@@ -16,7 +16,7 @@ namespace SolriDex.Tests
     public class AccountTests : IDisposable
     {
         readonly Store store;
-        readonly Phone.Phone phone;
+        Phone.Phone phone;
 
         public AccountTests(Store store)
         {
@@ -94,6 +94,31 @@ namespace SolriDex.Tests
             Assert.Equal("ACME01", phone.Run(() => StorageHelper.GetCustomerCode()));
         }
 
+        /// <summary>The session outlives a restart of the app only with Remember Me on.</summary>
+        [Fact]
+        public void KeepsTheSessionOnlyWithRememberMe()
+        {
+            LogIn("retail", "retail123");
+            Assert.Contains("| Logout", Restart());
+            Menu("| Logout");
+            var screen = Menu("| Login");
+            Do("toggle " + Store.N(screen, "switch: on"));
+            Type(screen, "\"Password\"", "retail123");
+            Tap(screen, "Sign In");
+            Assert.Contains("| Login", Restart());
+        }
+
+        string Restart()
+        {
+            phone.Dispose();
+            phone = new Phone.Phone(phone.DataDir);
+            phone.LocalAuthType = LocalAuthHelper.LocalAuthType.None;
+            phone.Start();
+            var menu = Do("menu");
+            Do("back");
+            return menu;
+        }
+
         /// <summary>J03: the fingerprint is offered once a password login has saved the credentials,
         /// which needs an enrolled fingerprint; a failed scan leaves the user logged out.</summary>
         [Fact]
@@ -149,12 +174,16 @@ namespace SolriDex.Tests
             Assert.Contains("jamie.lee@acme.example", Tap(screen, "My Profile"));
         }
 
-        /// <summary>J05: My Account's Log Out leaves an anonymous session.</summary>
+        /// <summary>J05: a guest opening My Account logs in first; its Log Out leaves an anonymous session.</summary>
         [Fact]
         public void LogsOut()
         {
-            LogIn("rep", "rep123");
-            var screen = Tap(Menu("| My Account"), "Log Out");
+            var screen = Menu("| My Account");
+            Type(screen, "Username", "rep");
+            Type(screen, "\"Password\"", "rep123");
+            screen = Tap(screen, "Sign In");
+            Assert.Contains("chris.vega@solri.example (HOUSE)", screen);
+            screen = Tap(screen, "Log Out");
             Assert.Contains("You are currently logged out", screen);
             Assert.Contains("| Login", Do("menu"));
         }
