@@ -18,6 +18,9 @@ public static class History
 
 	static AddressInfo ShipAddr(Store st, Order o) => o.Address ?? st.FindCustomer(o.Cust)?.ShipTos.FirstOrDefault(s => s.ID == o.ShipTo) ?? st.FindCustomer(o.Cust)?.Bill;
 
+	/// <summary>Where the customer sends payment: the store at the customer's branch, lines split by "[br]".</summary>
+	static string RemitTo(Store st, Customer cu) { var b = st.FindBranch(cu?.Branch); return $"{st.Settings.CompanyName}[br]{b.Address}[br]{b.City}, {b.State} {b.Zip}"; }
+
 	static int TermDays(Customer cu) => int.TryParse(Regex.Match(cu?.Terms ?? "", @"\d+").Value, out var d) ? d : 30;
 
 	/// <summary>Quantity of an order line shipped so far, over all its invoices.</summary>
@@ -83,6 +86,8 @@ public static class History
 			}
 		};
 	}
+
+	static CheckoutAddressInfo CartShipTo(AddressInfo a) => a == null ? null : new() { ID = a.ID, ShipToID = a.ShipToID, Name = a.Name, Address1 = a.Address1, Address2 = a.Address2, City = a.City, State = a.State, Zip = a.Zip, Country = a.Country, Phone = a.Phone };
 
 	static Order AsOrder(Quote q) => new() { No = q.No, Cust = q.Cust, User = q.User, Date = q.Date, PO = q.PO, ShipTo = q.ShipTo, Lines = q.Lines };
 
@@ -152,14 +157,14 @@ public static class History
 			return new MyAccountInvoiceViewModel
 			{
 				CompanyName = st.Settings.CompanyName, CompanyPhone = st.Settings.CompanyPhone, CustCode = o.Cust, CurrentCartNo = Carts.Current(st, x, false)?.No ?? 0,
-				StatementAddress = $"{cu.Name}\n{cu.Bill?.Address1}\n{cu.Bill?.City}, {cu.Bill?.State} {cu.Bill?.Zip}",
+				StatementAddress = RemitTo(st, cu),
 				InvoiceHeader = new InvoiceHeader
 				{
 					InvNumber = i.No, InvDate = i.Date, OrdNumber = o.No, OrderDate = o.Date, PONumber = o.PO, CustomerID = o.Cust, SubTotal = (double)sub, TaxTotal = (double)tax,
-					Freight = (double)i.Freight, TotalDue = (double)total, AppliedPayment = (double)Paid(st, i), PreviouslyPaid = (double)Paid(st, i), TermsDesc = cu.Terms, NetDueDate = h.NetDueDate,
+					Freight = (double)i.Freight, TotalDue = (double)(total - Paid(st, i)), AppliedPayment = (double)Paid(st, i), TermsDesc = cu.Terms, NetDueDate = h.NetDueDate,
 					DiscDueDate = i.Date.AddDays(10), CarrierName = i.Carrier, TrackingNo = i.Tracking, SalesrepName = st.FindUser(cu.SalesRep)?.FullName, Taker = o.User ?? "Counter",
 					DocType = "Invoice", PrintedFlag = "Y", PrintDate = i.Date, DeliveryInstr = o.Instructions, SubInvoices = new(), Bill2Address = new(), Ship2Address = new(),
-					FooterList = new() { new FooterItems { Description = "Freight", ItemVal = (double)i.Freight }, new FooterItems { Description = "Tax", ItemVal = (double)tax, TaxFlag = "Y" } }
+					FooterList = new() { new FooterItems { Description = "Freight", ItemVal = (double)i.Freight } }
 				},
 				InvoiceLines = i.Lines.Select((l, n) =>
 				{
@@ -197,8 +202,7 @@ public static class History
 			decimal Bucket(int from, int to) => open.Where(l => (DateTime.Today - l.i.Date.AddDays(TermDays(cu))).Days is var d && d >= from && d <= to).Sum(l => l.t.Total - Paid(st, l.i));
 			return new MyAccountCurrentWebStatementModel
 			{
-				CompanyName = st.Settings.CompanyName, CompanyPhone = st.Settings.CompanyPhone, CustCode = cu.Code, CustBillInfo = cu.Bill,
-				StatementAddress = $"{cu.Name}\n{cu.Bill?.Address1}\n{cu.Bill?.City}, {cu.Bill?.State} {cu.Bill?.Zip}",
+				CompanyName = st.Settings.CompanyName, CompanyPhone = st.Settings.CompanyPhone, CustCode = cu.Code, CustBillInfo = cu.Bill, StatementAddress = RemitTo(st, cu),
 				RealTimeStatement = new ApiModels.Statement
 				{
 					CustomerCode = cu.Code, StatementDate = DateTime.Today, CustomerAddress = new(),
@@ -216,7 +220,8 @@ public static class History
 			{
 				ShowBackordersOnly = true, EstimatedArriveDateText = "Estimated arrival", ShowPODueDate = true, POEstimateDaysToAdd = 3, PricingDecimals = st.Settings.PriceDecimals,
 				OpenBackorders = st.Orders.Where(o => o.Cust == x.Cust.Code && st.Invoices.Any(i => i.Order == o.No)).OrderByDescending(o => o.Date)
-					.SelectMany(o => o.Lines.Select((l, n) => LineModel(st, o, l, n, false))).Where(l => l.Disposition == "B").ToList()
+					.SelectMany(o => o.Lines.Select((l, n) => LineModel(st, o, l, n, false))).Where(l => l.Disposition == "B")
+					.Select(l => { l.Qty = l.QtyAllocated; l.ExtendedPrice = l.Price * l.Qty; return l; }).ToList()
 			};
 		});
 		api.On("GET", "MyAccount/Detail/Cart/{no:long}", x =>
@@ -230,7 +235,7 @@ public static class History
 			{
 				CartNo = c.No, CompanyName = st.Settings.CompanyName, CompanyPhone = st.Settings.CompanyPhone, CurrentCartNo = Carts.Current(st, x, false)?.No ?? 0, IsRetail = x.User.Retail,
 				ShippingAndHandlingLabelName = "Shipping", CartSubTotal = (double)sub, CartTotal = (double)(sub + (o?.Freight ?? 0)), IsFreeGround = o?.Freight == 0,
-				CartHeader = new CartHeadModel { CartNo = c.No, PONumber = c.PO, OrderDate = c.Created, SpecialInstr = o?.Instructions, CreationSource = "Mobile", CompletionSource = c.Status },
+				CartHeader = new CartHeadModel { CartNo = c.No, PONumber = c.PO, OrderDate = c.Created, SpecialInstr = o?.Instructions, CreationSource = "Mobile", CompletionSource = c.Status, ShipAddress = CartShipTo(o != null ? ShipAddr(st, o) : c.ShipTo) },
 				CartLines = lines.Select(l => new CartLine
 				{
 					ID = l.ID, CartNo = c.No, ItemID = st.FindItem(l.PartNo)?.Id, PartNo = l.PartNo, PartDesc = l.PartDesc, Description = l.PartDesc, ItemUOM = l.PurchaseUOM, PurchaseUOM = l.PurchaseUOM,

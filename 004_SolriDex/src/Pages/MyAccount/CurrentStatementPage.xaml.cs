@@ -165,7 +165,7 @@ namespace SolriDex.Pages.MyAccount
 
                     grid.Children.Add(new Label
                     {
-                        Text = payment.InvDate.ToShortDateString(),
+                        Text = payment.NetDueDate.ToShortDateString(),
                         FontSize = 12,
                         VerticalOptions = LayoutOptions.Center
                     }, 1, row);

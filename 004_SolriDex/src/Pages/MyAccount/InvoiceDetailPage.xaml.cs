@@ -42,7 +42,7 @@ namespace SolriDex.Pages.MyAccount
                 CompanyNameLabel.Text = invoiceDetails.CompanyName;
                 PONumberLabel.Text = invoiceDetails.InvoiceHeader.PONumber.IfNullOrEmpty("N/A");
                 BalanceDueLabel.Text = invoiceDetails.InvoiceHeader.TotalDue.ToString("C");
-                InvoiceDateLabel.Text = invoiceDetails.InvoiceHeader.OrderDate.ToShortDateString();
+                InvoiceDateLabel.Text = invoiceDetails.InvoiceHeader.InvDate.ToShortDateString();
                 InvoiceDueDateLabel.Text = invoiceDetails.InvoiceHeader.NetDueDate.ToShortDateString();
 
                 var footerGrid = new Grid();

@@ -399,6 +399,11 @@ namespace SolriDex.Pages.MyAccount
                             }
                         }
                     }
+                    else
+                    {
+                        // Opened from anywhere else (menu, tab, link): load as when navigated forward.
+                        goto case NavigationMode.Forward;
+                    }
                     break;
 
                 case NavigationMode.Forward:
