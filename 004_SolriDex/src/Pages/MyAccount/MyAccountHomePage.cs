@@ -398,11 +398,13 @@ namespace SolriDex.Pages.MyAccount
                                 await NavigationHelper.PopAsync();
                             }
                         }
-                        break;
                     }
-                    // Opened from any other page, it is checked and filled as on a forward
-                    // navigation.
-                    goto case NavigationMode.Forward;
+                    else
+                    {
+                        // Opened from anywhere else (menu, tab, link): load as when navigated forward.
+                        goto case NavigationMode.Forward;
+                    }
+                    break;
 
                 case NavigationMode.Forward:
                 case NavigationMode.Back:
