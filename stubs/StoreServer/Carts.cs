@@ -99,7 +99,7 @@ public static class Carts
 			SpendingLimitInfo = Limit(st, x.User, sub), CartWeight = Weight(st, c), WebDiscount = coupon?.Usable == true ? st.Money(coupon.Value) : null,
 			CartDisclaimer = st.CartDisclaimer, MinimumOrderValue = st.MinimumOrderValue, ShowLinkToStockDetail = !st.Settings.HideInventoryInApp,
 			HideInvInfo = st.Settings.HideInventoryInApp, MinRequestedShipDate = DateTime.Today.AddDays(1), DefaultRequestedShipDate = DateTime.Today.AddDays(1),
-			PreventCheckout = c.Lines.Count == 0, InfoData = null
+			PreventCheckout = c.Lines.Count == 0, InfoData = null, ShowExpressCheckout = Express(st, x)
 		};
 	}
 
@@ -191,6 +191,12 @@ public static class Carts
 		return list;
 	}
 
+	/// <summary>The payment a cart head starts with: the user's default, unless it needs the card form (then none, and the buyer picks).</summary>
+	static PaymentTypes HeadPayment(Store st, X x) => Payments(st, x).First(p => p.IsSelected).PmtType is var p && p != PaymentTypes.CreditCard ? p : PaymentTypes.None;
+
+	/// <summary>Express checkout is offered to a signed-in user whose defaults (ship-to, ship method, a payment without a form) can place the order.</summary>
+	static bool Express(Store st, X x) => x.User?.DefaultShipMethod > 0 && x.Cust?.ShipTos.Count > 0 && HeadPayment(st, x) != PaymentTypes.None;
+
 	static CheckoutAddressInfo Addr(AddressInfo a, bool dflt) => a == null ? null : new CheckoutAddressInfo
 	{
 		ID = a.ID, ShipToID = a.ShipToID ?? a.ID, Name = a.Name, Address1 = a.Address1, Address2 = a.Address2, City = a.City, State = a.State, Zip = a.Zip,
@@ -247,7 +253,7 @@ public static class Carts
 		var cu = st.FindCustomer(c.Cust);
 		if (cu?.PORequired == true && string.IsNullOrWhiteSpace(d.PO)) return "A PO number is required.";
 		var pickup = d.PickupLocation != null && (d.PickupLocation.Uid > 0 || !string.IsNullOrEmpty(d.PickupLocation.BranchId));
-		ship = pickup ? st.ShipMethods.FirstOrDefault(m => m.Pickup) : st.ShipMethods.FirstOrDefault(m => m.Uid == d.SelectedShipMethod?.Uid);
+		ship = pickup ? st.ShipMethods.FirstOrDefault(m => m.Pickup) : st.ShipMethods.FirstOrDefault(m => m.Uid == (d.SelectedShipMethod?.Uid ?? x.User?.DefaultShipMethod));
 		if (ship == null) return "Please choose a shipping method.";
 		if (pickup)
 		{
@@ -387,7 +393,7 @@ public static class Carts
 				CartNo = c.No, Lines = c.Lines.Select(l => Line(st, c, l)).ToList(), ShipTos = ship, UsersName = x.User?.FullName ?? "", PmtOptions = pays,
 				Head = new CartHeadModel
 				{
-					CartNo = c.No, ShipAddress = ship.FirstOrDefault(a => a.IsDefault), PaymentMethod = pays.First(p => p.IsSelected).PmtType, PONumber = c.PO,
+					CartNo = c.No, ShipAddress = ship.FirstOrDefault(a => a.IsDefault), PaymentMethod = HeadPayment(st, x), PONumber = c.PO,
 					SpecialInstr = c.Instructions, Coupon = coupon?.Usable == true ? coupon : null, OrderDate = DateTime.Now, CreationSource = "Mobile", PickupLoc = cu?.Branch
 				},
 				EnableAddrEntry = true, PORequired = cu?.PORequired == true, Taxable = cu?.TaxExempt != true, SpendingLimitInfo = Limit(st, x.User, Subtotal(st, c) - Discount(st, c)),

@@ -84,7 +84,13 @@ namespace SolriDex.Pages.Checkout
 				// that bind to CheckoutEnabled.
 				if (CheckoutEnabled)
 				{
-					var action = await DisplayActionSheet("Menu", "Cancel", null, new string[] { "Checkout", "Update Cart", "Clear Cart" });
+					var actions = new System.Collections.Generic.List<string> { "Checkout", "Update Cart", "Clear Cart" };
+
+					// Express checkout is offered only when the server allows it for this cart.
+					if (Cart.ShowExpressCheckout)
+						actions.Insert(1, "Express Checkout");
+
+					var action = await DisplayActionSheet("Menu", "Cancel", null, actions.ToArray());
 
 					Device.BeginInvokeOnMainThread(async () =>
 					{
@@ -120,6 +126,9 @@ namespace SolriDex.Pages.Checkout
 							case "Checkout":
 								HandleCheckout();
 								break;
+							case "Express Checkout":
+								HandleCheckout(true);
+								break;
 							case "Update Cart":
 								await UpdateCart();
 								break;
@@ -142,8 +151,9 @@ namespace SolriDex.Pages.Checkout
 			});
 		}
 
-		private void RemoveCouponButton_Clicked(object sender, EventArgs e)
+		private async void RemoveCouponButton_Clicked(object sender, EventArgs e)
 		{
+			await ApiHelper.CurrentAccess.DeleteCoupon();
 			Coupon = null;
 			HandleNewCoupon(Coupon);
 		}
@@ -240,7 +250,7 @@ namespace SolriDex.Pages.Checkout
 			HandleCheckout();
 		}
 
-		private void HandleCheckout()
+		private void HandleCheckout(bool express = false)
 		{
 			Device.BeginInvokeOnMainThread(async () =>
 			{
@@ -284,6 +294,15 @@ namespace SolriDex.Pages.Checkout
 					{
 						Device.BeginInvokeOnMainThread(async () =>
 						{
+							// Express checkout has no shipping or billing step, so only the PO is
+							// asked for; a cancelled prompt never returns.
+							if (express)
+							{
+								var poNumber = await PopupHelper.GetTextInput("PO Number", "Express Checkout", string.Empty, "Continue", "Cancel", false);
+								await NavigationHelper.PushAsync(new ExpressCheckoutPage(poNumber));
+								return;
+							}
+
 							// The shipping option passed on is the one whose Uid matches the
 							// selected Uid from the last estimate. It is null if shipping was
 							// never estimated or nothing matches.

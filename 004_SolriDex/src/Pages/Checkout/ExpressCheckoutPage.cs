@@ -29,6 +29,12 @@ namespace SolriDex.Pages.Checkout
 
 			if (CheckoutData != null)
 			{
+				// With no shipping or billing step, the order takes the cart head's address and
+				// payment, the server's default ship method, and the PO given.
+				UpdateData(new CheckoutShippingStepReturn { Address = CheckoutData.Head.ShipAddress });
+				UpdateData(new CheckoutBillingStepReturn { PO = poNumber, Payment = new SelectedPmtTypeInput { PmtType = (int)CheckoutData.Head.PaymentMethod } });
+				CheckoutEstimate.UpdatePriceDisplays(CheckoutData);
+
 				ReviewStepView = new CheckoutReviewStepView(CheckoutData, FinishCheckoutData, CheckoutEstimate);
 				CompleteStepView = new CheckoutCompleteStepView(CheckoutData, FinishCheckoutData, CheckoutEstimate);
 
