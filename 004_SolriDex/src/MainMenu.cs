@@ -241,14 +241,12 @@ namespace SolriDex
                         {
                             CheckingQueue = false;
 
-                            var successfulCalls = await OfflineQueueHelper.ProcessQueue(user.UserName);
+                            await OfflineQueueHelper.ProcessQueue(user.UserName);
 
-                            // No successful call: the home page shows its queued items banner.
-                            if (successfulCalls == null || successfulCalls.Count() == 0)
-                            {
-                                if (HomePage is HomePage hp)
-                                    hp.HandleQueuedItemsBanner(true);
-                            }
+                            // The result lists the skipped actions; the home page's queued items
+                            // banner shows what is left in the queue, or hides when it is empty.
+                            if (HomePage is HomePage hp)
+                                hp.HandleQueuedItemsBanner(true);
                         }
                     }
                 }

@@ -113,15 +113,12 @@ namespace SolriDex
                             // run.
                             CheckingQueue = false;
 
-                            var successfulCalls = await OfflineQueueHelper.ProcessQueue(user.UserName);
+                            await OfflineQueueHelper.ProcessQueue(user.UserName);
 
-                            // A null or empty result means no queued call succeeded, so the banner
-                            // about queued items is shown on the online home page.
-                            if (successfulCalls == null || successfulCalls.Count() == 0)
-                            {
-                                if (HomePage is HomePage hp)
-                                    hp.HandleQueuedItemsBanner(true);
-                            }
+                            // The result lists the skipped actions; the home page's queued items
+                            // banner shows what is left in the queue, or hides when it is empty.
+                            if (HomePage is HomePage hp)
+                                hp.HandleQueuedItemsBanner(true);
                         }
                     }
                 }

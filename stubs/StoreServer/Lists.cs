@@ -227,8 +227,8 @@ public static class Lists
 						AnnualOrderCount = orders.Count(o => o.Date >= since && o.Lines.Any(ol => ol.Item == it.Code))
 					};
 				}).ToList(),
-				Permissions = t.SharedWith.Select(s => new OrderTemplatePermissionDetailsModel { TemplateID = t.UID, PermissionsFor = s.Key, FriendlyName = st.FindUser(s.Key)?.FullName ?? "Everyone", Permissions = s.Value, AllowView = true, AllowEdit = s.Value == UserPermissions.ReadWrite })
-					.Prepend(new OrderTemplatePermissionDetailsModel { TemplateID = t.UID, PermissionsFor = t.Owner, FriendlyName = st.FindUser(t.Owner)?.FullName, IsOwner = true, AllowView = true, AllowEdit = true, AllowDelete = true, Permissions = UserPermissions.All }).ToList(),
+				Permissions = t.SharedWith.Select((s, n) => new OrderTemplatePermissionDetailsModel { UID = t.UID * 100 + n + 1, TemplateID = t.UID, PermissionsFor = s.Key, FriendlyName = st.FindUser(s.Key)?.FullName ?? "Everyone", Permissions = s.Value, AllowView = true, AllowEdit = s.Value == UserPermissions.ReadWrite })
+					.Prepend(new OrderTemplatePermissionDetailsModel { UID = t.UID * 100, TemplateID = t.UID, PermissionsFor = t.Owner, FriendlyName = st.FindUser(t.Owner)?.FullName, IsOwner = true, AllowView = true, AllowEdit = true, AllowDelete = true, Permissions = UserPermissions.All }).ToList(),
 				IsQuickCheckoutPermitted = t.QuickCheckout && cu?.Retail != true && perm is UserPermissions.All or UserPermissions.ReadWrite,
 				PreventQuickCheckoutMissingTerms = t.Payment == PaymentTypes.OnAccount && cu?.OnAccount != true
 			};

@@ -565,14 +565,15 @@ namespace SolriDex.Helpers
             var popup = PopupHelper.InitializePopup<string>(inputView);
             await PopupHelper.AddPopup(popup);
             // The handler is attached after the popup is pushed. It removes the popup before
-            // setting the result, so an awaiting caller resumes with the popup already gone.
+            // setting the result, so an awaiting caller resumes with the popup already gone; a
+            // cancel closes the popup itself and gives null.
             inputView.Completed += async (object sender, TextReturnEventArgs resultArgs) =>
             {
                 if (resultArgs.Completed)
                 {
                     await PopupHelper.RemovePopup(popup);
-                    popup.PageClosedTaskCompletionSource.SetResult(resultArgs.Text);
                 }
+                popup.PageClosedTaskCompletionSource.TrySetResult(resultArgs.Text);
             };
             return await popup.PageClosedTask;
         }

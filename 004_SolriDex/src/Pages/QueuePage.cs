@@ -112,10 +112,10 @@ namespace SolriDex.Pages
             int actionIndex = 0;
             while (actionIndex < actions.Count())
             {
-                // The ID lookup runs per remaining UI item against the fresh queue; a UI item
-                // whose ID is gone is removed and the index is held so the shifted next item is
-                // checked too.
-                if (!updatedActions.Any(a => a.ID == actions.ElementAt(actionIndex).ID))
+                // The StorageId lookup runs per remaining UI item against the fresh queue; a UI
+                // item whose StorageId is gone is removed and the index is held so the shifted next
+                // item is checked too.
+                if (!updatedActions.Any(a => a.StorageId == actions.ElementAt(actionIndex).StorageId))
                 {
                     actions.RemoveAt(actionIndex);
                     continue;
@@ -127,7 +127,7 @@ namespace SolriDex.Pages
             // Add actions in the queue that aren't in the UI
             foreach (QueueableAction action in updatedActions)
             {
-                if (!actions.Any(a => a.ID == action.ID))
+                if (!actions.Any(a => a.StorageId == action.StorageId))
                 {
                     actions.Add(action);
                 }

@@ -349,10 +349,6 @@ namespace SolriDex.Views.MyAccount
                         CompletionSource.SetResult(true);
                         doAlert = false;
                     }
-                    else
-                    {
-                        CompletionSource.SetResult(false);
-                    }
                 }
                 if (doAlert)
                 {
