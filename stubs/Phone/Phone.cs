@@ -150,6 +150,10 @@ namespace Phone
                     await Ask("permission", $"allow SolriDex to use the {permission.ToString().ToLowerInvariant()}? answer allow | deny") == "allow"
                         ? PermissionStatus.Granted : PermissionStatus.Denied;
                 CrossMedia.PhotoPathProvider = camera => Ask(camera ? "camera" : "gallery", (camera ? "camera open" : "photo gallery") + ": photo FILE, or back");
+                // A new phone is a new process: the offline queue's static copy and table helper
+                // start empty, so they read this phone's database.
+                foreach (var field in new[] { "_queuedActionsStore", "<_QueuedActions>k__BackingField", nameof(OfflineQueueHelper.QueueChanged) })
+                    typeof(OfflineQueueHelper).GetField(field, BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
                 SolriDex.App.ScreenWidth = PhoneDeviceInfo.Width;
                 SolriDex.App.ScreenHeight = PhoneDeviceInfo.Height;
                 App = new App(deepLink);
