@@ -26,7 +26,8 @@ namespace SolriDex.Tests
             {
                 WorkingDirectory = dir,
                 RedirectStandardOutput = true,
-                RedirectStandardError = true
+                RedirectStandardError = true,
+                Environment = { ["DOTNET_hostBuilder__reloadConfigOnChange"] = "false" }
             });
             server.OutputDataReceived += (s, e) => { };
             server.ErrorDataReceived += (s, e) => { };
