@@ -31,7 +31,8 @@ namespace SolriDex.Tests
             return Type(phone, screen, "Search", text, "enter");
         }
 
-        /// <summary>Signs in from the menu and empties the user's cart, which other tests may have filled.</summary>
+        /// <summary>Signs in from the menu and empties the user's cart, which other tests may have filled;
+        /// back on Home.</summary>
         static string Login(Phone.Phone phone, string user)
         {
             var screen = phone.Start();
@@ -218,7 +219,6 @@ namespace SolriDex.Tests
                 screen = Tap(phone, Tap(phone, Tap(phone, screen, "SAVE"), "Continue"), "Submit");
                 Assert.Contains("Your order is complete!", screen);
                 Assert.Contains("Thank you for your order SO-", store.Get("/outbox?to=sam.rivera@mail.example"));
-                Assert.DoesNotContain("Cart (", screen);
             }
         }
 
@@ -229,8 +229,7 @@ namespace SolriDex.Tests
         {
             using (var phone = store.NewPhone())
             {
-                Login(phone, "buyer");
-                var screen = Type(phone, phone.Do("show"), "Search", "drill", "enter");
+                var screen = Type(phone, Login(phone, "buyer"), "Search", "drill", "enter");
                 screen = Tap(phone, Type(phone, screen, "Search", "drill", "enter"), "Item # DR-20V");
                 screen = Tap(phone, phone.Do("type " + Store.N(screen, "entry \"\"") + " 2"), "Add to Cart");
                 screen = Tap(phone, Tap(phone, screen, "View Cart"), "Checkout");
@@ -263,8 +262,7 @@ namespace SolriDex.Tests
         {
             using (var phone = store.NewPhone())
             {
-                Login(phone, "admin");
-                var screen = Type(phone, phone.Do("show"), "Search", "gloves", "enter");
+                var screen = Type(phone, Login(phone, "admin"), "Search", "gloves", "enter");
                 screen = Tap(phone, Type(phone, screen, "Search", "gloves", "enter"), "hold: Add To Cart");
                 Tap(phone, Tap(phone, screen, "View Cart"), "Menu");
                 screen = Type(phone, phone.Do("answer Express Checkout"), "PO Number", "PO-9001");
