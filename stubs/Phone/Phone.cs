@@ -158,6 +158,10 @@ namespace Phone
                 CrossGeolocator.DevicePosition = CrossGeolocator.LastKnownPosition = null;
                 CrossGeolocator.AddressLookup = Geocoder.Lookup;
                 CrossMedia.PhotoPathProvider = camera => Ask(camera ? "camera" : "gallery", (camera ? "camera open" : "photo gallery") + ": photo FILE, or back");
+                // A new phone is a new process: the offline queue's static copy and table helper
+                // start empty, so they read this phone's database.
+                foreach (var field in new[] { "_queuedActionsStore", "<_QueuedActions>k__BackingField", nameof(OfflineQueueHelper.QueueChanged) })
+                    typeof(OfflineQueueHelper).GetField(field, BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
                 SolriDex.App.ScreenWidth = PhoneDeviceInfo.Width;
                 SolriDex.App.ScreenHeight = PhoneDeviceInfo.Height;
                 App = new App(deepLink);
