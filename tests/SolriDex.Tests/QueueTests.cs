@@ -24,7 +24,7 @@ namespace SolriDex.Tests
         /// <summary>Taps a toolbar item: its number stands right before its name.</summary>
         static string Toolbar(Device phone, string screen, string item) => phone.Do("tap " + Regex.Match(screen, @"\[(\d+)\] " + item).Groups[1].Value);
 
-        /// <summary>Opens the templates link, closes the "what's new" popup over the login page and signs in.</summary>
+        /// <summary>Opens the link (templates by default), closes the "what's new" popup over the login page and signs in.</summary>
         static string SignIn(Device phone, string user, string link = "ordertemplates")
         {
             phone.Start(Link + link);
@@ -140,35 +140,29 @@ namespace SolriDex.Tests
             }
         }
 
-        /// <summary>J52: a wish list's and a favourite's add-to-cart queued offline (lists synced online first).</summary>
+        /// <summary>J52: a favourite's and a wish list's add-to-cart queued offline, the lists
+        /// synced online from My Account first.</summary>
         [Fact]
-        public void QueuesWishListAndFavoriteAddToCart()
+        public void QueuesFavoriteAndWishListAddToCart()
         {
-            string dir;
             using (var phone = store.NewPhone())
             {
-                dir = phone.DataDir;
-                Assert.Matches(@"Riverside phase 2 \| [\d/]+ \| Synced", Toolbar(phone, SignIn(phone, "admin", "products/wishlists"), "Sync"));
-            }
-            using (var phone = new Device(dir))
-            {
-                var screen = Toolbar(phone, phone.Start(Link + "products/favorites"), "Sync");
-                Assert.Contains("Shop supplies | Synced", screen);
+                var screen = Toolbar(phone, Tap(phone, SignIn(phone, "retail", "myaccount/myaccount"), "Favorites"), "Sync");
+                Assert.Contains("Garage | Synced", screen);
+                screen = Toolbar(phone, Tap(phone, phone.Do("back"), "Wish Lists"), "Sync");
+                Assert.Matches(@"Workshop \| [\d/]+ \| Synced", screen);
                 screen = Tap(phone, phone.Do("offline"), "Go Offline");
-                screen = Tap(phone, Tap(phone, screen, "Favorites"), "Shop supplies");
-                screen = Tap(phone, screen, "GL-NIT-L");
+                screen = Tap(phone, Tap(phone, Tap(phone, screen, "Favorites"), "Garage"), "HM-16");
                 screen = Tap(phone, phone.Do($"type {Store.N(screen, "Qty")} 5"), "CONTINUE");
-                Assert.Contains("entry \"Name or label for action\": ATC: FAV GL-NIT-L: 5", screen);
+                Assert.Contains("entry \"Name or label for action\": ATC: FAV HM-16: 5", screen);
                 Assert.Contains("toast: Successfully queued Add To Cart", Tap(phone, screen, "ADD"));
                 phone.Do("back");
-                screen = Tap(phone, Tap(phone, phone.Do("back"), "Wish Lists"), "Riverside phase 2");
-                screen = Tap(phone, Tap(phone, screen, "Add To Cart"), "ADD 1/2");
-                screen = phone.Do($"type {Store.N(screen, "Name or label")} Riverside valves");
-                Assert.Contains("toast: Successfully queued Add To Cart", Tap(phone, screen, "ADD"));
+                screen = Tap(phone, Tap(phone, phone.Do("back"), "Wish Lists"), "Workshop");
+                Assert.Contains("toast: Successfully queued Add To Cart", Queue(phone, screen, "Add To Cart", "Workshop tools"));
                 phone.Do("back");
                 screen = Tap(phone, phone.Do("back"), "Manage Queue");
-                Assert.Contains("ATC: FAV GL-NIT-L: 5 | Type: AddToCart | 1 Item(s)", screen);
-                Assert.Contains("Riverside valves | Type: AddToCart | 1 Item(s)", screen);
+                Assert.Contains("ATC: FAV HM-16: 5 | Type: AddToCart | 1 Item(s)", screen);
+                Assert.Contains("Workshop tools | Type: AddToCart | 2 Item(s)", screen);
             }
         }
 
