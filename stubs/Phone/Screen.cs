@@ -4,11 +4,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using PanCardView;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -46,7 +48,8 @@ namespace Phone
         sealed class ListState
         {
             public int Start;
-            public HashSet<Cell> Shown = new HashSet<Cell>();
+            /// <summary>The rows in view by their item: a recycling list makes new cells for the same rows.</summary>
+            public Dictionary<object, Cell> Shown = new Dictionary<object, Cell>();
         }
 
         public string Draw()
@@ -192,7 +195,21 @@ namespace Phone
         }
 
         static string Image(ImageSource source) =>
-            source is FileImageSource f ? $"[image {f.File}]" : source is UriImageSource u ? $"[image {u.Uri}]" : source == null ? null : "[image]";
+            source is FileImageSource f ? $"[image {f.File}]" : source is UriImageSource u ? $"[image {u.Uri}]"
+                : source is StreamImageSource s ? Streamed.GetValue(s, Load) : source == null ? null : "[image]";
+
+        static readonly ConditionalWeakTable<StreamImageSource, string> Streamed = new ConditionalWeakTable<StreamImageSource, string>();
+
+        /// <summary>The renderer reads a stream source once, when the image is first shown.</summary>
+        static string Load(StreamImageSource source)
+        {
+            using (var stream = source.Stream(CancellationToken.None).Result)
+            using (var bytes = new MemoryStream())
+            {
+                stream?.CopyTo(bytes);
+                return $"[image {bytes.Length} bytes]";
+            }
+        }
 
         void Web(WebView web)
         {
@@ -235,12 +252,12 @@ namespace Phone
             state.Start = Math.Max(0, Math.Min(state.Start, rows.Count - ListRows));
             if (state.Start > 0)
                 Line($"({state.Start} rows above: scroll up)");
-            var shown = new HashSet<Cell>();
+            var shown = new Dictionary<object, Cell>();
             foreach (var (group, index) in rows.Skip(state.Start).Take(ListRows))
             {
                 var cell = index < 0 ? items[group] : (list.IsGroupingEnabled ? items.GetGroup(group) : items)[index];
                 if (index >= 0)
-                    shown.Add(cell);
+                    shown[cell.BindingContext ?? cell] = cell;
                 Inline(index < 0 ? "-- " : N(list.IsEnabled && cell.IsEnabled ? Num(cell, list, group, index) : 0), () =>
                 {
                     if (cell is ViewCell v)
@@ -258,8 +275,8 @@ namespace Phone
                 Line($"({rows.Count - state.Start - ListRows} more rows: scroll)");
             if (list.Footer is View footer)
                 Walk(footer);
-            var gone = state.Shown.Except(shown).ToList();
-            var come = shown.Except(state.Shown).ToList();
+            var gone = state.Shown.Where(r => !shown.ContainsKey(r.Key)).Select(r => r.Value).ToList();
+            var come = shown.Where(r => !state.Shown.ContainsKey(r.Key)).Select(r => r.Value).ToList();
             state.Shown = shown;
             Stirred |= gone.Count + come.Count > 0;
             afterDraw.Add(() =>

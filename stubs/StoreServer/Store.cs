@@ -134,7 +134,8 @@ public class Store
 			PriceBreaks = show && breaks.Count > 1 ? breaks.Select(b => new PriceBreaks { Price = b.Price, StartBreak = b.StartBreak, BreakSize = b.BreakSize }).ToList() : new(),
 			PriceBreakDisplays = show && breaks.Count > 1 ? breaks : new List<PriceBreakDisplay>(),
 			PricingBreaks = show && breaks.Count > 1 ? breaks.Select(b => new PricingBreak { Pricing = Pricing((decimal)b.Price, it.Uom), StartBreak = b.StartBreak, BreakSize = b.BreakSize }).ToList() : new(),
-			SinglePriceDisplay = new PriceDisplayReturn
+			// With quantity breaks the app shows the break table (detail) or the price range (lists) in its place.
+			SinglePriceDisplay = show && breaks.Count > 1 ? null : new PriceDisplayReturn
 			{
 				ShowPrice = show, PriceText = show ? Money(one) : "", UomText = it.Uom,
 				HidePriceText = show ? null : anonymous ? "Please log in for pricing" : "Call for price", HtmlText = show ? Money(one) : "Call for price"

@@ -208,7 +208,8 @@ namespace SolriDex.Pages
                 }
                 else if (path.StartsWith("/itemdetail", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    string keyword = null;
+                    // The item code comes from the link's query, e.g. "/itemdetail?itemcode=HB-38-2".
+                    string keyword = HttpUtility.ParseQueryString(query).Get("itemcode");
                     await NavigationHelper.PushAsync(new SearchResultsPage(new ApiModels.SearchItemsParams() { Keyword = keyword, ResultsPerPage = App.AppConfig.SearchResultsPerPage }, string.Empty, true));
                     success = true;
                 }
