@@ -6,6 +6,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
 using SkiaSharp;
 using SolriDex.Controls.Interface;
 using SolriDex.Helpers;
@@ -42,7 +44,35 @@ namespace Phone
         public void LongAlert(string message) => phone.Print("toast: " + message);
         public void ShortAlert(string message) => phone.Print("toast: " + message);
 
-        public HttpMessageHandler GetHandler(CookieContainer cookieContainer) => new HttpClientHandler { CookieContainer = cookieContainer };
+        public HttpMessageHandler GetHandler(CookieContainer cookieContainer) =>
+            new NetworkHandler(phone.Loop) { InnerHandler = new HttpClientHandler { CookieContainer = cookieContainer } };
+    }
+
+    /// <summary>As on a phone, an answer to a request the UI thread sent reaches the app after the
+    /// UI step that sent it, however fast the server is (a page that starts loading in its
+    /// constructor is pushed before its data comes).</summary>
+    sealed class NetworkHandler : DelegatingHandler
+    {
+        readonly MainLoop loop;
+        public NetworkHandler(MainLoop loop) => this.loop = loop;
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var sent = base.SendAsync(request, cancellationToken);
+            if (!loop.IsCurrent)
+                return sent;
+            var answer = new TaskCompletionSource<HttpResponseMessage>();
+            sent.ContinueWith(t => loop.Post(() =>
+            {
+                if (t.IsCanceled)
+                    answer.TrySetCanceled();
+                else if (t.IsFaulted)
+                    answer.TrySetException(t.Exception.InnerExceptions);
+                else
+                    answer.TrySetResult(t.Result);
+            }), TaskScheduler.Default);
+            return answer.Task;
+        }
     }
 
     /// <summary>The fingerprint sensor, with the head's contract: every request ends once and then
