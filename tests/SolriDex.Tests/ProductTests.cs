@@ -303,20 +303,19 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void ALargePhotoIsShrunkBelowOneMegabyteBeforeItIsSent()
+        public void ASignedInUsersPhotoAloneIsSentShrunkBelowOneMegabyte()
         {
             using var phone = store.NewPhone();
             Open(phone);
             Login(phone, "retail");
             var screen = Tap(phone, phone.Do("menu"), "| Find Part");
             Assert.Contains("example@domain.com\": robin.diaz@mail.example", screen);
-            phone.Do($"type {Store.N(screen, "Brand/Model")} brass gate valve 2 in");
             Tap(phone, screen, "button: Select Image");
             var photo = Photo(phone, 700, 500, true);
             Assert.True(new FileInfo(photo).Length > 1048576);
             Assert.Contains("## alert: Success!", Tap(phone, phone.Do("photo " + photo), "button: Submit"));
-            var size = long.Parse(Regex.Match(store.Get("/outbox?to=orders@solri.example"), @"Part: brass gate valve 2 in\\nImage: part-700\.png \((\d+) bytes\)").Groups[1].Value);
-            Assert.InRange(size, 1, 1048576);
+            var mail = Regex.Match(store.Get("/outbox?to=orders@solri.example"), @"Robin Diaz <robin.diaz@mail.example>, phone \(503\) 555-0300\\nPart: \\nImage: part-700\.png \((\d+) bytes\)");
+            Assert.InRange(long.Parse(mail.Groups[1].Value), 1, 1048576);
         }
     }
 }
