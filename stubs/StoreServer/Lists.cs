@@ -20,7 +20,7 @@ public static class Lists
 	static string Fill(Store st, X x, WishListItem i)
 	{
 		if (i == null || string.IsNullOrWhiteSpace(i.PartNo)) return "The item has no part number or description.";
-		if (i.Qty <= 0) return $"Please enter a quantity for {i.PartNo}.";
+		if (i.Qty < 0) return $"Please enter a quantity for {i.PartNo}.";
 		if (!i.IsCustom)
 		{
 			var it = st.FindItem(i.PartNo);
@@ -135,7 +135,7 @@ public static class Lists
 		});
 		api.On("DELETE", "WishLists/{id:long}", x =>
 			st.WishLists.RemoveAll(w => w.Id == x.RL("id") && w.Owner == x.User?.UserName) > 0 ? X.Ok("The wish list was deleted.") : X.Fail("That wish list was not found."));
-		api.On("PUT", "WishLists/{id:long}/{name}", x =>
+		api.On("PUT", "WishLists/{id:long}/{name?}", x =>
 		{
 			var w = Wish(st, x, x.RL("id"));
 			var name = x.R("name")?.Trim();
@@ -153,11 +153,11 @@ public static class Lists
 			{
 				if (w == null) return X.Fail("That wish list was not found.");
 				if (Fill(st, x, i) is string err) return X.Fail(err);
-				var same = i.IsCustom ? null : w.Items.FirstOrDefault(o => !o.IsCustom && o.PartNo == i.PartNo);
-				if (same != null) same.Qty += i.Qty;
-				else { i.Id = st.NextId(); w.Items.Add(i); }
+				if (!i.IsCustom && w.Items.Any(o => !o.IsCustom && o.PartNo == i.PartNo)) return X.Fail($"{i.PartNo} is already in {w.Name}.");
+				i.Id = st.NextId();
+				w.Items.Add(i);
 				w.Updated = DateTime.Now;
-				return X.Ok($"{i.PartNo} was added to {w.Name}.", (same ?? i).Id.ToString());
+				return X.Ok($"{i.PartNo} was added to {w.Name}.", i.Id.ToString());
 			}).ToList();
 		});
 		api.On("DELETE", "WishLists/{id:long}/items", x =>
@@ -228,7 +228,8 @@ public static class Lists
 					};
 				}).ToList(),
 				Permissions = t.SharedWith.Select(s => new OrderTemplatePermissionDetailsModel { TemplateID = t.UID, PermissionsFor = s.Key, FriendlyName = st.FindUser(s.Key)?.FullName ?? "Everyone", Permissions = s.Value, AllowView = true, AllowEdit = s.Value == UserPermissions.ReadWrite })
-					.Prepend(new OrderTemplatePermissionDetailsModel { TemplateID = t.UID, PermissionsFor = t.Owner, FriendlyName = st.FindUser(t.Owner)?.FullName, IsOwner = true, AllowView = true, AllowEdit = true, AllowDelete = true, Permissions = UserPermissions.All }).ToList(),
+					.Prepend(new OrderTemplatePermissionDetailsModel { TemplateID = t.UID, PermissionsFor = t.Owner, FriendlyName = st.FindUser(t.Owner)?.FullName, IsOwner = true, AllowView = true, AllowEdit = true, AllowDelete = true, Permissions = UserPermissions.All })
+					.Select((p, n) => { p.UID = t.UID * 100 + n; return p; }).ToList(),
 				IsQuickCheckoutPermitted = t.QuickCheckout && cu?.Retail != true && perm is UserPermissions.All or UserPermissions.ReadWrite,
 				PreventQuickCheckoutMissingTerms = t.Payment == PaymentTypes.OnAccount && cu?.OnAccount != true
 			};

@@ -207,7 +207,7 @@ namespace SolriDex.Helpers
 
 					if (!createResult.IsSuccess)
 					{
-						await PopupHelper.Alert($"Error renaming your Wish List:\n\n{createResult.ErrorInfo}", "", "Close");
+						await PopupHelper.Alert($"Error creating your Wish List:\n\n{createResult.ErrorInfo}", "", "Close");
 						return;
 					}
 

@@ -10,6 +10,16 @@ namespace SolriDex.Helpers.Storage
 	public class FavoritesCategoryStorageHelper : StorageHelperBase<StoredFavoritesCategory, FavoriteCategories>
 	{
 		/// <summary>
+		/// Clears the categories' links to their SKUs too, so a category synced again holds only
+		/// the items it has now.
+		/// </summary>
+		public override void EmptyTable()
+		{
+			base.EmptyTable();
+			new SimpleSkuFavoritesXRefHelper().EmptyTable();
+		}
+
+		/// <summary>
 		/// Returns null for ids of zero or below, for a missing row and on any error, which is
 		/// logged.
 		/// </summary>

@@ -169,6 +169,8 @@ namespace SolriDex.Pages.WishLists
             {
                 NoneFound.IsVisible = true;
             }
+
+            UpdatePriceLabel();
         }
 
         private void HandleSubmittedOn(DateTime date)

@@ -344,9 +344,10 @@ namespace SolriDex.Pages.WishLists
                         var wishList = await ApiHelper.CurrentAccess.GetWishList(list.Header.Id);
 
                         // Items are stored under the list's id, which is how the offline detail
-                        // page finds them.
+                        // page finds them. The header stored is the one fetched with the items, so
+                        // its date matches them even if the list changed since the rows loaded.
                         if (wishList == null ||
-                            !storage.Insert(list.Header) ||
+                            !storage.Insert(wishList.Header) ||
                             !detailStorage.Insert(wishList, list.Header.Id.ToString()))
                         {
                             storedSuccessfully = false;
