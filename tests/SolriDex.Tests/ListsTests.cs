@@ -72,20 +72,20 @@ namespace SolriDex.Tests
         [Fact]
         public void FavouriteCategoriesTakeAndDropAnItem()
         {
-            SignIn("retail");
-            var screen = Product("hammer", "HM-16");
+            SignIn("admin");
+            var screen = Product("hex bolt", "HB-38-2");
             Tap(screen, "Add to...");
             screen = Do("answer Favorites");
-            Assert.Contains("Garage | ✓", screen);
-            Tap(screen, "Garage");
-            Type(screen, "Category Name", "Workbench");
+            Assert.Contains("Shop supplies | ✓", screen);
+            Tap(screen, "Shop supplies");
+            Type(screen, "Category Name", "Bolts");
             screen = Tap(screen, "SAVE");
             Assert.Contains("toast: Favorites saved successfully!", screen);
 
             Tap(screen, "Add to...");
             screen = Do("answer Favorites");
-            Assert.Matches(@"\] Garage\n", screen);
-            Assert.Contains("Workbench | ✓", screen);
+            Assert.Matches(@"\] Shop supplies\n", screen);
+            Assert.Contains("Bolts | ✓", screen);
         }
 
         /// <summary>J34: Sync stores the categories, their items and prices; offline they are read
@@ -141,17 +141,18 @@ namespace SolriDex.Tests
             Assert.DoesNotContain("Van shelving", screen);
         }
 
-        /// <summary>J36: one wish list: stock and non-stock items, a quantity and a note, save, a
-        /// quote request and the priced items into the cart.</summary>
+        /// <summary>J36: one wish list: stock and non-stock items, a quantity and a note, save,
+        /// delete, a quote request and the priced items into the cart.</summary>
         [Fact]
         public void OneWishListIsEditedQuotedAndAddedToTheCart()
         {
-            var screen = Tap(Tap(SignIn("retail"), "Wish Lists"), "Workshop");
-            Assert.Contains("TM-25 | 2 | $12.49", screen);
+            var screen = Tap(Tap(SignIn("buyer"), "Wish Lists"), "Spring restock");
+            // 10 at the break of 10: $12.50 less ACME01's 5%.
+            Assert.Contains("GL-NIT-L | 10 | $11.88", screen);
             screen = Bar(screen, "New");
-            Type(screen, "Keyword/Part Number", "HM-16");
+            Type(screen, "Keyword/Part Number", "GV-1");
             screen = Tap(screen, "button: Go");
-            Assert.Contains("HM-16 | 1 | $19.95", screen);
+            Assert.Contains("GV-1 | 1 | $26.03", screen);
 
             Bar(screen, "Menu");
             screen = Do("answer Add Non Stock Item");
@@ -161,30 +162,30 @@ namespace SolriDex.Tests
             screen = Tap(screen, "ADD");
             Assert.Contains("Pegboard 4x8 | white | 3 | No Price", screen);
 
-            screen = Tap(screen, "TM-25 |", 2);
-            Type(screen, "Item Quantity", "6");
-            screen = Tap(Tap(screen, "SET"), "HM-16 |", 1);
-            Type(screen, "entry \"Note\"", "for the pegboard");
+            screen = Tap(screen, "GL-NIT-L |", 2);
+            Type(screen, "Item Quantity", "12");
+            screen = Tap(Tap(screen, "SET"), "GL-NIT-L |", 1);
+            Type(screen, "entry \"Note\"", "size large");
             screen = Tap(Tap(screen, "SET"), "Save Changes");
             Assert.Contains("toast: Wish List Saved", screen);
-            Assert.Contains("HM-16 | for the pegboard | 1", screen);
-            // 24.99 + 6 x 10.99 (TM-25's break at 6) + 19.95; the non-stock item has no price.
-            Assert.Contains("Total:\n$110.88", screen);
-            Tap(screen, "DB-SET |", 4);
+            Assert.Contains("GL-NIT-L | size large | 12", screen);
+            // 12 x 11.88 + 26.03; the non-stock item has no price.
+            Assert.Contains("Total:\n$168.59", screen);
+            Tap(screen, "GV-1 |", 4);
             screen = Do("answer Yes");
-            Assert.DoesNotContain("DB-SET", screen);
-            Assert.Contains("Total:\n$85.89", screen);
+            Assert.DoesNotContain("GV-1", screen);
+            Assert.Contains("Total:\n$142.56", screen);
 
             Bar(screen, "Menu");
             screen = Do("answer Request Quote");
             Type(screen, "Quote Note", "before spring");
             screen = Tap(screen, "PROCEED");
             Assert.Contains("This wish list was submitted for a quote on: " + DateTime.Now.ToShortDateString(), screen);
-            Assert.Contains("6 x TM-25; 1 x HM-16 - for the pegboard; 3 x Pegboard 4x8 (non-stock) - white\\nNote: before spring", store.Get("/outbox"));
+            Assert.Contains("12 x GL-NIT-L - size large; 3 x Pegboard 4x8 (non-stock) - white\\nNote: before spring", store.Get("/outbox"));
 
             screen = Tap(screen, "button: Add To Cart");
             Assert.Contains("Can't Add All", screen);
-            Assert.Contains("toast: Items have been added to your cart", Tap(screen, "ADD 2/3"));
+            Assert.Contains("toast: Items have been added to your cart", Tap(screen, "ADD 1/2"));
         }
 
         /// <summary>J37: "Add to..." Wish List from a product, into a new list made for it.</summary>
@@ -263,9 +264,9 @@ namespace SolriDex.Tests
             Assert.Contains("Hex bolt 3/8-16 x 2 in, zinc | Item # HB-38-2 | $0.40 / EA", screen);
             // Ordered by another customer only.
             Assert.DoesNotContain("CB-516-4", screen);
-            screen = Tap(screen, "Item # BR-GFCI-20", 1);
-            Assert.Contains("Item Added To Cart!", screen);
-            Assert.Contains("Part # BR-GFCI-20", Tap(screen, "View Cart"));
+            screen = Tap(screen, "Item # HB-38-2", 1);
+            Assert.Contains("## popup: AddedToCartView", screen);
+            Assert.Contains("Part # HB-38-2", Tap(screen, "View Cart"));
         }
 
         /// <summary>A wish list name already taken, or left blank, is refused with the store's reason.</summary>
@@ -317,25 +318,26 @@ namespace SolriDex.Tests
             Assert.DoesNotContain("TM-25", screen);
         }
 
-        /// <summary>A wish list the store doesn't have as stored shows as out of sync, while one
-        /// changed before a sync is stored as it is then.</summary>
+        /// <summary>A wish list changed before a sync is stored as it is then; one the device
+        /// doesn't have shows as out of sync, with an offer to sync again.</summary>
         [Fact]
         public void WishListsAreOutOfSyncOnlyUntilSynced()
         {
-            var screen = Bar(Tap(SignIn("buyer"), "Wish Lists"), "Sync");
-            screen = Bar(Tap(screen, "Spring restock | " + Today + " | Synced"), "New");
+            var screen = Bar(Tap(SignIn("super"), "Wish Lists"), "New");
+            Type(screen, "Wish List Name", "Garage bins");
+            screen = Bar(Tap(Bar(Tap(screen, "CREATE"), "Sync"), "Garage bins | " + Today + " | Synced"), "New");
             Type(screen, "Keyword/Part Number", "HB-12-3");
-            Assert.Contains("HB-12-3 | 1 | $0.74", Tap(screen, "button: Go"));
+            Assert.Contains("HB-12-3 | 1 | $0.72", Tap(screen, "button: Go"));
             screen = Bar(Do("back"), "Sync");
-            Assert.Contains("Spring restock | " + Today + " | Synced", screen);
+            Assert.Contains("Garage bins | " + Today + " | Synced", screen);
             Assert.DoesNotContain("Out of Sync", screen);
 
             screen = Bar(screen, "New");
-            Type(screen, "Wish List Name", "Garage bins");
+            Type(screen, "Wish List Name", "Porch");
             screen = Tap(screen, "CREATE");
             Assert.Contains("## alert: Out of Sync", screen);
-            Assert.Contains("Garage bins | " + Today + " | Not Synced", screen);
-            Assert.Contains("Garage bins | " + Today + " | Synced", Do("answer Yes"));
+            Assert.Contains("Porch | " + Today + " | Not Synced", screen);
+            Assert.Contains("Porch | " + Today + " | Synced", Do("answer Yes"));
         }
 
         /// <summary>Quick checkout is offered only for a template that allows it, and a summary over
