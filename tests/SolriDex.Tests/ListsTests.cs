@@ -103,8 +103,8 @@ namespace SolriDex.Tests
 
             screen = Tap(OfflineTo("Favorites"), "My picks");
             Assert.Contains("(FavoritePage)", screen);
-            // $3.25 less ACME01's 5%.
-            Assert.Contains("Safety glasses, clear lens | Item # SG-CLR | $3.09 / EA", screen);
+            // $3.25 less ACME01's 5%, down to its quantity break.
+            Assert.Contains("Safety glasses, clear lens | Item # SG-CLR | $2.66 - $3.09", screen);
             Assert.Contains("Enter Quantity", Tap(screen, "Item # SG-CLR"));
         }
 
@@ -261,7 +261,7 @@ namespace SolriDex.Tests
         public void AFrequentPurchaseIsReordered()
         {
             var screen = Tap(SignIn("buyer"), "Frequent Purchases");
-            Assert.Contains("Hex bolt 3/8-16 x 2 in, zinc | Item # HB-38-2 | $0.40 / EA", screen);
+            Assert.Contains("Hex bolt 3/8-16 x 2 in, zinc | Item # HB-38-2 | $0.29 - $0.40", screen);
             // Ordered by another customer only.
             Assert.DoesNotContain("CB-516-4", screen);
             screen = Tap(screen, "Item # HB-38-2", 1);
