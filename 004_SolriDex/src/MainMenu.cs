@@ -35,68 +35,16 @@ namespace SolriDex
             // page; a connectivity change rebuilds the whole root instead.
             HomePage = isConnected ? new HomePage() : new OfflineHomePage() as Page;
 
-            MenuListView = NavigationHelper.GetMenuListView(new DataTemplate(() =>
-            {
-                // Group headers are only separators between the menu groups.
-                return new ViewCell
-                {
-                    Height = 17,
-                    View = new ContentView
-                    {
-                        Content = new Controls.Interface.HorizontalRow()
-                        {
-                            BackgroundColor = StyleHelper.GetDefaultColor(Colors.DarkGray),
-                            Margin = new Thickness(0, 8)
-                        },
-                        BackgroundColor = StyleHelper.GetDefaultColor(Colors.White)
-                    }
-                };
-            }));
-
-            MenuListView.ItemSelected += MainMenuItem_Selected;
-
             // A flyout page must have a title, or FlyoutPage throws when it is set.
             Flyout = new ContentPage
             {
                 Title = "Menu",
                 Icon = (FileImageSource)(ImageSource.FromFile("ic_menu.png")),
-                Content = new StackLayout
-                {
-                    BackgroundColor = StyleHelper.GetDefaultColor(Colors.White),
-                    Children =
-                    {
-                        MenuListView,
-                        new StackLayout()
-                        {
-                            Children =
-                            {
-                                new Label()
-                                {
-                                    Text = "Version " + App.AppConfig.AppVersion,
-                                    Style = StyleHelper.GetLabelStyle(LabelStyles.LabelGray),
-                                    HorizontalOptions = LayoutOptions.Center,
-                                    HorizontalTextAlignment = TextAlignment.Center,
-                                    FontAttributes = FontAttributes.Bold,
-                                    FontSize = 10
-                                },
-                                new Label()
-                                {
-                                    Text = App.AppConfig.CopyrightText,
-                                    Style = StyleHelper.GetLabelStyle(LabelStyles.LabelGray),
-                                    HorizontalOptions = LayoutOptions.Center,
-                                    HorizontalTextAlignment = TextAlignment.Center,
-                                    FontSize = 9
-                                }
-                            },
-                            Spacing = 0,
-                            Padding = new Thickness(10, 10),
-                            Style = StyleHelper.GetBackgroundStyle(BackgroundStyles.BackgroundMediumGray),
-                            HorizontalOptions = LayoutOptions.FillAndExpand,
-                            VerticalOptions = LayoutOptions.End
-                        }
-                    }
-                }
+                Content = MorePage.GetMenuLayout(out var menuListView)
             };
+
+            MenuListView = menuListView;
+            MenuListView.ItemSelected += MainMenuItem_Selected;
 
             Detail = new TransitionNavigationPage(HomePage);
 

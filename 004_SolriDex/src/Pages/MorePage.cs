@@ -13,7 +13,26 @@ namespace SolriDex.Pages
             this.Title = "More";
             this.Icon = (FileImageSource)(ImageSource.FromFile("ic_menu.png"));
 
-            MenuListView = NavigationHelper.GetMenuListView(new DataTemplate(() =>
+            MainStackLayout = GetMenuLayout(out var menuListView);
+            MenuListView = menuListView;
+
+            MenuListView.ItemSelected += MainMenuItem_Selected;
+
+            Content = MainStackLayout;
+
+            // The menu is rebuilt whenever login state changes, so login and logout items swap
+            // even while this page is not showing.
+            AccountHelper.LoggedIn += BuildMenu;
+            AccountHelper.LoggedOut += BuildMenu;
+        }
+
+        /// <summary>
+        /// The grouped menu list above the app's version and copyright. The Android flyout
+        /// (MainMenu) shows the same menu.
+        /// </summary>
+        internal static StackLayout GetMenuLayout(out ListView menuListView)
+        {
+            menuListView = NavigationHelper.GetMenuListView(new DataTemplate(() =>
             {
                 // The template row is a fixed 17-unit cell holding only a horizontal rule, used as
                 // the separator between menu groups.
@@ -33,14 +52,12 @@ namespace SolriDex.Pages
                 return cell;
             }));
 
-            MenuListView.ItemSelected += MainMenuItem_Selected;
-
-            MainStackLayout = new StackLayout()
+            return new StackLayout()
             {
                 BackgroundColor = StyleHelper.GetDefaultColor(Colors.White),
                 Children =
                 {
-                    MenuListView,
+                    menuListView,
                     new StackLayout()
                     {
                         Children =
@@ -71,12 +88,6 @@ namespace SolriDex.Pages
                     }
                 }
             };
-            Content = MainStackLayout;
-
-            // The menu is rebuilt whenever login state changes, so login and logout items swap
-            // even while this page is not showing.
-            AccountHelper.LoggedIn += BuildMenu;
-            AccountHelper.LoggedOut += BuildMenu;
         }
 
         /// <summary>
