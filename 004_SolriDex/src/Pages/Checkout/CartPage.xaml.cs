@@ -295,11 +295,12 @@ namespace SolriDex.Pages.Checkout
 						Device.BeginInvokeOnMainThread(async () =>
 						{
 							// Express checkout has no shipping or billing step, so only the PO is
-							// asked for; a cancelled prompt never returns.
+							// asked for; a cancelled prompt gives null and opens nothing.
 							if (express)
 							{
 								var poNumber = await PopupHelper.GetTextInput("PO Number", "Express Checkout", string.Empty, "Continue", "Cancel", false);
-								await NavigationHelper.PushAsync(new ExpressCheckoutPage(poNumber));
+								if (poNumber != null)
+									await NavigationHelper.PushAsync(new ExpressCheckoutPage(poNumber));
 								return;
 							}
 
