@@ -60,7 +60,7 @@ namespace Phone
         /// <summary>Rows a list shows at once; `scroll` moves by as many.</summary>
         public int ListRows { get => screen.ListRows; set => screen.ListRows = value; }
         public string AppVersion { get; set; } = "2020.1.5";
-        public string PackageName { get; set; } = "com.solridex.droid";
+        public string PackageName { get; set; } = "com.solridex.app";
         /// <summary>TouchId: a fingerprint is enrolled; None or Passcode: there is none.</summary>
         public LocalAuthHelper.LocalAuthType LocalAuthType { get; set; } = LocalAuthHelper.LocalAuthType.TouchId;
         public string ClipboardText { get; set; }
@@ -253,13 +253,26 @@ namespace Phone
                     Enable(popup);
                 if (gone.Count == 0 && come.Count == 0)
                     return;
-                gone.ForEach(p => p.SendDisappearing());
+                gone.ForEach(p =>
+                {
+                    Unfocus(p);
+                    p.SendDisappearing();
+                });
                 foreach (var page in come)
                 {
                     Enable(page);
                     page.SendAppearing();
                 }
             }
+        }
+
+        /// <summary>Android takes the focus from the fields of a page that leaves the screen.</summary>
+        static void Unfocus(Element element)
+        {
+            if (element is VisualElement view && view.IsFocused)
+                Focus(view, false);
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                Unfocus(child);
         }
 
         void Enable(Page page)

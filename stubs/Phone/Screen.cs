@@ -13,6 +13,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using PanCardView;
 using Rg.Plugins.Popup.Services;
+using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using ZXing.Net.Mobile.Forms;
@@ -194,20 +195,31 @@ namespace Phone
             return popup.GetType().Name;
         }
 
-        static string Image(ImageSource source) =>
+        string Image(ImageSource source) =>
             source is FileImageSource f ? $"[image {f.File}]" : source is UriImageSource u ? $"[image {u.Uri}]"
                 : source is StreamImageSource s ? Streamed.GetValue(s, Load) : source == null ? null : "[image]";
 
         static readonly ConditionalWeakTable<StreamImageSource, string> Streamed = new ConditionalWeakTable<StreamImageSource, string>();
 
-        /// <summary>The renderer reads a stream source once, when the image is first shown.</summary>
-        static string Load(StreamImageSource source)
+        /// <summary>The renderer reads a stream source once, when the image is first shown. A source
+        /// that fails, or data that is no image, is logged as a warning and the image stays empty.</summary>
+        string Load(StreamImageSource source)
         {
-            using (var stream = source.Stream(CancellationToken.None).Result)
-            using (var bytes = new MemoryStream())
+            try
             {
-                stream?.CopyTo(bytes);
-                return $"[image {bytes.Length} bytes]";
+                using (var stream = source.Stream(CancellationToken.None).Result)
+                using (var bytes = new MemoryStream())
+                {
+                    stream?.CopyTo(bytes);
+                    if (SKBitmap.DecodeBounds(bytes.ToArray()).IsEmpty)
+                        throw new InvalidDataException("the data is no image");
+                    return $"[image {bytes.Length} bytes]";
+                }
+            }
+            catch (Exception e)
+            {
+                phone.Print("warning: the image failed to load: " + e.GetBaseException().Message);
+                return null;
             }
         }
 

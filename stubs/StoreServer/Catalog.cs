@@ -22,7 +22,7 @@ public static class Catalog
 		api.On("POST", "Sites/FindItHelp", x =>
 		{
 			var m = x.B<FindItHelpModel>();
-			if (m == null || string.IsNullOrWhiteSpace(m.EmailAddress) || string.IsNullOrWhiteSpace(m.PartInfo) && !(m.ImageData?.Length > 0)) return X.Fail("Please give your email address and a description or a photo of the part.");
+			if (m == null || string.IsNullOrWhiteSpace(m.EmailAddress)) return X.Fail("Please give your email address.");
 			st.SendMail(st.Settings.CompanyEmail, "Help me find a part",
 				$"From: {m.FirstName} {m.LastName} <{m.EmailAddress}>, phone {m.PhoneNumber}\nPart: {m.PartInfo}\nImage: {(m.ImageData?.Length > 0 ? $"{m.ImageName} ({m.ImageData.Length} bytes)" : "none")}");
 			st.SendMail(m.EmailAddress, "We received your request", $"Thank you, {m.FirstName}. Our team will look for: {m.PartInfo}");

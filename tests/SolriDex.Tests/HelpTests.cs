@@ -253,7 +253,7 @@ namespace SolriDex.Tests
                 Assert.Contains("(AppHelpDetailPage)", phone.Do("show"));
                 screen = phone.Do("back");
                 phone.Do("tap " + Store.N(screen, "Send Feedback"));
-                Assert.Equal(new[] { "https://www.store.example/returns", "https://play.google.com/store/apps/details?id=com.solridex.droid" },
+                Assert.Equal(new[] { "https://www.store.example/returns", "https://play.google.com/store/apps/details?id=com.solridex.app" },
                     phone.Opened.Select(u => u.ToString()));
             }
         }
