@@ -267,12 +267,10 @@ namespace Phone
         }
 
         /// <summary>Android takes the focus from the fields of a page that leaves the screen.</summary>
-        static void Unfocus(Element element)
+        static void Unfocus(Page page)
         {
-            if (element is VisualElement view && view.IsFocused)
+            foreach (var view in Tree(page).OfType<VisualElement>().Where(v => v.IsFocused).ToList())
                 Focus(view, false);
-            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
-                Unfocus(child);
         }
 
         void Enable(Page page)
@@ -280,7 +278,7 @@ namespace Phone
             if (page == null || page.IsPlatformEnabled)
                 return;
             page.IsPlatformEnabled = true;
-            HookTree(page);
+            Tree(page).ToList().ForEach(Hook);
             if (page is FlyoutPage flyout)
                 Enable(flyout.Flyout);
         }
@@ -296,12 +294,9 @@ namespace Phone
                 list.ScrollToRequested += (s, e) => screen.ScrollTo(list, ((ITemplatedItemsListScrollToRequestedEventArgs)e).Item, e.Position);
         }
 
-        void HookTree(Element element)
-        {
-            Hook(element);
-            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
-                HookTree(child);
-        }
+        /// <summary>The element and all its logical descendants.</summary>
+        static IEnumerable<Element> Tree(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Tree));
 
         /// <summary>Waits until the app is idle and returns the lines printed meanwhile and the screen.</summary>
         public string Show(string message = null)
