@@ -46,9 +46,9 @@ namespace ApiModels
 		public long QtyAllocated { get; set; }
 		public long QtyOnPickTicket { get; set; }
 		/// <summary>
-		/// Get-only with no setter, so Newtonsoft.Json cannot fill it and it stays zero.
+		/// Invoiced quantity converted to the line's unit of measure.
 		/// </summary>
-		public long QtyInvoicedUOMConverted { get; }
+		public long QtyInvoicedUOMConverted { get; set; }
 		public long QtyInvoiced { get; set; }
 		public string ExtendedDesc { get; set; }
 		public string CustomerPartNumber { get; set; }
