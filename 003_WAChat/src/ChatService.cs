@@ -18,6 +18,7 @@ namespace WAChat
 
         private System.Threading.Timer _HeartbeatTimer;
         private int _HeartbeatCount;
+        private bool _IsStopping;
 
         public bool IsConnected { get; private set; }
         public string Username { get; private set; }
@@ -104,13 +105,15 @@ namespace WAChat
                 .Build();
 
             // On close, state is reset before the reconnect attempt so that ConnectAsync's
-            // IsConnected guard lets it run; a failed reconnect is swallowed and there is no
-            // retry.
+            // IsConnected guard lets it run; a close that DisconnectAsync asked for is not
+            // reconnected, and a failed reconnect is swallowed and there is no retry.
             _hubConnection.Closed += async (error) =>
             {
                 OnConnectionClosed?.Invoke(this, new WAChatEventArgs());
                 IsConnected = false;
                 IsInitialized = false;
+
+                if (_IsStopping) return;
 
                 try
                 {
@@ -232,6 +235,8 @@ namespace WAChat
             // from being created.
             if (IsConnected) return;
 
+            _IsStopping = false;
+
             try
             {
                 await _hubConnection.StartAsync();
@@ -241,9 +246,9 @@ namespace WAChat
                 WillConnect = true;
 
                 // First heartbeat after 4 s, then one every 5 s; the timer callback is async void,
-                // so send failures are not observed.
+                // so send failures are caught and ignored inside it.
                 this._HeartbeatTimer = new System.Threading.Timer(
-                    async chatService => { await SendUserHeartbeat(); },
+                    async chatService => { try { await SendUserHeartbeat(); } catch (Exception) { } },
                     this, 4000, 5000);
             }
             catch (Exception ex)
@@ -258,6 +263,7 @@ namespace WAChat
         {
             if (!IsConnected) return;
 
+            _IsStopping = true;
             await _hubConnection.StopAsync();
             // The timer exists whenever IsConnected is true, because both are set together in
             // ConnectAsync.
