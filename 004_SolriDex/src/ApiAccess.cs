@@ -499,13 +499,13 @@ namespace SolriDex
 
         public async Task<ResponseInfo> UpdateFavoritesCategory(FavoriteCategory category)
         {
-            // The category name is used as a path segment as it is, without escaping.
-            return await Put<ResponseInfo>(FAVORITES_CONTROLLER, method: category.CatName, putObj: category, okToRetry: false);
+            // The category name is escaped before being used as a path segment.
+            return await Put<ResponseInfo>(FAVORITES_CONTROLLER, method: Uri.EscapeDataString(category.CatName ?? ""), putObj: category, okToRetry: false);
         }
 
         public async Task<ResponseInfo> DeleteFavoritesCategory(FavoriteCategory category)
         {
-            return await Delete<ResponseInfo>(FAVORITES_CONTROLLER, category.CatName, id: category.CatId, okToRetry: false);
+            return await Delete<ResponseInfo>(FAVORITES_CONTROLLER, Uri.EscapeDataString(category.CatName ?? ""), id: category.CatId, okToRetry: false);
         }
 
         public async Task<ResponseInfo> AddToFavorites(long categoryId, string itemCode)
@@ -752,9 +752,9 @@ namespace SolriDex
 
         public async Task<ResponseInfo> RenameWishList(long id, string name)
         {
-            // The name goes into the path without escaping, so characters such as "/" or "?"
-            // change the URL.
-            return await Put<ResponseInfo>(WISH_LIST_CONTROLLER, $"{id.ToString()}/{name}");
+            // The name is escaped before going into the path, so characters such as "/" or "?"
+            // do not change the URL.
+            return await Put<ResponseInfo>(WISH_LIST_CONTROLLER, $"{id.ToString()}/{Uri.EscapeDataString(name ?? "")}");
         }
 
         public async Task<IEnumerable<ResponseInfo>> AddItemsToWishList(long id, IEnumerable<WishListItem> items)

@@ -171,7 +171,8 @@ public sealed class X
 	public Customer Cust => User == null ? null : S.FindCustomer(User.Code);
 	public string Q(string key) => C.Request.Query[key].FirstOrDefault();
 	public long QL(string key, long dflt = 0) => long.TryParse(Q(key), out var v) ? v : dflt;
-	public string R(string key) => C.Request.RouteValues[key]?.ToString();
+	/// <summary>A route value; Kestrel leaves only an escaped '/' (%2F) undecoded in the path.</summary>
+	public string R(string key) => C.Request.RouteValues[key]?.ToString()?.Replace("%2F", "/");
 	public long RL(string key) => long.TryParse(R(key), out var v) ? v : 0;
 	public T B<T>() => string.IsNullOrWhiteSpace(Body) ? default : JsonConvert.DeserializeObject<T>(Body, Json.Settings);
 	/// <summary>A JSON null: what the app reads as "not found" without retrying or reporting an error.</summary>
