@@ -23,13 +23,13 @@ namespace SolriDex.Controls.Interface
         /// Default rounding is 5 on iOS and 0 elsewhere. A change is applied to both boxes so the
         /// outline and the interior keep the same corners.
         /// </summary>
-        public readonly BindableProperty CornerRadiusProperty = BindableProperty.Create("CornerRadius", typeof(double), typeof(CustomPicker), (Device.RuntimePlatform == "iOS" ? 5.0 : 0.0),
+        public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create("CornerRadius", typeof(double), typeof(CustomPicker), (Device.RuntimePlatform == "iOS" ? 5.0 : 0.0),
             propertyChanged: (b, o, n) =>
             {
                 if (b is CustomPicker sender && n is double value) { sender.OutlineBox.CornerRadius = value; sender.InteriorBox.CornerRadius = value; }
             });
 
-        public readonly BindableProperty OutlineColorProperty = BindableProperty.Create(nameof(OutlineColor), typeof(Color), typeof(CustomPicker), StyleHelper.GetDefaultColor("MediumGray"));
+        public static readonly BindableProperty OutlineColorProperty = BindableProperty.Create(nameof(OutlineColor), typeof(Color), typeof(CustomPicker), StyleHelper.GetDefaultColor("MediumGray"));
 
         public Color OutlineColor
         {
@@ -37,7 +37,7 @@ namespace SolriDex.Controls.Interface
             set => SetValue(OutlineColorProperty, value);
         }
 
-        public readonly BindableProperty InternalColorProperty = BindableProperty.Create(nameof(InternalColor), typeof(Color), typeof(CustomPicker), StyleHelper.GetDefaultColor("White"));
+        public static readonly BindableProperty InternalColorProperty = BindableProperty.Create(nameof(InternalColor), typeof(Color), typeof(CustomPicker), StyleHelper.GetDefaultColor("White"));
 
         public Color InternalColor
         {
@@ -45,7 +45,7 @@ namespace SolriDex.Controls.Interface
             set => SetValue(InternalColorProperty, value);
         }
 
-        public readonly BindableProperty BorderThicknessProperty = BindableProperty.Create(nameof(BorderThickness), typeof(double), typeof(CustomPicker), 1.0);
+        public static readonly BindableProperty BorderThicknessProperty = BindableProperty.Create(nameof(BorderThickness), typeof(double), typeof(CustomPicker), 1.0);
 
         public double BorderThickness
         {
@@ -53,7 +53,7 @@ namespace SolriDex.Controls.Interface
             set => SetValue(BorderThicknessProperty, value);
         }
 
-        public readonly BindableProperty ImageIconSourceProperty = BindableProperty.Create(nameof(ImageIconSource), typeof(string), typeof(CustomPicker), "angleDown.png");
+        public static readonly BindableProperty ImageIconSourceProperty = BindableProperty.Create(nameof(ImageIconSource), typeof(string), typeof(CustomPicker), "angleDown.png");
 
         public string ImageIconSource
         {
@@ -61,7 +61,7 @@ namespace SolriDex.Controls.Interface
             set => SetValue(ImageIconSourceProperty, value);
         }
 
-        public readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(CustomPicker), "Select",
+        public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(CustomPicker), "Select",
             propertyChanged: (b, o, n) => { });
 
         public string Placeholder
@@ -74,7 +74,7 @@ namespace SolriDex.Controls.Interface
         /// Disabling also drops the whole control to half opacity, so the label, icon and border
         /// look greyed along with the picker.
         /// </summary>
-        public readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(CustomPicker), true,
+        public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(CustomPicker), true,
             propertyChanged: (b, o, n) =>
             {
                 if (b is CustomPicker sender)
@@ -141,9 +141,8 @@ namespace SolriDex.Controls.Interface
             // The picker's binding context is this control, so its height follows this control's
             // HeightRequest.
             _Picker.SetBinding(HeightRequestProperty, "HeightRequest");
-            // Binding to itself lets the child bindings below resolve this control's own
-            // properties by name.
-            this.BindingContext = this;
+            // The child bindings below name this control as their source, so they resolve its own
+            // properties while its binding context stays inherited from the page.
 
             this.ColumnDefinitions = new ColumnDefinitionCollection() {
                 new ColumnDefinition() { Width = GridLength.Star },
@@ -168,7 +167,7 @@ namespace SolriDex.Controls.Interface
             // Children added later draw on top, so the order of adds sets the layering: outline,
             // interior, picker, label.
             this.Children.Add(OutlineBox, 0, 0);
-            OutlineBox.SetBinding(RoundableBoxView.BackgroundColorProperty, "OutlineColor");
+            OutlineBox.SetBinding(RoundableBoxView.BackgroundColorProperty, new Binding("OutlineColor", source: this));
 
             InteriorBox = new RoundableBoxView()
             {
@@ -177,10 +176,10 @@ namespace SolriDex.Controls.Interface
                 CornerRadius = this.CornerRadius
             };
             this.Children.Add(InteriorBox, 0, 0);
-            InteriorBox.SetBinding(RoundableBoxView.BackgroundColorProperty, "InternalColor");
+            InteriorBox.SetBinding(RoundableBoxView.BackgroundColorProperty, new Binding("InternalColor", source: this));
             // The interior is inset by BorderThickness, so the outline box shows only as a ring of
             // that width. With a thickness of 1, a 1-unit border remains.
-            InteriorBox.SetBinding(RoundableBoxView.MarginProperty, "BorderThickness");
+            InteriorBox.SetBinding(RoundableBoxView.MarginProperty, new Binding("BorderThickness", source: this));
 
             // Both boxes span the icon column as well, so the border wraps the icon.
             SetColumnSpan(OutlineBox, 2);
@@ -197,12 +196,13 @@ namespace SolriDex.Controls.Interface
             // the picker beneath it.
             _Label.Text = this.Placeholder;
             this.Children.Add(_Label, 0, 0);
+            _Picker.SelectedIndexChanged += (s, e) => _Label.IsVisible = _Picker.SelectedIndex == -1;
 
             //Add the ImageIcon.
             var imageIcon = new Image() { VerticalOptions = LayoutOptions.Center, HeightRequest = 15, WidthRequest = 15, Margin = new Thickness(5, 0), InputTransparent = true };
             // The icon is input-transparent, so taps pass through to the picker.
             this.Children.Add(imageIcon, 1, 0);
-            imageIcon.SetBinding(Image.SourceProperty, "ImageIconSource");
+            imageIcon.SetBinding(Image.SourceProperty, new Binding("ImageIconSource", source: this));
         }
         #endregion
     }
@@ -222,7 +222,7 @@ namespace SolriDex.Controls.Interface
         /// </summary>
         public delegate void CusomPickerSelectedIndexChanged(object source, T selectedItem);
 
-        public readonly BindableProperty ItemsProperty = BindableProperty.Create(nameof(Items), typeof(IEnumerable<T>), typeof(CustomPicker<T>), null,
+        public static readonly BindableProperty ItemsProperty = BindableProperty.Create(nameof(Items), typeof(IEnumerable<T>), typeof(CustomPicker<T>), null,
             propertyChanged: (b, o, n) =>
             {
                 if (b is CustomPicker<T> sender)
@@ -243,7 +243,7 @@ namespace SolriDex.Controls.Interface
         /// <summary>
         /// "." means each item itself is shown through ToString rather than one of its properties.
         /// </summary>
-        public readonly BindableProperty PropertyNameProperty = BindableProperty.Create(nameof(DisplayPropertyName), typeof(string), typeof(CustomPicker<T>), ".",
+        public static readonly BindableProperty PropertyNameProperty = BindableProperty.Create(nameof(DisplayPropertyName), typeof(string), typeof(CustomPicker<T>), ".",
             propertyChanged: (b, o, n) =>
             {
                 if (b is CustomPicker<T> sender)
