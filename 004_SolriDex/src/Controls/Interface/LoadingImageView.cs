@@ -22,10 +22,10 @@ namespace SolriDex.Controls.Interface
             });
 
         public static readonly BindableProperty ImgWidthProperty = BindableProperty.Create("ImgWidth",
-            typeof(double), typeof(LoadingImageView), 0.0);
+            typeof(double), typeof(LoadingImageView), -1.0);
 
         public static readonly BindableProperty ImgHeightProperty = BindableProperty.Create("ImgHeight",
-            typeof(double), typeof(LoadingImageView), 0.0);
+            typeof(double), typeof(LoadingImageView), -1.0);
 
 
         public double ImgWidth { get => (double)GetValue(ImgWidthProperty); set => SetValue(ImgWidthProperty, value); }
@@ -56,8 +56,8 @@ namespace SolriDex.Controls.Interface
                 Source = imagePath;
             }
 
-            // When skipped, ImgWidth and ImgHeight keep their default of 0, and that value is
-            // still bound to the image's size requests.
+            // When skipped, ImgWidth and ImgHeight keep their default of -1, which leaves the
+            // image's size requests unset.
             if (!skipSizingRequest)
             {
                 ImgWidth = width;
