@@ -216,12 +216,17 @@ namespace SolriDex.Controls.Interface
                 value = 0;
             }
 
+            if (value != Quantity)
+            {
+                InitialBinding = false;
+            }
             Quantity = value;
         }
 
         private void PlusButton_Clicked(object sender, EventArgs e)
         {
             // There is no upper bound. The addition follows unchecked long arithmetic.
+            InitialBinding = false;
             Quantity += StepSize;
         }
 
@@ -232,6 +237,7 @@ namespace SolriDex.Controls.Interface
         /// </summary>
         private void MinusButton_Clicked(object sender, EventArgs e)
         {
+            InitialBinding = false;
             if ((Quantity - StepSize) < 0)
             {
                 // DeleteTriggered is raised before Quantity is set to 0, and its event args are
