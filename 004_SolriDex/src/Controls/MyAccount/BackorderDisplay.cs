@@ -130,13 +130,11 @@ namespace SolriDex.Controls.MyAccount
         /// </summary>
         string GetDateDisplay(OrdInfoLineViewModel backorder, int daysToAdd)
         {
-            // The start date is formatted as stored, while the end date treats the stored value as
-            // UTC and converts it to local time first.
+            // The start and end dates are both formatted from the stored value as is.
             string dateString = backorder.POLineDateDue.ToShortDateString();
             if (daysToAdd > 0)
             {
-                var localDate = DateTime.SpecifyKind(backorder.POLineDateDue, DateTimeKind.Utc).ToLocalTime();
-                dateString += " - " + localDate.AddDays(daysToAdd).ToShortDateString();
+                dateString += " - " + backorder.POLineDateDue.AddDays(daysToAdd).ToShortDateString();
             }
 
             return dateString;
