@@ -281,11 +281,12 @@ namespace SolriDex.Controls.Products
         }
 
         /// <summary>
-        /// Fire-and-forget. A refresh that clears rows mid-request can make prices land on the
-        /// wrong rows. The bounds check only prevents going past the end.
+        /// Fire-and-forget. The batch's rows are captured before the request, so a refresh that
+        /// clears rows mid-request does not receive these prices. The bounds check only prevents going past the end.
         /// </summary>
         async void GetAndApplyPricing(IEnumerable<SimpleSku> items, int startIndex)
         {
+            var rows = ItemSource.Skip(startIndex).ToList();
             // `items` is enumerated again here. A lazy sequence would be re-evaluated.
             var prices = await PricingFunc(items.Select((i) => i.PartNo));
 
@@ -294,9 +295,9 @@ namespace SolriDex.Controls.Products
                 var priceList = prices.ToList();
                 for (var idx = 0; idx < priceList.Count(); idx++)
                 {
-                    if (ItemSource.Count() > startIndex + idx)
+                    if (rows.Count() > idx)
                     {
-                        ItemSource[startIndex + idx].Pricing = priceList[idx];
+                        rows[idx].Pricing = priceList[idx];
                     }
                 }
             }
