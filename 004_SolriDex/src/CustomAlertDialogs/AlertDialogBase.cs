@@ -44,7 +44,7 @@ namespace CustomAlertDialogs
         protected override bool OnBackgroundClicked()
         {
             // TrySetResult leaves an already completed task untouched instead of throwing.
-            if (PageClosedTaskCompletionSource.TrySetResult(false))
+            if (CloseWhenBackgroundIsClicked)
             {
                 PageClosedTaskCompletionSource.TrySetResult(false);
             }
