@@ -69,7 +69,8 @@ namespace SolriDex.Helpers
 			{
 				// Waits for the user's choice. "Go Offline" closes the popup and rebuilds the root
 				// page, which HandleInitialPage sets to the offline menu while there is no
-				// Internet.
+				// Internet. The flag is set first so that a reconnect during the wait is seen.
+				Connected = false;
 				await PopupHelper.ShowActionableLoader("\nYou have lost internet access.\nAttempting to reconnect...\n",
 										   new ActionParam("Go Offline", async () =>
 										   {
@@ -77,6 +78,7 @@ namespace SolriDex.Helpers
 											   beforeChangeFunc.Invoke();
 											   HandleInitialPage();
 										   }));
+				return;
 			}
 
 			// Updated after the branches so that they compare the new state with the old one.
