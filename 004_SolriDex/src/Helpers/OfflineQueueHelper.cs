@@ -128,7 +128,9 @@ namespace SolriDex.Helpers
 
         private static QueueableAction Dequeue(string username, string actionId)
         {
-            return Dequeue(username, QueuedActionsDict[username].IndexOf(QueuedActionsDict[username].FirstOrDefault(a => a.StorageId == actionId)));
+            int index = QueuedActionsDict[username].IndexOf(QueuedActionsDict[username].FirstOrDefault(a => a.StorageId == actionId));
+            if (index < 0) { return null; }
+            return Dequeue(username, index);
         }
 
         /// <summary>
