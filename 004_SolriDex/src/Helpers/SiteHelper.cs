@@ -12,9 +12,9 @@ namespace SolriDex.Helpers
     public static class SiteHelper
     {
         /// <summary>
-        /// Captures a run of word characters that follows "/search/".
+        /// Captures the text that follows "/search/", up to the next '/' or '?'.
         /// </summary>
-        private static readonly Regex StandardSearchRegex = new Regex(@"\/search\/([\w]+)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        private static readonly Regex StandardSearchRegex = new Regex(@"\/search\/([^\/?]+)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
         /// <summary>
         /// Only matches when a '/' follows the numeric category id.
         /// </summary>
@@ -259,8 +259,8 @@ namespace SolriDex.Helpers
                     var match = regex.Match(input);
                     if (match.Groups.Count > 0)
                     {
-                        // Group 1 is the text captured after "/search/". It holds word characters
-                        // only, so it stops at the first '/', '?' or space.
+                        // Group 1 is the text captured after "/search/". It stops at the first
+                        // '/' or '?', so spaces and hyphens are kept.
                         return match.Groups[1].Value;
                     }
                 }
