@@ -124,6 +124,7 @@ namespace SolriDex.Helpers
             // Each call replaces the source, so the messages only ever complete the most recent
             // request.
             SpeechTaskSource = new TaskCompletionSource<string>();
+            CurrentPhrase = null;
             var service = DependencyService.Get<ISpeechToText>();
             if (service != null)
             {
