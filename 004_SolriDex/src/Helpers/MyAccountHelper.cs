@@ -238,7 +238,7 @@ namespace SolriDex.Helpers
                 var helper = new OrderTemplateStorageHelper();
                 // Offline results are sorted by name; online results keep whatever order the API
                 // returns.
-                return helper.GetAll().OrderBy(t => t.Name);
+                return helper.GetAll()?.OrderBy(t => t.Name);
             }
         }
 

@@ -425,16 +425,15 @@ namespace SolriDex.Helpers.Storage.Base
         /// <param name="obj"></param>
         public virtual bool Insert(VMT obj)
         {
-            return Insert(obj.MapTo<DBT>());
+            return Insert(ToDBT(obj));
         }
 
         /// <summary>
-        /// Ignores the connection passed in and opens its own, so this does not join the caller's
-        /// transaction.
+        /// Uses the connection passed in, so this joins the caller's transaction.
         /// </summary>
         public virtual bool Insert(SQLiteConnection connection, VMT obj)
         {
-            return Insert(obj.MapTo<DBT>());
+            return Insert(connection, ToDBT(obj));
         }
 
         internal virtual bool InsertWithChildren(VMT obj, Action<SQLiteConnection, IEnumerable<object>, string> insertAllChildren, IEnumerable<object> items)
@@ -472,7 +471,8 @@ namespace SolriDex.Helpers.Storage.Base
 
         public virtual IEnumerable<VMT> GetAll()
         {
-            return ToVMTMulti(GetAllDBT());
+            var all = GetAllDBT();
+            return all == null ? null : ToVMTMulti(all);
         }
     }
 }
