@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Net;
 using ApiModels;
 using Plugin.Geolocator;
 using SolriDex.Controls;
@@ -70,7 +72,7 @@ namespace SolriDex.Pages
 
                     if (location != null)
                     {
-                        link = $"{googleMapsLinkBase}&origin={location.Latitude},{location.Longitude}&{GetDestinationString()}";
+                        link = $"{googleMapsLinkBase}&origin={location.Latitude.ToString(CultureInfo.InvariantCulture)},{location.Longitude.ToString(CultureInfo.InvariantCulture)}&{GetDestinationString()}";
                     }
                 }
             }
@@ -88,7 +90,7 @@ namespace SolriDex.Pages
         {
             // Spaces become '+' so each part reads as a query value; an empty part still leaves
             // its '+', e.g. "12 Main St", "Troy", "NY", "12180" gives "12+Main+St+Troy+NY+12180".
-            return $"destination={Branch.BranchAddress.IfNullOrEmpty("").Replace(' ', '+')}+{Branch.BranchCity.IfNullOrEmpty("").Replace(' ', '+')}+{Branch.BranchState.IfNullOrEmpty("").Replace(' ', '+')}+{Branch.BranchZip}";
+            return $"destination={WebUtility.UrlEncode(Branch.BranchAddress.IfNullOrEmpty(""))}+{WebUtility.UrlEncode(Branch.BranchCity.IfNullOrEmpty(""))}+{WebUtility.UrlEncode(Branch.BranchState.IfNullOrEmpty(""))}+{WebUtility.UrlEncode(Branch.BranchZip)}";
         }
 
         private void CallButton_Clicked(object sender, EventArgs e)
