@@ -71,11 +71,18 @@ namespace SolriDex.Pages
 
                 if (position != null)
                 {
-                    // A position with no matching address leaves the entry empty, since
-                    // FirstOrDefault yields null and PostalCode is read through ?.
-                    var address = (await locator.GetAddressesForPositionAsync(position, null)).FirstOrDefault();
+                    try
+                    {
+                        // A position with no matching address leaves the entry empty, since
+                        // FirstOrDefault yields null and PostalCode is read through ?.
+                        var address = (await locator.GetAddressesForPositionAsync(position, null)).FirstOrDefault();
 
-                    AddressEntry.Text = address?.PostalCode;
+                        AddressEntry.Text = address?.PostalCode;
+                    }
+                    catch (Exception ex)
+                    {
+                        ex.Log(nameof(BranchLocatorPage), nameof(Init) + " -> " + nameof(locator.GetAddressesForPositionAsync), "");
+                    }
                 }
 
                 CurrentLocationLink.IsVisible = true;
