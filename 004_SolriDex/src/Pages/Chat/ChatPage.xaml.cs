@@ -111,6 +111,7 @@ namespace SolriDex.Pages.Chat
             if (result.Item1 && _chatService != null)
             {               
                 // Subscribe before sending the request so the received event cannot be missed.
+                _chatService.OnChatRequestReceived -= ReceivedChatRequest;
                 _chatService.OnChatRequestReceived += ReceivedChatRequest;
                 _chatService?.RequestChatAsync(NameEntry.Text, InitialMessageEntry.Text);
             }
@@ -317,6 +318,13 @@ namespace SolriDex.Pages.Chat
             // true instead of false.
             if(_IsWaitingForOperator)
             {
+                _IsWaitingForOperator = false;
+                _PendingChatTimer?.Dispose();
+                _PendingChatTimer = null;
+                if (_chatService != null)
+                {
+                    _chatService.OnChatRequestAccepted -= ChatRequestAccepted;
+                }
                 _chatService?.TeminateChat(null, false);
             }
 
