@@ -368,6 +368,7 @@ namespace SolriDex.Pages.Checkout
 			if (Cart == null)
 			{
 				ItemLoader.IsVisible = false;
+				CheckoutEnabled = false;
 
 				await PopupHelper.Alert("Failed to retrieve cart.\n\nPlease try again.", "Error");
 
