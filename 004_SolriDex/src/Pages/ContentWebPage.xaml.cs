@@ -18,7 +18,7 @@ namespace SolriDex.Pages
             var builder = new UriBuilder(new Uri(address));
             // Keeps any existing query and adds the parameters asking the site for the page
             // without its usual frame.
-            builder.Query = $"{((builder.Query.IsNullOrEmpty()) ? "?" : builder.Query + "&")}layout=_layoutEmpty&forceLayout=true";
+            builder.Query = $"{((builder.Query.TrimStart('?').IsNullOrEmpty()) ? "" : builder.Query.TrimStart('?') + "&")}layout=_layoutEmpty&forceLayout=true";
             WebView.Source = new UrlWebViewSource() { Url = builder.ToString() };
             // Link taps go to the app's shared link handling.
             WebView.LinkClickOverride = LinkHelper.HandleDescriptionLinkClick;
