@@ -292,6 +292,7 @@ namespace SolriDex.Pages
             PromotionStack.Children.Clear();
             if (banners != null)
             {
+                PromotionStack.IsVisible = true;
                 FillBanners(banners);
             }
             else
