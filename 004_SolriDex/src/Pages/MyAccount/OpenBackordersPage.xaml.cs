@@ -42,6 +42,7 @@ namespace SolriDex.Pages.MyAccount
             var response = await ApiHelper.CurrentAccess.GetBackorders();
             Backorders = response?.OpenBackorders;
             BackOrderListView.ItemsSource = Backorders;
+            HandleFilter(FilterEntry.Text ?? string.Empty);
 
             // Display something different if there are no opens
             if (response != null && response.OpenBackorders.Count > 0)
