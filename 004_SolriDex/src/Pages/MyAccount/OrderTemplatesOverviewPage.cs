@@ -199,9 +199,9 @@ namespace SolriDex.Pages.MyAccount
                 
                 NoneFound.IsVisible = false;
                 var someSynced = (syncedHeaders?.Count() ?? 0) > 0;
-                // ItemsSource is a lazy Select, so the out-of-sync flags and promptSync are only
-                // worked out when the list enumerates it, and each later enumeration (SyncItems
-                // included) rebuilds the proxies.
+                // ItemsSource is built into a list here, so the out-of-sync flags and promptSync are
+                // worked out before the prompt check below, and later enumerations (SyncItems
+                // included) reuse the same proxies.
                 TemplateListView.ItemsSource = templateHeaders.Select(h =>
                 {
                     //see if synced
@@ -216,7 +216,7 @@ namespace SolriDex.Pages.MyAccount
                         promptSync = true;
                     
                     return new OrderTemplateHeaderProxy(h, synced != null, outOfSync);
-                });
+                }).ToList();
             }
             else
             {
@@ -225,8 +225,7 @@ namespace SolriDex.Pages.MyAccount
 
             TemplateListView.IsRefreshing = false;
 
-            // Because the projection above is deferred, this check can run before any row has been
-            // evaluated, and promptSync may still be false here.
+            // Every row has been evaluated above, so promptSync reflects all headers here.
             if (promptSync != null && (bool)promptSync)
             {
                 OfflineQueueHelper.HandleOutOfSyncItems(() => SyncItems());
@@ -274,7 +273,7 @@ namespace SolriDex.Pages.MyAccount
         /// </summary>
         private async void SyncItems()
         {
-            // This reads the lazy projection over the last loaded headers. It is null until
+            // This reads the proxies built from the last loaded headers. It is null until
             // GetHeaders has loaded at least one header.
             var templates = TemplateListView.ItemsSource as IEnumerable<OrderTemplateHeaderProxy>;
             // headerCount is the total used for the progress text and the percentage. A value of
@@ -291,10 +290,7 @@ namespace SolriDex.Pages.MyAccount
                 bool storedSuccessfully = true; 
                 var storage = new OrderTemplateStorageHelper();
                 var detailStorage = new OrderTemplateDetailStorageHelper();
-                
-                //empty tables
-                storage.EmptyTable();
-                detailStorage.EmptyTable();
+                var pendingInserts = new List<Func<bool>>();
                 
                 //go through templates and save
                 foreach (var template in templates)
@@ -310,14 +306,14 @@ namespace SolriDex.Pages.MyAccount
                         //get order template
                         var templateDetail = await ApiHelper.CurrentAccess.GetOrderTemplate(template.UID, 30);
                         
-                        //save to local database
-                        if (templateDetail == null || 
-                            !storage.Insert(template.Header) ||
-                            !detailStorage.Insert(templateDetail, template.UID.ToString()))
+                        //queue save to local database
+                        if (templateDetail == null)
                         {
                             storedSuccessfully = false;
                             break;
                         }
+                        pendingInserts.Add(() => storage.Insert(template.Header) &&
+                            detailStorage.Insert(templateDetail, template.UID.ToString()));
                     }
                     catch (Exception ex)
                     {
@@ -329,6 +325,17 @@ namespace SolriDex.Pages.MyAccount
                     }
                 }
                 
+                //replace stored templates only when every download succeeded
+                if (storedSuccessfully)
+                {
+                    //empty tables
+                    storage.EmptyTable();
+                    detailStorage.EmptyTable();
+
+                    //save to local database
+                    storedSuccessfully = pendingInserts.All(insert => insert());
+                }
+
                 //hide loader
                 await PopupHelper.HideProgressLoader();
 

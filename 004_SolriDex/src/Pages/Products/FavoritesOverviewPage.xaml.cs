@@ -142,7 +142,7 @@ namespace SolriDex.Pages.Products
                 var storage = new FavoritesCategoryStorageHelper();
                 var detailStorage = new SimpleSkuStorageHelper();
                 var pricingStorage = new FavoritesPriceDisplayStorageHelper();
-                storage.EmptyTable();
+                var pendingInserts = new List<Func<bool>>();
 
                 foreach (var list in Categories)
                 {
@@ -155,22 +155,12 @@ namespace SolriDex.Pages.Products
                         bool failure = false;
                         if (items != null)
                         {
-                            if (storage.Insert(list.Category))
-                            {
-                                if (detailStorage.UpsertForFavoriteItems(items, list.CatId.ToString()))
-                                {
-                                    var pricing = await ApiHelper.CurrentAccess.GetPriceForItems(items.Select(item => item.PartNo));
-                                    failure = !pricingStorage.UpsertAll(pricing);
-                                }
-                                else
-                                {
-                                    failure = true;
-                                }
-                            }
-                            else
-                            {
-                                failure = true;
-                            }
+                            var pricing = await ApiHelper.CurrentAccess.GetPriceForItems(items.Select(item => item.PartNo));
+                            failure = pricing == null;
+                            // Stored only once every category has downloaded.
+                            pendingInserts.Add(() => storage.Insert(list.Category) &&
+                                detailStorage.UpsertForFavoriteItems(items, list.CatId.ToString()) &&
+                                pricingStorage.UpsertAll(pricing));
                         }
                         else
                         {
@@ -189,6 +179,12 @@ namespace SolriDex.Pages.Products
                         ex.Log("FavoritesOverviewPage", "SyncItems");
                         break;
                     }
+                }
+
+                if (success)
+                {
+                    storage.EmptyTable();
+                    success = pendingInserts.All(insert => insert());
                 }
 
                 await PopupHelper.HideProgressLoader();

@@ -312,7 +312,7 @@ namespace SolriDex.Pages.WishLists
 
         /// <summary>
         /// Downloads every listed wish list, its items and their prices for offline use. The
-        /// stored copies are replaced as a whole; a failure leaves nothing stored.
+        /// stored copies are replaced as a whole, and only once every download has succeeded.
         /// </summary>
         private async void SyncItems()
         {
@@ -330,9 +330,7 @@ namespace SolriDex.Pages.WishLists
                 var storage = new WishListHeaderStorageHelper();
                 var detailStorage = new WishListModelStorageHelper();
                 var pricingStorage = new WishListPriceDisplayStorageHelper();
-
-                storage.EmptyTable();
-                detailStorage.EmptyTable();
+                var pendingInserts = new List<Func<bool>>();
 
                 foreach (var list in lists)
                 {
@@ -342,13 +340,7 @@ namespace SolriDex.Pages.WishLists
                         progressLoaderView.Text = string.Format(textTemplate, index++, total);
 
                         var wishList = await ApiHelper.CurrentAccess.GetWishList(list.Header.Id);
-
-                        // Items are stored under the list's id, which is how the offline detail
-                        // page finds them. The header stored is the one fetched with the items, so
-                        // its date matches them even if the list changed since the rows loaded.
-                        if (wishList == null ||
-                            !storage.Insert(wishList.Header) ||
-                            !detailStorage.Insert(wishList, list.Header.Id.ToString()))
+                        if (wishList == null)
                         {
                             storedSuccessfully = false;
                             break;
@@ -356,15 +348,23 @@ namespace SolriDex.Pages.WishLists
 
                         // Custom items have no catalog price, as on the detail page.
                         var partNos = wishList.Items?.Where(i => !i.IsCustom).Select(i => i.PartNo).ToList();
+                        IEnumerable<PriceDisplay> pricing = null;
                         if (partNos != null && partNos.Count > 0)
                         {
-                            var pricing = await ApiHelper.CurrentAccess.GetPriceForItems(partNos);
-                            if (pricing == null || !pricingStorage.UpsertAll(pricing))
+                            pricing = await ApiHelper.CurrentAccess.GetPriceForItems(partNos);
+                            if (pricing == null)
                             {
                                 storedSuccessfully = false;
                                 break;
                             }
                         }
+
+                        // Items are stored under the list's id, which is how the offline detail
+                        // page finds them. The header stored is the one fetched with the items, so
+                        // its date matches them even if the list changed since the rows loaded.
+                        pendingInserts.Add(() => storage.Insert(wishList.Header) &&
+                            detailStorage.Insert(wishList, list.Header.Id.ToString()) &&
+                            (pricing == null || pricingStorage.UpsertAll(pricing)));
                     }
                     catch (Exception ex)
                     {
@@ -372,6 +372,13 @@ namespace SolriDex.Pages.WishLists
                         ex.Log(nameof(WishListsPage), nameof(SyncItems));
                         break;
                     }
+                }
+
+                if (storedSuccessfully)
+                {
+                    storage.EmptyTable();
+                    detailStorage.EmptyTable();
+                    storedSuccessfully = pendingInserts.All(insert => insert());
                 }
 
                 await PopupHelper.HideProgressLoader();
@@ -384,8 +391,6 @@ namespace SolriDex.Pages.WishLists
                 }
                 else
                 {
-                    storage.EmptyTable();
-                    detailStorage.EmptyTable();
                     MessageHelper.ShortToast("Failed to sync wish lists. Please try again.");
                 }
             }
