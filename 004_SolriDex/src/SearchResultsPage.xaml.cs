@@ -91,6 +91,7 @@ namespace SolriDex
         async Task<IEnumerable<SimpleSku>> Refresh()
         {
             SearchParams.PageNumber = 1;
+            ItemsToAdd?.Clear();
             SearchReturnModel searchResults = await SearchItems(true);
 
             if (searchResults != null)
@@ -285,7 +286,7 @@ namespace SolriDex
         /// <summary>
         /// This recurses only while the user is still waiting at the bottom (HitBottom).
         /// AddItemsToList clears HitBottom when it actually adds items, which ends the chain. An
-        /// error also stops it, so a failing request is not retried in a loop.
+        /// error or an empty page also stops it, so such a request is not retried in a loop.
         /// </summary>
         async void SearchFromScroll()
         {
@@ -307,7 +308,7 @@ namespace SolriDex
                 shownError = true;
             }
 
-            if (!shownError && HitBottom && MaxResults > ShownResults)
+            if (!shownError && HitBottom && MaxResults > ShownResults && newResults.SearchResults.SkuDetails.Count() > 0)
             {
                 AddItemsToList();
                 SearchFromScroll();
