@@ -47,7 +47,7 @@ namespace SolriDex.Services
                 {
                     imageType = ImageType.JPEG;
                 }
-                else if (mod > 3 && fileBytes[0] == 0xFF && fileBytes[1] == 0xD8 && fileBytes[2] == 0xFF && fileBytes[3] == 0xFF)
+                else if (mod > 3 && fileBytes[0] == 0xFF && fileBytes[1] == 0xD8 && fileBytes[2] == 0xFF && (fileBytes[3] == 0xFF || fileBytes[3] == 0xE1))
                 {
                     imageType = ImageType.JPEG2;
                 }
