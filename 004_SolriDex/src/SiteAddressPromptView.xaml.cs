@@ -21,6 +21,7 @@ namespace SolriDex
             InitializeComponent();
 
             InputEntry.Text = lastSiteEntry ?? string.Empty;
+            TextInputResult = InputEntry.Text;
 
             SaveButton.Clicked += SaveButtonClicked;
             InputEntry.TextChanged += InputEntry_TextChanged;
