@@ -67,9 +67,9 @@ namespace SolriDex
             SiteAddressPrompt = siteAddrPromptView.GetInputAlertDialog<string>();
             SiteAddressPrompt.Appearing += (sender, result) => siteAddrPromptView.OnAppearingAction();
 
-            // The dialog's close task completes only when the view sends a result; SetResult
-            // throws if the view sends twice for the same dialog.
-            siteAddrPromptView.SendResult += (sender, result) => SiteAddressPrompt.PageClosedTaskCompletionSource.SetResult(result);
+            // The dialog's close task completes only when the view sends a result; later sends
+            // for the same dialog are ignored.
+            siteAddrPromptView.SendResult += (sender, result) => SiteAddressPrompt.PageClosedTaskCompletionSource.TrySetResult(result);
 
             await PopupHelper.AddPopup(SiteAddressPrompt);
             var promptResult = await SiteAddressPrompt.PageClosedTask;
