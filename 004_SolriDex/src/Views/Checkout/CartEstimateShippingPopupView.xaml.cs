@@ -32,6 +32,7 @@ namespace SolriDex.Views.Checkout
 
         private LoadingLayout Loader { get; set; }
         private ShipChargeModel ShippingInfo { get; set; }
+        private int _estimateRequestId;
 
         //Bottom area
         private PopupFooter _PopupFooter { get; set; }
@@ -85,19 +86,25 @@ namespace SolriDex.Views.Checkout
             {
                 // Clearing first means a repeated estimate swaps in a new picker rather than
                 // stacking a second one under the old one.
+                int requestId = ++_estimateRequestId;
                 ResultStackLayout.Children.Clear();
                 Loader = new LoadingLayout() { HorizontalOptions = LayoutOptions.CenterAndExpand };
                 ResultStackLayout.Children.Add(Loader);
 
                 // Each run replaces ShippingInfo, so confirming sends only the latest estimate. A
                 // null result leaves ShippingInfo null, and Ok then returns null just like Cancel.
-                ShippingInfo = await ApiHelper.CurrentAccess.EstimateShipping(new EstimateShippingModel()
+                var shippingInfo = await ApiHelper.CurrentAccess.EstimateShipping(new EstimateShippingModel()
                 {
                     Address = new AddressInfo()
                     {
                         Zip = ZipEntry.Text
                     }
                 });
+
+                if (requestId != _estimateRequestId)
+                    return;
+
+                ShippingInfo = shippingInfo;
 
                 // The loader is removed on both outcomes before the picker or the error toast
                 // appears.
