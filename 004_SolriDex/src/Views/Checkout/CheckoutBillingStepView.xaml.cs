@@ -298,7 +298,7 @@ namespace SolriDex.Views.Checkout
             {
                 PaymentMethodPicker.SelectedItem = Checkout.PmtOptions.Find(p => p.PmtType == Checkout.Head.PaymentMethod);
             }
-            else if (Checkout.SpendingLimitInfo.IsOverLimit)
+            else if (Checkout.SpendingLimitInfo != null && Checkout.SpendingLimitInfo.IsOverLimit)
             {
                 PaymentMethodPicker.SelectedItem = Checkout.PmtOptions.Find(p => p.PmtType == PaymentTypes.OnAccount);
             }
@@ -377,7 +377,7 @@ namespace SolriDex.Views.Checkout
             {
                 // Over the spending limit only On Account is accepted; any other choice shows an
                 // alert and clears the picker, which raises this handler again with a null option.
-                if (Checkout.SpendingLimitInfo.IsOverLimit && selectedOption.PmtType != PaymentTypes.OnAccount)
+                if (Checkout.SpendingLimitInfo != null && Checkout.SpendingLimitInfo.IsOverLimit && selectedOption.PmtType != PaymentTypes.OnAccount)
                 {
                     await PopupHelper.Alert("This purchase requires approval and must use the On Account payment method.", "", "Close");
                     PaymentMethodPicker.SelectedIndex = -1;
@@ -537,9 +537,9 @@ namespace SolriDex.Views.Checkout
         /// <param name="e"></param>
         private void ContinueButton_Clicked(object sender, EventArgs e)
         {
-            // Items is read without a null check here, so this relies on the shipping list already
-            // having been set.
-            if (ShippingPicker.Items.Count() > 0)
+            // Items stays unset when the shipping estimate failed, so it is checked for null
+            // before it is counted.
+            if (ShippingPicker.Items != null && ShippingPicker.Items.Count() > 0)
             {
                 if (ValidateStep())
                 {
