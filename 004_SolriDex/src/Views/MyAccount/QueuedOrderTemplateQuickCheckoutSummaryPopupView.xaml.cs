@@ -353,7 +353,7 @@ namespace SolriDex.Views.MyAccount
                 if (doAlert)
                 {
                     await PopupHelper.Alert("Queued Quick Checkout has failed.\n\nPlease try again, or contact us for assistance.", "", "Close");
-                    CompletionSource.SetResult(false);
+                    CompletionSource.TrySetResult(false);
                 }
 
             }
