@@ -43,7 +43,8 @@ namespace SolriDex.Droid.Services
 
             // Both bitmaps are recycled here, so a Bitmap passed in by the caller is unusable
             // afterwards.
-            originalImage.Recycle();
+            if (!resizedImage.Equals(originalImage))
+                originalImage.Recycle();
 
             using (MemoryStream ms = new MemoryStream())
             {
