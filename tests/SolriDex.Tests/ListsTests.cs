@@ -126,7 +126,7 @@ namespace SolriDex.Tests
             Assert.Contains("Tool crib | " + Today + " | Not Synced", screen);
 
             screen = Tap(screen, "Van shelving", 2);
-            Type(screen, "Wish List Name", "Van racks");
+            Type(screen, "Wish List Name", "Van racks 1/2");
             screen = Tap(Tap(screen, "SAVE"), "Tool crib", 1);
             Assert.Contains("Are you sure you want to delete the Wish List 'Tool crib'?", screen);
             screen = Do("answer Yes");
@@ -134,7 +134,7 @@ namespace SolriDex.Tests
 
             screen = Bar(screen, "Sync");
             Assert.Contains("toast: Successfully synced wish lists.", screen);
-            Assert.Contains("Van racks | " + Today + " | Synced", screen);
+            Assert.Contains("Van racks 1/2 | " + Today + " | Synced", screen);
 
             screen = OfflineTo("Wish Lists");
             Assert.Contains("Van racks", screen);

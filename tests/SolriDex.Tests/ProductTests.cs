@@ -93,6 +93,12 @@ namespace SolriDex.Tests
                 Assert.Contains("== valve (SearchResultsPage)", screen);
                 Assert.Contains("2 Results", screen);
             }
+            using (var phone = store.NewPhone())
+            {
+                // Both words are searched, and their one result opens at once.
+                var screen = Open(phone, "https://store.api.example/products/search/copper%20pipe");
+                Assert.Contains("== Copper pipe type L 3/4 in x 10 ft (SkuDetailPage)", screen);
+            }
         }
 
         [Fact]
