@@ -1,5 +1,5 @@
 // Stand-in for the Android phone: the device services the Android head registers with
-// DependencyService (PLATFORM.md §1), answered by the phone's own hardware stand-ins.
+// DependencyService, answered by the phone's own hardware stand-ins.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -147,7 +147,7 @@ namespace Phone
     }
 
     /// <summary>The recognizer and MainActivity's part in speech: the results go out as STT then
-    /// FINAL, or CANCELED, with IMessageSender as the sender type (PLATFORM.md §3.3).</summary>
+    /// FINAL, or CANCELED, with IMessageSender as the sender type.</summary>
     sealed class SpeechToText : ISpeechToText, IMessageSender
     {
         public bool Listening { get; private set; }

@@ -9,7 +9,7 @@ using Xunit;
 namespace SolriDex.Tests
 {
     /// <summary>
-    /// The session and account jobs (J01–J13) on the users of store.json; casey and sam are used
+    /// The session and account jobs on the users of store.json; casey and sam are used
     /// only here, as the tests change them.
     /// </summary>
     [Collection("phone")]
@@ -71,7 +71,7 @@ namespace SolriDex.Tests
             return Tap(screen, "Register");
         }
 
-        /// <summary>J01: the checked-in config is the non-master one: no site address to ask for or change.</summary>
+        /// <summary>The checked-in config is the non-master one: no site address to ask for or change.</summary>
         [Fact]
         public void StartsOnTheBuiltInStoreAddress()
         {
@@ -81,7 +81,7 @@ namespace SolriDex.Tests
             Assert.Equal("store.api.example", phone.Run(() => StorageHelper.GetApiAddress()));
         }
 
-        /// <summary>J02: a wrong password is refused, the right one logs in with the user's customer code.</summary>
+        /// <summary>A wrong password is refused, the right one logs in with the user's customer code.</summary>
         [Fact]
         public void LogsInWithUserNameAndPassword()
         {
@@ -119,7 +119,7 @@ namespace SolriDex.Tests
             return menu;
         }
 
-        /// <summary>J03: the fingerprint is offered once a password login has saved the credentials,
+        /// <summary>The fingerprint is offered once a password login has saved the credentials,
         /// which needs an enrolled fingerprint; a failed scan leaves the user logged out.</summary>
         [Fact]
         public void LogsInWithAFingerprint()
@@ -146,7 +146,7 @@ namespace SolriDex.Tests
             Assert.Contains("| Logout", Do("menu"));
         }
 
-        /// <summary>J04: an expired access token is refreshed unseen; once the refresh token has
+        /// <summary>An expired access token is refreshed unseen; once the refresh token has
         /// expired too, one login popup, shared by the calls waiting, signs in again.</summary>
         [Fact]
         public void SignsInAgainWhenTheSessionHasExpired()
@@ -174,7 +174,7 @@ namespace SolriDex.Tests
             Assert.Contains("jamie.lee@acme.example", Tap(screen, "My Profile"));
         }
 
-        /// <summary>J05: a guest opening My Account logs in first; its Log Out leaves an anonymous session.</summary>
+        /// <summary>A guest opening My Account logs in first; its Log Out leaves an anonymous session.</summary>
         [Fact]
         public void LogsOut()
         {
@@ -188,7 +188,7 @@ namespace SolriDex.Tests
             Assert.Contains("| Login", Do("menu"));
         }
 
-        /// <summary>J06: a bad email is caught, a taken one offers a password reset, a new one gets a PIN.</summary>
+        /// <summary>A bad email is caught, a taken one offers a password reset, a new one gets a PIN.</summary>
         [Fact]
         public void RequestsANewAccount()
         {
@@ -204,7 +204,7 @@ namespace SolriDex.Tests
             Assert.Matches(@"^\d{5}$", Pin("ana.ruiz@mail.example"));
         }
 
-        /// <summary>J07: an empty or wrong PIN is refused, the mail is sent again, and Change Email
+        /// <summary>An empty or wrong PIN is refused, the mail is sent again, and Change Email
         /// cancels the registration and goes back to the form.</summary>
         [Fact]
         public void ChecksResendsAndCancelsTheRegistrationPin()
@@ -228,7 +228,7 @@ namespace SolriDex.Tests
             Assert.Contains("not found or was cancelled", Tap(screen, "Check PIN"));
         }
 
-        /// <summary>J08: each registration step checks its fields, and Finish creates the account and logs in.</summary>
+        /// <summary>Each registration step checks its fields, and Finish creates the account and logs in.</summary>
         [Fact]
         public void CompletesTheRegistrationSteps()
         {
@@ -263,7 +263,7 @@ namespace SolriDex.Tests
             Assert.Contains("noor.haddad@mail.example (WEB)", Menu("| My Account"));
         }
 
-        /// <summary>J09: an unknown email and a wrong PIN are refused; the right PIN lets sam set a new
+        /// <summary>An unknown email and a wrong PIN are refused; the right PIN lets sam set a new
         /// password, and only the new one logs in.</summary>
         [Fact]
         public void ResetsAForgottenPassword()
@@ -293,7 +293,7 @@ namespace SolriDex.Tests
             Assert.Contains("(HomePage)", Tap(screen, "Sign In"));
         }
 
-        /// <summary>J10: casey acts for her second customer code and back.</summary>
+        /// <summary>Casey acts for her second customer code and back.</summary>
         [Fact]
         public void SwitchesTheActiveCustomerCode()
         {
@@ -307,7 +307,7 @@ namespace SolriDex.Tests
             Assert.Contains("(ACME01)\nAcme Builders", Pick(screen, "picker", "ACME01 - Acme Builders"));
         }
 
-        /// <summary>J11: the rep acts for one of his customers, then returns to his default customer.</summary>
+        /// <summary>The rep acts for one of his customers, then returns to his default customer.</summary>
         [Fact]
         public void ActsForACustomerAsSalesRep()
         {
@@ -325,7 +325,7 @@ namespace SolriDex.Tests
             Assert.Contains("chris.vega@solri.example (HOUSE)", screen);
         }
 
-        /// <summary>J12: casey edits her profile; an email of another account is refused.</summary>
+        /// <summary>Casey edits her profile; an email of another account is refused.</summary>
         [Fact]
         public void EditsMyProfile()
         {
@@ -348,7 +348,7 @@ namespace SolriDex.Tests
             Assert.Contains("picker \"\": Customer pickup", screen);
         }
 
-        /// <summary>J13: turning off the checkout password needs a login (declining it turns the switch
+        /// <summary>Turning off the checkout password needs a login (declining it turns the switch
         /// back on), not again within five minutes; Clear Synced Data empties the synced tables.</summary>
         [Fact]
         public void KeepsPreferencesAndClearsSyncedData()

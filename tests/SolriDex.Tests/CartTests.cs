@@ -2,7 +2,7 @@ using Xunit;
 
 namespace SolriDex.Tests
 {
-    /// <summary>The cart and checkout jobs J26-J32 on the phone against the store's server.</summary>
+    /// <summary>The cart and checkout jobs on the phone against the store's server.</summary>
     [Collection("phone")]
     public class CartTests
     {
@@ -52,7 +52,7 @@ namespace SolriDex.Tests
             return phone.Do("back");
         }
 
-        /// <summary>J26: from a list (the purchase multiple), from the added-to-cart suggestions and from the
+        /// <summary>From a list (the purchase multiple), from the added-to-cart suggestions and from the
         /// detail page, where a quantity off the multiple is refused; the toolbar badge counts the lines.</summary>
         [Fact]
         public void AddsFromListsSuggestionsAndDetail()
@@ -83,7 +83,7 @@ namespace SolriDex.Tests
             }
         }
 
-        /// <summary>J27: quantities (a price break), a line note, saving, deleting a line, the minimum order
+        /// <summary>Quantities (a price break), a line note, saving, deleting a line, the minimum order
         /// the cart checks before checkout, and clearing the cart.</summary>
         [Fact]
         public void EditsTheCart()
@@ -128,7 +128,7 @@ namespace SolriDex.Tests
             return Tap(phone, Tap(phone, screen, "hold: Add To Cart"), "View Cart");
         }
 
-        /// <summary>J28: unknown, expired and too-small-order coupons are refused with the server's reason;
+        /// <summary>Unknown, expired and too-small-order coupons are refused with the server's reason;
         /// a usable one takes its value off the total, and removing it takes it off the order too.</summary>
         [Fact]
         public void AppliesAndRemovesACoupon()
@@ -157,7 +157,7 @@ namespace SolriDex.Tests
             }
         }
 
-        /// <summary>J29: the shipping options for a postal code, priced from the cart's weight, and the chosen
+        /// <summary>The shipping options for a postal code, priced from the cart's weight, and the chosen
         /// one in the cart's totals.</summary>
         [Fact]
         public void EstimatesShipping()
@@ -180,7 +180,7 @@ namespace SolriDex.Tests
         static string Fill(Phone.Phone phone, string screen, string label, string text) =>
             phone.Do("type " + After(screen, "\n" + label + "\n", "entry") + " " + text);
 
-        /// <summary>J30 as a guest: a typed ship-to address (the name left out at first), UPS Ground, a card
+        /// <summary>As a guest: a typed ship-to address (the name left out at first), UPS Ground, a card
         /// the server declines, then one it takes; the totals taxed by the address's state.</summary>
         [Fact]
         public void ChecksOutAsAGuestWithACard()
@@ -222,7 +222,7 @@ namespace SolriDex.Tests
             }
         }
 
-        /// <summary>J31 with J30's pickup and PO: an order over the buyer's $250 limit must be paid on account,
+        /// <summary>With a pickup and a PO: an order over the buyer's $250 limit must be paid on account,
         /// needs the PO its customer requires, and goes to the chosen approver instead of being placed.</summary>
         [Fact]
         public void SubmitsAnOrderOverTheLimitForApproval()
@@ -255,7 +255,7 @@ namespace SolriDex.Tests
             }
         }
 
-        /// <summary>J32: the cart's menu offers express checkout to a user whose defaults can place the order;
+        /// <summary>The cart's menu offers express checkout to a user whose defaults can place the order;
         /// only the PO is asked for, and the order ships to the default address on account.</summary>
         [Fact]
         public void ChecksOutExpressWithAPO()

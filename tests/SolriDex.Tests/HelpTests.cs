@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SolriDex.Tests
 {
-    /// <summary>Help and contact (J54–J59): chat with an operator, contact us, branch locator,
+    /// <summary>Help and contact: chat with an operator, contact us, branch locator,
     /// help and FAQ, web content from a banner, the "what's new" tour; 003's ChatService as the
     /// app uses it and 002's report of an unhandled exception.</summary>
     [Collection("phone")]

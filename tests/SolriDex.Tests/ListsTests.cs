@@ -4,7 +4,7 @@ using Xunit;
 
 namespace SolriDex.Tests
 {
-    /// <summary>Jobs J33–J41 (favourites, wish lists, order templates, frequent purchases) from the
+    /// <summary>Favourites, wish lists, order templates and frequent purchases from the
     /// start, signed in through My Account; offline copies are read back after "Go Offline". Each
     /// test keeps to lists no other test changes, as the store is shared.</summary>
     [Collection("phone")]
@@ -67,7 +67,7 @@ namespace SolriDex.Tests
             return screen;
         }
 
-        /// <summary>J33: SkuDetail's "Add to..." Favorites ticks the categories holding the item;
+        /// <summary>SkuDetail's "Add to..." Favorites ticks the categories holding the item;
         /// unticking one and naming a new one moves the item.</summary>
         [Fact]
         public void FavouriteCategoriesTakeAndDropAnItem()
@@ -88,7 +88,7 @@ namespace SolriDex.Tests
             Assert.Contains("Bolts | ✓", screen);
         }
 
-        /// <summary>J34: Sync stores the categories, their items and prices; offline they are read
+        /// <summary>Sync stores the categories, their items and prices; offline they are read
         /// back from SQLite, and an item tapped offline is offered to the queue.</summary>
         [Fact]
         public void FavouritesSyncAndReadBackOffline()
@@ -108,7 +108,7 @@ namespace SolriDex.Tests
             Assert.Contains("Enter Quantity", Tap(screen, "Item # SG-CLR"));
         }
 
-        /// <summary>J35: create (a blank name first), rename and delete wish lists, then sync them
+        /// <summary>Create (a blank name first), rename and delete wish lists, then sync them
         /// and read them back offline.</summary>
         [Fact]
         public void WishListsAreManagedAndSynced()
@@ -141,7 +141,7 @@ namespace SolriDex.Tests
             Assert.DoesNotContain("Van shelving", screen);
         }
 
-        /// <summary>J36: one wish list: stock and non-stock items, a quantity and a note, save,
+        /// <summary>One wish list: stock and non-stock items, a quantity and a note, save,
         /// delete, a quote request and the priced items into the cart.</summary>
         [Fact]
         public void OneWishListIsEditedQuotedAndAddedToTheCart()
@@ -188,7 +188,7 @@ namespace SolriDex.Tests
             Assert.Contains("toast: Items have been added to your cart", Tap(screen, "ADD 1/2"));
         }
 
-        /// <summary>J37: "Add to..." Wish List from a product, into a new list made for it.</summary>
+        /// <summary>"Add to..." Wish List from a product, into a new list made for it.</summary>
         [Fact]
         public void AProductGoesIntoANewWishList()
         {
@@ -207,7 +207,7 @@ namespace SolriDex.Tests
             Assert.Contains("Total:\n$42.60", screen);
         }
 
-        /// <summary>J38: Sync stores the templates with their lines; offline they are read back.</summary>
+        /// <summary>Sync stores the templates with their lines; offline they are read back.</summary>
         [Fact]
         public void OrderTemplatesSyncAndReadBackOffline()
         {
@@ -224,7 +224,7 @@ namespace SolriDex.Tests
             Assert.Contains("GL-NIT-L | Nitrile gloves, large (box of 100)", screen);
         }
 
-        /// <summary>J39: a template's lines at the quantities chosen (none at all first) go into
+        /// <summary>A template's lines at the quantities chosen (none at all first) go into
         /// the cart.</summary>
         [Fact]
         public void ATemplatesItemsGoIntoTheCart()
@@ -242,7 +242,7 @@ namespace SolriDex.Tests
             Assert.Matches(@"Part # JB-4SQ\n(.*\n){3}.*entry """": \d+", Bar(screen, "Cart"));
         }
 
-        /// <summary>J40: a template's quick checkout: the summary the store computes, then the order.</summary>
+        /// <summary>A template's quick checkout: the summary the store computes, then the order.</summary>
         [Fact]
         public void ATemplateIsCheckedOutQuickly()
         {
@@ -256,7 +256,7 @@ namespace SolriDex.Tests
             Assert.Contains("(OrderTemplateDetailPage)", Do("answer Close"));
         }
 
-        /// <summary>J41: frequent purchases list what the customer ordered; one goes back into the cart.</summary>
+        /// <summary>Frequent purchases list what the customer ordered; one goes back into the cart.</summary>
         [Fact]
         public void AFrequentPurchaseIsReordered()
         {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SolriDex.Tests
 {
-    /// <summary>Jobs J42–J50: My Account and the account's history, for the store's admin (Pat,
+    /// <summary>My Account and the account's history, for the store's admin (Pat,
     /// every role), buyer (Jamie, AcctRecentOrders only) and super (Dana, SuperAdmin of Bolt Electric).
     /// Dates in store.json count back from today.</summary>
     [Collection("phone")]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SolriDex.Tests
 {
-    /// <summary>Finding products (J14-J25): home, deep links, categories, search, results, voice,
+    /// <summary>Finding products: home, deep links, categories, search, results, voice,
     /// scanner, product detail, image, accessories, stock per branch, help finding a part.</summary>
     [Collection("phone")]
     public class ProductTests
@@ -60,7 +60,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J14_HomeShowsCategoriesBannersRecentlyViewedAndTheSignInBanner()
+        public void HomeShowsCategoriesBannersRecentlyViewedAndTheSignInBanner()
         {
             using var phone = store.NewPhone();
             var screen = Open(phone);
@@ -79,7 +79,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J15_DeepLinksOpenTheItemAndTheSearchTheyName()
+        public void DeepLinksOpenTheItemAndTheSearchTheyName()
         {
             using (var phone = store.NewPhone())
             {
@@ -102,7 +102,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J16_CategoriesLeadDownToTheirItems()
+        public void CategoriesLeadDownToTheirItems()
         {
             using var phone = store.NewPhone();
             var screen = Tap(phone, Open(phone), "| Plumbing");
@@ -116,7 +116,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J17_SearchSuggestsItemsCategoriesAndKeepsRecentSearches()
+        public void SearchSuggestsItemsCategoriesAndKeepsRecentSearches()
         {
             using var phone = store.NewPhone();
             var screen = Tap(phone, Open(phone), "entry \"Search\"");
@@ -138,7 +138,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J18_ResultsFilterByStockAndSortByPrice()
+        public void ResultsFilterByStockAndSortByPrice()
         {
             using var phone = store.NewPhone();
             var screen = Search(phone, Open(phone), "copper");
@@ -152,7 +152,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J19_VoiceSearchRunsWhatWasSaid()
+        public void VoiceSearchRunsWhatWasSaid()
         {
             using var phone = store.NewPhone();
             Assert.Contains("use the speech?", Tap(phone, Open(phone), "icon_speech.png"));
@@ -164,7 +164,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J20_ScanningAPartNumberOpensTheItem()
+        public void ScanningAPartNumberOpensTheItem()
         {
             using var phone = store.NewPhone();
             Assert.Contains("use the camera?", Tap(phone, Open(phone), "barcode.png"));
@@ -173,7 +173,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J21_DetailShowsTheUsersPricesAndTheItemsSpecs()
+        public void DetailShowsTheUsersPricesAndTheItemsSpecs()
         {
             using var phone = store.NewPhone();
             Open(phone);
@@ -189,7 +189,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J22_TheSwipedPictureOpensLarge()
+        public void TheSwipedPictureOpensLarge()
         {
             using var phone = store.NewPhone();
             var screen = Open(phone, "https://store.api.example/itemdetail?itemcode=DR-20V");
@@ -199,7 +199,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J23_AccessoriesListTheItemsThatGoWithIt()
+        public void AccessoriesListTheItemsThatGoWithIt()
         {
             using var phone = store.NewPhone();
             var screen = Open(phone, "https://store.api.example/itemdetail?itemcode=DR-20V");
@@ -212,7 +212,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J24_StockIsShownPerBranch()
+        public void StockIsShownPerBranch()
         {
             using var phone = store.NewPhone();
             Open(phone);
@@ -224,7 +224,7 @@ namespace SolriDex.Tests
         }
 
         [Fact]
-        public void J25_NoHitsLeadToAHelpRequestWithAPhoto()
+        public void NoHitsLeadToAHelpRequestWithAPhoto()
         {
             using var phone = store.NewPhone();
             var screen = Search(phone, Open(phone), "widget");

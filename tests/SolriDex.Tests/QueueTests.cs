@@ -7,7 +7,7 @@ using Device = Phone.Phone;
 
 namespace SolriDex.Tests
 {
-    /// <summary>Jobs J51–J53: going offline and back, queueing work offline, the queue page.</summary>
+    /// <summary>Going offline and back, queueing work offline, the queue page.</summary>
     [Collection("phone")]
     public class QueueTests
     {
@@ -74,7 +74,7 @@ namespace SolriDex.Tests
             return phone;
         }
 
-        /// <summary>J51: losing the connection offers "Go Offline"; back in time, the page stays;
+        /// <summary>Losing the connection offers "Go Offline"; back in time, the page stays;
         /// offline the home and menu hold the offline work; online again the app is rebuilt.</summary>
         [Fact]
         public void GoesOfflineAndComesBackOnline()
@@ -103,7 +103,7 @@ namespace SolriDex.Tests
             }
         }
 
-        /// <summary>J52: a template's add-to-cart and quick checkout queued offline under names
+        /// <summary>A template's add-to-cart and quick checkout queued offline under names
         /// (an empty name refused, a cancel adds nothing), kept in SQLite over a restart.</summary>
         [Fact]
         public void QueuesTemplateWorkOfflineUnderAName()
@@ -140,7 +140,7 @@ namespace SolriDex.Tests
             }
         }
 
-        /// <summary>J52: a favourite's and a wish list's add-to-cart queued offline, the lists
+        /// <summary>A favourite's and a wish list's add-to-cart queued offline, the lists
         /// synced online from My Account first.</summary>
         [Fact]
         public void QueuesFavoriteAndWishListAddToCart()
@@ -166,7 +166,7 @@ namespace SolriDex.Tests
             }
         }
 
-        /// <summary>J53: back online the app offers to process the queue; the quick checkout
+        /// <summary>Back online the app offers to process the queue; the quick checkout
         /// (its PO checked) places an order, the add-to-cart fills the cart with what was queued.</summary>
         [Fact]
         public void ProcessesTheQueueOnReturn()
