@@ -1074,7 +1074,7 @@ namespace SolriDex
                     // values are percent-encoded, but keys are added as they are.
                     if (!queryParam.Value.IsNullOrEmpty())
                     {
-                        queryString += queryParam.Key + "=" + Uri.EscapeDataString((string)queryParam.Value);
+                        queryString += queryParam.Key + "=" + Uri.EscapeDataString(queryParam.Value);
                     }
                 }
 

@@ -83,7 +83,7 @@ namespace SolriDex.Controls.Interface
                         stepper.InitialBinding = false;
                         return;
                     }
-                    stepper.SendNewQuanity?.Invoke(stepper, (long)n);
+                    stepper.SendNewQuanity?.Invoke(stepper, quantity);
                 }
             });
 
