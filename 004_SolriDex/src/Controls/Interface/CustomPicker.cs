@@ -362,8 +362,8 @@ namespace SolriDex.Controls.Interface
         void _Picker_SelectedIndexChanged(object sender, EventArgs e)
         {
             T selectedItem = default(T);
-            // An index of -1 means cleared: the placeholder label shows again and listeners get
-            // default(T).
+            // An index of -1 means cleared: listeners get default(T). The base control's own
+            // handler, which runs first, shows or hides the placeholder label.
             if (this._Picker.SelectedIndex >= 0)
             {
                 try
@@ -380,13 +380,8 @@ namespace SolriDex.Controls.Interface
                         // matching text is returned.
                         selectedItem = Items.ToList().Find(i => GetPickerOptionDisplayVal(i) == _Picker.SelectedItem.ToString());
                     }
-                    this._Label.IsVisible = false;
                 }
                 catch(Exception ex) { ex.Log("CustomPicker", "_Picker_SelectedIndexChanged", ""); }
-            }
-            else
-            {
-                this._Label.IsVisible = true;
             }
             SelectedIndexChanged?.Invoke(sender, selectedItem);
         }
