@@ -77,6 +77,12 @@ namespace SolriDex.Tests
             Assert.True(second.IsSuccess);
             Assert.Equal("token-2", second.AccessCredentials.AccessToken);
             Assert.Equal(new[] { "GET token-1", "refresh_token", "GET token-2" }, server.Seen);
+
+            // A message handed in is replayed too: HttpClient sends one message only once.
+            server.ValidToken = "expired";
+            var third = await client.SendAsync(new HttpRequestMessage(HttpMethod.Get, "api/v2/Users/User"), second.AccessCredentials, true, null);
+            Assert.True(third.IsSuccess);
+            Assert.Equal("token-3", third.AccessCredentials.AccessToken);
         }
 
         [Fact]

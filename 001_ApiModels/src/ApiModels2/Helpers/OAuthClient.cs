@@ -25,7 +25,15 @@ namespace ApiModels2.Helpers
 
 		private string clientUrl = "";
 
+		/// <summary>
+		/// The bearer token of the call in progress. It flows with that call alone, and
+		/// BearerHandler puts it on the call's own request messages, so overlapping calls with
+		/// different credentials each send their own token.
+		/// </summary>
+		private static readonly AsyncLocal<AuthenticationHeaderValue> CallAuthorization = new AsyncLocal<AuthenticationHeaderValue>();
+
 		public OAuthClient(string _clientAppId, string _clientAppSecret, string _clientUrl)
+			: base(new BearerHandler(new HttpClientHandler()))
 		{
 			Init(_clientAppId, _clientAppSecret, _clientUrl);
 		}
@@ -35,16 +43,16 @@ namespace ApiModels2.Helpers
 		/// including token requests.
 		/// </summary>
 		public OAuthClient(CookieContainer container, string _clientAppId, string _clientAppSecret, string _clientUrl)
-			: base((HttpMessageHandler)new HttpClientHandler
+			: base(new BearerHandler(new HttpClientHandler
 			{
 				CookieContainer = container
-			})
+			}))
 		{
 			Init(_clientAppId, _clientAppSecret, _clientUrl);
 		}
 
 		public OAuthClient(HttpMessageHandler handler, string _clientAppId, string _clientAppSecret, string _clientUrl)
-			: base(handler)
+			: base(new BearerHandler(handler))
 		{
 			Init(_clientAppId, _clientAppSecret, _clientUrl);
 		}
@@ -143,22 +151,22 @@ namespace ApiModels2.Helpers
 
 		public async Task<OAuthClientResponse> SendAsync(HttpRequestMessage request, IOAuthAccessCredentials credentials, bool handleAccessTokenRefresh = true, IUserCredentialsGenerator credentialsGenerator = null)
 		{
-			return await HandleClientRequest((HttpClient c) => base.SendAsync(request), credentials, handleAccessTokenRefresh, credentialsGenerator);
+			return await HandleClientRequest((HttpClient c) => base.SendAsync(CopyOf(request)), credentials, handleAccessTokenRefresh, credentialsGenerator);
 		}
 
 		public async Task<OAuthClientResponse> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken, IOAuthAccessCredentials credentials, bool handleAccessTokenRefresh = true, IUserCredentialsGenerator credentialsGenerator = null)
 		{
-			return await HandleClientRequest((HttpClient c) => base.SendAsync(request, cancellationToken), credentials, handleAccessTokenRefresh, credentialsGenerator);
+			return await HandleClientRequest((HttpClient c) => base.SendAsync(CopyOf(request), cancellationToken), credentials, handleAccessTokenRefresh, credentialsGenerator);
 		}
 
 		public async Task<OAuthClientResponse> SendAsync(HttpRequestMessage request, HttpCompletionOption completionOption, IOAuthAccessCredentials credentials, bool handleAccessTokenRefresh = true, IUserCredentialsGenerator credentialsGenerator = null)
 		{
-			return await HandleClientRequest((HttpClient c) => base.SendAsync(request, completionOption), credentials, handleAccessTokenRefresh, credentialsGenerator);
+			return await HandleClientRequest((HttpClient c) => base.SendAsync(CopyOf(request), completionOption), credentials, handleAccessTokenRefresh, credentialsGenerator);
 		}
 
 		public async Task<OAuthClientResponse> SendAsync(HttpRequestMessage request, HttpCompletionOption completionOption, CancellationToken cancellationToken, IOAuthAccessCredentials credentials, bool handleAccessTokenRefresh = true, IUserCredentialsGenerator credentialsGenerator = null)
 		{
-			return await HandleClientRequest((HttpClient c) => base.SendAsync(request, completionOption, cancellationToken), credentials, handleAccessTokenRefresh, credentialsGenerator);
+			return await HandleClientRequest((HttpClient c) => base.SendAsync(CopyOf(request), completionOption, cancellationToken), credentials, handleAccessTokenRefresh, credentialsGenerator);
 		}
 
 		public async Task<OAuthClientResponse> DeleteAsync(string requestUri, CancellationToken cancellationToken, IOAuthAccessCredentials credentials, bool handleAccessTokenRefresh = true, IUserCredentialsGenerator credentialsGenerator = null)
@@ -200,10 +208,9 @@ namespace ApiModels2.Helpers
 				// The refresh branch below treats null the same as a 401.
 				if (!string.IsNullOrEmpty(accessCredentials.AccessToken))
 				{
-					// The bearer token goes into DefaultRequestHeaders, so it is shared by every
-					// request this instance sends. Two overlapping calls with different
-					// credentials can send each other's token.
-					base.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessCredentials.AccessToken);
+					// The bearer token goes with this call alone (see CallAuthorization), not into
+					// the headers that every request of this instance shares.
+					CallAuthorization.Value = new AuthenticationHeaderValue("Bearer", accessCredentials.AccessToken);
 					httpResponseMessage = await clientRequest(this);
 					oAuthClientResponse.IsSuccess = httpResponseMessage.IsSuccessStatusCode;
 					oAuthClientResponse.StatusCode = httpResponseMessage.StatusCode;
@@ -294,10 +301,10 @@ namespace ApiModels2.Helpers
 						// again.
 						accessCredentials = accessToken.AccessCredentials;
 						oAuthClientResponse.AccessCredentials = accessToken.AccessCredentials;
-						base.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessCredentials.AccessToken);
-						// The request is sent a second time through the same delegate. For
-						// SendAsync this reuses the same HttpRequestMessage, and HttpClient does
-						// not allow one message to be sent twice, so that ends in the outer catch.
+						CallAuthorization.Value = new AuthenticationHeaderValue("Bearer", accessCredentials.AccessToken);
+						// The request is sent a second time through the same delegate. The SendAsync
+						// overloads send a new copy of the caller's message each time, because
+						// HttpClient does not allow one message to be sent twice.
 						httpResponseMessage = await clientRequest(this);
 						oAuthClientResponse.IsSuccess = httpResponseMessage.IsSuccessStatusCode;
 						oAuthClientResponse.StatusCode = httpResponseMessage.StatusCode;
@@ -324,6 +331,23 @@ namespace ApiModels2.Helpers
 				oAuthClientResponse.ExceptionObject = ex2;
 				return oAuthClientResponse;
 			}
+		}
+
+		/// <summary>
+		/// A message with the same method, address, version, headers and content, not yet sent.
+		/// </summary>
+		private static HttpRequestMessage CopyOf(HttpRequestMessage request)
+		{
+			HttpRequestMessage copy = new HttpRequestMessage(request.Method, request.RequestUri)
+			{
+				Version = request.Version,
+				Content = request.Content
+			};
+			foreach (KeyValuePair<string, IEnumerable<string>> header in request.Headers)
+			{
+				copy.Headers.TryAddWithoutValidation(header.Key, header.Value);
+			}
+			return copy;
 		}
 
 		/// <summary>
@@ -482,6 +506,23 @@ namespace ApiModels2.Helpers
 				new KeyValuePair<string, string>("client_id", clientAppId),
 				new KeyValuePair<string, string>("client_secret", clientAppSecret)
 			};
+		}
+
+		/// <summary>
+		/// Puts the calling flow's bearer token on each request that carries no Authorization of
+		/// its own.
+		/// </summary>
+		private class BearerHandler : DelegatingHandler
+		{
+			public BearerHandler(HttpMessageHandler innerHandler) : base(innerHandler)
+			{
+			}
+
+			protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+			{
+				request.Headers.Authorization = request.Headers.Authorization ?? CallAuthorization.Value;
+				return base.SendAsync(request, cancellationToken);
+			}
 		}
 	}
 }
