@@ -1,3 +1,4 @@
+using SolriDex.Helpers;
 using Xunit;
 
 namespace SolriDex.Tests
@@ -80,6 +81,19 @@ namespace SolriDex.Tests
                 Assert.Contains("(CartPage)", screen);
                 // 1 x 0.42 + 1 x 0.08 + 50 x 0.55
                 Assert.Contains("Subtotal\n$28.00", screen);
+
+                // A store that turns the popup off: a toast, and the badge still counts the line.
+                phone.Run(() =>
+                {
+                    var settings = StorageHelper.GetSiteSettings();
+                    settings.DisableAddToCartPopUp = true;
+                    StorageHelper.SetSiteSettings(settings);
+                });
+                phone.Do("back");
+                screen = phone.Do("tap " + After(phone.Do("back"), "Item # HB-12-3", "hold: Add To Cart"));
+                Assert.Contains("toast: Successfully added to cart", phone.Log);
+                Assert.Contains("Cart (4)", screen);
+                Assert.Contains(phone.Log, l => l.StartsWith("analytics: Add_To_Cart") && l.Contains("HB-12-3"));
             }
         }
 

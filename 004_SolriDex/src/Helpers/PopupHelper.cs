@@ -522,6 +522,17 @@ namespace SolriDex.Helpers
         {
             if (response.IsAddSuccessful)
             {
+                // The cart count update and the analytics event run on both the toast and the
+                // popup path.
+                NavigationHelper.UpdateCartItemCount();
+
+                FirebaseHelper.LogEvent(FirebaseHelper.EventTypes.Add_To_Cart,
+                    new System.Collections.Generic.Dictionary<string, string>
+                    {
+                    { "Payload", cartAdd.Stringify() },
+                    { "CartNumber", response.CartId.ToString() },
+                    });
+
                 // When site settings are missing, the popup is shown instead of the toast.
                 if (StorageHelper.GetSiteSettings(false)?.DisableAddToCartPopUp ?? false)
                 {
@@ -532,16 +543,6 @@ namespace SolriDex.Helpers
                     var addedToCartView = new AddedToCartView(response);
                     var alertDialog = addedToCartView.GetAlertDialog();
                     addedToCartView.ThisDialog = alertDialog;
-                    // The cart count update and the analytics event run only on the popup path,
-                    // not on the toast path.
-                    NavigationHelper.UpdateCartItemCount();
-
-                    FirebaseHelper.LogEvent(FirebaseHelper.EventTypes.Add_To_Cart,
-                        new System.Collections.Generic.Dictionary<string, string>
-                        {
-                        { "Payload", cartAdd.Stringify() },
-                        { "CartNumber", response.CartId.ToString() },
-                        });
 
                     await AddPopup(alertDialog);
                 }
