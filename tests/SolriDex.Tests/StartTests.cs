@@ -1,3 +1,4 @@
+using SolriDex.Helpers;
 using Xunit;
 
 namespace SolriDex.Tests
@@ -17,8 +18,10 @@ namespace SolriDex.Tests
         [Fact]
         public void StartsOnHomeWithTheStoresCategories()
         {
+            string data;
             using (var phone = store.NewPhone())
             {
+                data = phone.DataDir;
                 var screen = phone.Start();
                 Assert.Contains("(HomePage)", screen);
                 Assert.Contains("| Fasteners", screen);
@@ -38,6 +41,21 @@ namespace SolriDex.Tests
                 screen = phone.Do("online");
                 Assert.Contains("(HomePage)", screen);
                 Assert.Contains("| Fasteners", screen);
+
+                phone.Run(() =>
+                {
+                    var settings = StorageHelper.GetSiteSettings();
+                    settings.CurrentAppVersion = "2020.0.0";
+                    StorageHelper.SetSiteSettings(settings);
+                });
+                phone.Do("sleep");
+            }
+            // The store's minimum version 2020.0.0 is older than the app's 2020.1.5: no warning.
+            using (var phone = new Phone.Phone(data))
+            {
+                var screen = phone.Start();
+                Assert.Contains("(HomePage)", screen);
+                Assert.DoesNotContain("out of date", screen);
             }
         }
     }

@@ -39,9 +39,9 @@ namespace SolriDex.Models
 		public int Hotfix { get; set; }
 
 		/// <summary>
-		/// Hotfix plays no part, so "0.4.2" and "2.0.1" are both invalid.
+		/// Only 0.0.0, what a missing or short version string gives, is invalid; "2.0.0" is valid.
 		/// </summary>
-		public bool Valid => Major != 0 && Minor != 0;
+		public bool Valid => Major != 0 || Minor != 0 || Hotfix != 0;
 
 		public override string ToString()
 		{
