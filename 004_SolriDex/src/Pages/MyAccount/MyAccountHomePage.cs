@@ -164,10 +164,10 @@ namespace SolriDex.Pages.MyAccount
             UserInfo.IsVisible = false;
             Info = await ApiHelper.CurrentAccess.GetMyAccountInfo();
 
-            FillMyAccountNav();
-
             if (Info != null)
             {
+                FillMyAccountNav();
+
                 UserCustLabel.Text = string.Format("{0} ({1})", Info.User.Email, Info.User.CustomerCode);
                 CompanyNameLabel.Text = Info.BillToName;
 
