@@ -171,10 +171,13 @@ namespace SolriDex.Tests
             Assert.Contains("GL-NIT-L | size large | 12", screen);
             // 12 x 11.88 + 26.03; the non-stock item has no price.
             Assert.Contains("Total:\n$168.59", screen);
+            screen = Tap(screen, "GV-1 |");
+            Assert.Contains("button: Add Selected To Cart", screen);
             Tap(screen, "GV-1 |", 4);
             screen = Do("answer Yes");
             Assert.DoesNotContain("GV-1", screen);
             Assert.Contains("Total:\n$142.56", screen);
+            Assert.Contains("button: Add To Cart", screen);
 
             Bar(screen, "Menu");
             screen = Do("answer Request Quote");

@@ -170,6 +170,7 @@ namespace SolriDex.Pages.WishLists
                 NoneFound.IsVisible = true;
             }
 
+            UpdateAddToCartText();
             UpdatePriceLabel();
         }
 
@@ -530,6 +531,7 @@ namespace SolriDex.Pages.WishLists
                     NoneFound.IsVisible = true;
                 }
 
+                UpdateAddToCartText();
                 UpdatePriceLabel();
             }
         }
