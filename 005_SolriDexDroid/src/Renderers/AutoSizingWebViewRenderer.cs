@@ -16,10 +16,10 @@ namespace SolriDex.Droid.Renderers
     public class AutoSizingWebViewRenderer : WebViewRenderer
     {
         /// <summary>
-        /// The field is static so the nested client can reach it. With several renderers, every
-        /// client uses the element attached most recently.
+        /// Each renderer's own element; its client reads it through the renderer, so with several
+        /// web views each client sizes and routes links for its own.
         /// </summary>
-        static AutoSizingWebView _xwebView;
+        AutoSizingWebView _xwebView;
         Android.Webkit.WebView _webView;
 
         public AutoSizingWebViewRenderer(Context context) : base(context)
@@ -37,7 +37,7 @@ namespace SolriDex.Droid.Renderers
             // existing client.
             if (e.OldElement == null)
             {
-                _webView.SetWebViewClient(new AutoSizingWebViewClient());
+                _webView.SetWebViewClient(new AutoSizingWebViewClient(this));
                 UpdateTransparancy();
             }
         }
@@ -65,6 +65,15 @@ namespace SolriDex.Droid.Renderers
 
         class AutoSizingWebViewClient : WebViewClient
         {
+            readonly AutoSizingWebViewRenderer _renderer;
+
+            AutoSizingWebView _xwebView => _renderer._xwebView;
+
+            public AutoSizingWebViewClient(AutoSizingWebViewRenderer renderer)
+            {
+                _renderer = renderer;
+            }
+
             public override async void OnPageFinished(Android.Webkit.WebView view, string url)
             {
                 // Wait for WebView Refresh!
