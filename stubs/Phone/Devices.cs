@@ -119,13 +119,16 @@ namespace Phone
         }
     }
 
-    /// <summary>Resizes with SkiaSharp as the head does with Android's Bitmap (JPEG 80, PNG kept).</summary>
+    /// <summary>Resizes with SkiaSharp as the head does with Android's Bitmap (JPEG 80, PNG kept, null for
+    /// bytes that are no image).</summary>
     sealed class MediaService : MediaServiceBase, IMediaService
     {
         public byte[] ResizeImage(byte[] imageData, float width, float height)
         {
-            using (var bitmap = SKBitmap.Decode(imageData))
+            using (var bitmap = Decode(imageData))
             {
+                if (bitmap == null)
+                    return null;
                 var ratio = bitmap.Height > bitmap.Width ? bitmap.Height / height : bitmap.Width / width;
                 return Resize(bitmap, bitmap.Width / ratio, bitmap.Height / ratio, GetImageType(imageData));
             }
@@ -133,9 +136,12 @@ namespace Phone
 
         public byte[] ResizeImage(byte[] imageData, float percent)
         {
-            using (var bitmap = SKBitmap.Decode(imageData))
-                return Resize(bitmap, bitmap.Width * percent, bitmap.Height * percent, GetImageType(imageData));
+            using (var bitmap = Decode(imageData))
+                return bitmap == null ? null : Resize(bitmap, bitmap.Width * percent, bitmap.Height * percent, GetImageType(imageData));
         }
+
+        /// <summary>Null for bytes that are no image, as Android's decoder gives (SkiaSharp's throws).</summary>
+        static SKBitmap Decode(byte[] data) => SKBitmap.DecodeBounds(data).IsEmpty ? null : SKBitmap.Decode(data);
 
         static byte[] Resize(SKBitmap bitmap, float width, float height, ImageType type)
         {

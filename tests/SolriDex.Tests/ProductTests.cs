@@ -322,6 +322,16 @@ namespace SolriDex.Tests
             Assert.Contains("## alert: Success!", Tap(phone, phone.Do("photo " + photo), "button: Submit"));
             var mail = Regex.Match(store.Get("/outbox?to=orders@solri.example"), @"Robin Diaz <robin.diaz@mail.example>, phone \(503\) 555-0300\\nPart: \\nImage: part-700\.png \((\d+) bytes\)");
             Assert.InRange(long.Parse(mail.Groups[1].Value), 1, 1048576);
+
+            // Over a megabyte of bytes that are no image: nothing to shrink, so no image is sent.
+            phone.Do("answer Close");
+            screen = Tap(phone, phone.Do("menu"), "| Find Part");
+            Tap(phone, screen, "button: Select Image");
+            var noImage = Path.Combine(phone.DataDir, "part.jpg");
+            File.WriteAllBytes(noImage, new byte[1500000]);
+            phone.Do("photo " + noImage);
+            Assert.Contains("warning: the image failed to load: the data is no image", phone.Log);
+            Assert.DoesNotContain(phone.Log, l => l.Contains("Object reference"));
         }
     }
 }

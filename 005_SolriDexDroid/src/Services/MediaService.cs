@@ -9,8 +9,10 @@ namespace SolriDex.Droid.Services
         public byte[] ResizeImage(byte[] imageData, float width, float height)
         {
             BitmapFactory.Options options = new BitmapFactory.Options { InPurgeable = true };
-            // DecodeByteArray returns null for bytes it cannot decode.
+            // DecodeByteArray returns null for bytes it cannot decode, and so does this method.
             Bitmap originalImage = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length, options);
+            if (originalImage == null)
+                return null;
 
             return ResizeImage(originalImage, width, height, GetImageType(imageData));
         }
@@ -72,6 +74,8 @@ namespace SolriDex.Droid.Services
         {
             BitmapFactory.Options options = new BitmapFactory.Options { InPurgeable = true };
             Bitmap originalImage = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length, options);
+            if (originalImage == null)
+                return null;
 
             var percentHeight = originalImage.Height * percent;
             var percentWidth = originalImage.Width * percent;

@@ -133,8 +133,9 @@ namespace SolriDex.Pages.Products
                     // This repeats until the bytes are at most 1048576. For example, a
                     // 3145728-byte photo gets a ratio of about 0.333 on the first pass. Any pass
                     // that is still over the limit runs again with a new ratio, so it stops only
-                    // once ResizeImage brings the data under the limit.
-                    while (data.Length > MAX)
+                    // once ResizeImage brings the data under the limit. Bytes that are no image
+                    // come back null, which ends the loop and leaves no image data to send.
+                    while (data?.Length > MAX)
                     {
                         float ratio = (float)MAX / (float)data.Length;
                         data = DependencyService.Get<IMediaService>().ResizeImage(data, ratio);
